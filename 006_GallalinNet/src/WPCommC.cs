@@ -153,7 +153,7 @@ namespace Gallalin.Net
                 ao1.Version = m_AuthVersion;
                 ao1.Step = 0;
 
-                byte[] dataAuthRqst = BuildDataPacket(Header_Type.Request, Header_DataFormat.Serialized, Guid.NewGuid(), ao1);
+                byte[] dataAuthRqst = BuildDataPacket(Header_Type.Ask, Header_DataFormat.DataContract, Guid.NewGuid(), ao1);
 
                 m_Client.Send(dataAuthRqst);
 
@@ -170,7 +170,7 @@ namespace Gallalin.Net
                 ao.Step = 1;
                 ao.Hash = "";
 
-                dataAuthRqst = BuildDataPacket(Header_Type.Request, Header_DataFormat.Serialized, Guid.NewGuid(), ao);
+                dataAuthRqst = BuildDataPacket(Header_Type.Ask, Header_DataFormat.DataContract, Guid.NewGuid(), ao);
                 m_Client.Send(dataAuthRqst);
 
                 dataReply = new byte[StateObject.BUFFER_SIZE];
@@ -216,7 +216,7 @@ namespace Gallalin.Net
             StateObject state = new StateObject();
             state.Done = 0;
             state.workSocket = m_Client;
-            state.buffer = BuildDataPacket(Header_Type.Request, Format, vl_Guid, inData);
+            state.buffer = BuildDataPacket(Header_Type.Ask, Format, vl_Guid, inData);
             state.Size = state.buffer.Length;
             m_Client.BeginSend(state.buffer, state.Done, state.Size, SocketFlags.Partial, new AsyncCallback(SendCallback), state);
 

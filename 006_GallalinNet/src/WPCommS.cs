@@ -187,7 +187,7 @@ namespace Gallalin.Net
             state.Done = 0;
             state.workSocket = inSocket;
 
-            if (dp.Type == Header_Type.Request)
+            if (dp.Type == Header_Type.Ask)
             {
                 if (dp.Data.GetType() == typeof(AuthObject))
                 {
@@ -217,7 +217,7 @@ namespace Gallalin.Net
                 {
 
 
-                    if (OnGetAnswer != null && dp.Format == Header_DataFormat.Serialized)
+                    if (OnGetAnswer != null && dp.Format == Header_DataFormat.DataContract)
                     {
 
                         object rslt = null;
@@ -226,7 +226,7 @@ namespace Gallalin.Net
                         state.Size = state.buffer.Length;
                     }
 
-                    if (OnGetAnswerSrlz != null && dp.Format == Header_DataFormat.Json)
+                    if (OnGetAnswerSrlz != null && dp.Format == Header_DataFormat.Serialize)
                     {
 
                         object rslt = null;

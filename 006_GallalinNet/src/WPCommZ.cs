@@ -113,14 +113,14 @@ namespace Gallalin.Net
 
                 switch (packet.Format)
                 {
-                    case Header_DataFormat.Raw_XML:
+                    case Header_DataFormat.Serialize:
 
                         BinaryFormatter formatterBF = new BinaryFormatter();
                         memoryStream.Seek(0, SeekOrigin.Begin);
                         packet.Data = (Object)formatterBF.Deserialize(memoryStream);
 
                         break;
-                    case Header_DataFormat.FormatedDCS_XML:
+                    case Header_DataFormat.DataContract:
 
                         DataContractSerializer formatterDCS = new DataContractSerializer(typeof(object), KnownTypes);
                         memoryStream.Seek(0, SeekOrigin.Begin);
@@ -149,7 +149,7 @@ namespace Gallalin.Net
 
             switch (inDataFormat)
             {
-                case Header_DataFormat.Raw_XML:
+                case Header_DataFormat.Serialize:
 
                     BinaryFormatter formatterBF = new BinaryFormatter();
                     memoryStream.Seek(0, SeekOrigin.Begin);
@@ -159,7 +159,7 @@ namespace Gallalin.Net
                     dataPacket.Add((byte)inDataFormat);
 
                     break; 
-                case Header_DataFormat.FormatedDCS_XML:
+                case Header_DataFormat.DataContract:
                     
                     Type gt = inData.GetType();
                     Type t1 = KnownTypes.FirstOrDefault(a => a == gt);

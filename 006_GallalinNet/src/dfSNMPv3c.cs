@@ -23,7 +23,7 @@ namespace Gallalin.Net
             try
             {
                 retMsg.msgVersion = 3;
-                retMsg.msgData.plaintext.Type = SNMPv3pduType.GetRequest;
+                retMsg.msgData.plaintext.Type = SNMPv3pduType.SNMP_MSG_GET;
                 retMsg.msgGlobalData.ReportRequest = true;
                 var res = this.Send(dst, retMsg.GetBytes());
                 retMsg=new SNMPv3Message(res);
@@ -48,7 +48,7 @@ namespace Gallalin.Net
                 if (x.msgSecurityParametersSeq.msgAuthoritativeEngineTime == 0)
                 {   //do engine discover
                     x.msgGlobalData.ReportRequest = true;
-                    x = this.SendV3(x, dst, SNMPv3pduType.GetRequest, new List<SNMPv3varBind>());
+                    x = this.SendV3(x, dst, SNMPv3pduType.SNMP_MSG_GET, new List<SNMPv3varBind>());
                     ret.VarBindList = x.msgData.plaintext.VarBindList;
                     ret.transportError = x.transportError;
                     ret.transportErrorPrm = x.transportErrorPrm;
@@ -104,9 +104,9 @@ namespace Gallalin.Net
                 ret.msgData.plaintext.contextName = dst.context;
                 ret.msgData.plaintext.ReqID = reqID++;
                 ret.msgData.plaintext.Type = inMsgType;
-                if (ret.msgData.plaintext.Type == SNMPv3pduType.GetBulkRequest)
+                if (ret.msgData.plaintext.Type == SNMPv3pduType.SNMP_MSG_GETBULK)
                 {
-                    ret.msgData.plaintext.Error = SNMPv3pduError.noError;
+                    ret.msgData.plaintext.Error = SNMPv3pduError.SNMP_ERR_NOERROR;
                     ret.msgData.plaintext.ErrorIndex = 4;
                 }
 
@@ -138,7 +138,7 @@ namespace Gallalin.Net
                     ret.msgData.plaintext = new ScopedPDU(decr);
                 }
 
-                if (ret.msgData.plaintext.Type == SNMPv3pduType.Report)
+                if (ret.msgData.plaintext.Type == SNMPv3pduType.SNMP_MSG_REPORT)
                 {
                     if (ret.msgData.plaintext.VarBindList.Count() > 0)
                     {
@@ -147,7 +147,7 @@ namespace Gallalin.Net
                     throw new Exception("Report received");
                 }
 
-                if (ret.msgData.plaintext.Error != SNMPv3pduError.noError)
+                if (ret.msgData.plaintext.Error != SNMPv3pduError.SNMP_ERR_NOERROR)
                 {
                     ret.transportErrorPrm = ret.msgData.plaintext.Error.ToString();
                     throw new Exception("SNMP error");
@@ -173,7 +173,7 @@ namespace Gallalin.Net
                 ret.msgPDU.VarBindList.AddRange(inVBL);
 
                 ret = new SNMPv2Message(this.Send(dst, ret.GetBytes()));
-                if (ret.msgPDU.Error != SNMPv3pduError.noError)
+                if (ret.msgPDU.Error != SNMPv3pduError.SNMP_ERR_NOERROR)
                 {
                     ret.transportErrorPrm = ret.msgPDU.Error.ToString();
                     throw new Exception("SNMP error");

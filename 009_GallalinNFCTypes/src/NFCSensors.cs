@@ -295,4 +295,15 @@ namespace Gallalin.NFC.Types
 
 
 
+    public class j<TKey, TVal>
+    {
+        public TKey Key;
+        public TVal T1;
+
+        public j(TKey inKey, TVal inT1)
+        {
+            Key = inKey;
+            T1 = inT1;
+        }
+    }
 }

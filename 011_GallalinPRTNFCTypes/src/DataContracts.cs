@@ -167,6 +167,14 @@ namespace Gallalin.PRT.NFC.Types
     /// properties. Header holds arbitrary objects, so each runtime type placed in it must be
     /// serializable.
     /// </summary>
+    public class dc_TableRow
+    {
+        public string Name { get; set; }
+        public object Val1 { get; set; }
+        public object Val2 { get; set; }
+        public object Val3 { get; set; }
+    }
+
     public class dc_DataTable
     {
         /// <summary>

@@ -7,7 +7,6 @@ using JALNERO.Network;
 using JALNERO.Network.Netflow.Int;
 using JALNERO.Network.SNMP;
 using Gallalin.PRT.Net;
-using Gallalin.PRT.Net.TreeView;
 
 namespace JALNERO.Network.Netflow
 {

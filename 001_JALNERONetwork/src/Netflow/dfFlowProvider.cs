@@ -3,7 +3,6 @@ using JALNERO.Network.Netflow.Int;
 namespace JALNERO.Network.Netflow
 {
   using JALNERO.Network.SNMP;
-  using JALNERO.Network.Netflow.Int.Storage;
   using Gallalin.PRT;
   /// <summary>
   /// Handler signature for events carrying a LogRecordEventArgs.

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
-using Gallalin.PRT.Net.TreeView;
 using Gallalin.PRT.Net;
 using JALNERO.Network;
 using JALNERO.Network.SNMP;
 using JALNERO.Network.Netflow;
-using JALNERO.Utils;
 
 namespace JALNERO.Network.Netflow.Int
 {
@@ -338,7 +336,7 @@ namespace JALNERO.Network.Netflow.Int
             DFNFTemplate vl_t = dfTemplates[vl_id];
             if (vl_t != null)
             {
-               while (vl_ps < vl_fl)
+               while (vl_ps < i + vl_fl)
                {
                   inPacket.Records.Add(vl_t.GetRecord(inBytes, vl_ps, out vl_ps));
                   vl_ps++;

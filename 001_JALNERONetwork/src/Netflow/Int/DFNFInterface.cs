@@ -5,9 +5,7 @@ using JALNERO.Network;
 using JALNERO.Network.Netflow;
 using JALNERO.Network.Netflow.Int;
 using JALNERO.Network.SNMP;
-using JALNERO.Utils;
 using Gallalin.PRT.Net;
-using Gallalin.PRT.Net.TreeView;
 
 namespace JALNERO.Network.Netflow.Int
 {

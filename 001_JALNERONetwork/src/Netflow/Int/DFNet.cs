@@ -1,10 +1,8 @@
 using System.Net.Sockets;
-using Gallalin.PRT.Net.TreeView;
 using Gallalin.PRT.Net;
 using JALNERO.Network;
 using JALNERO.Network.SNMP;
 using JALNERO.Network.Netflow;
-using JALNERO.Utils;
 
 namespace JALNERO.Network.Netflow.Int
 {
