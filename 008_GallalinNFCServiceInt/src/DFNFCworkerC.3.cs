@@ -17,7 +17,6 @@ using JALNERO.Network.Netflow.Int;
 using Gallalin.NFC.Types;
 
 using Gallalin.PRT.NFC.Types;
-using Gallalin.PRT.NFC.Types.Security;
 
 using GALVONOR.WP;
 
@@ -35,41 +34,41 @@ namespace Gallalin.NFC.Service.Int
             if (ao == null) return null;
 
             int auth = ao.Authenticated;
-            if (auth <= 0) return GallalinNFCmsgs.InvalidAuthentication;
+            if (auth <= 0) return GallalinNFCmsgs.msg_access_denied;
 
             dc_GallalinNFCmsgs msg = (dc_GallalinNFCmsgs)objs[0];
             try
             {
                 switch (msg)
                 {
-                    case dc_GallalinNFCmsgs.NoMsg:
-                        return dc_GallalinNFCmsgs.Success;
+                    case dc_GallalinNFCmsgs.msg_ok:
+                        return dc_GallalinNFCmsgs.msg_ok;
                     
-                    case dc_GallalinNFCmsgs.GetNetObjects: dfNetObjectList netobjs = new dfNetObjectList();
+                    case dc_GallalinNFCmsgs.msg_net_obj_get_all: dfNetObjectList netobjs = new dfNetObjectList();
                         foreach (dfNetObject netobj in m_NetObjects.m_NetObjectList.OrderBy(a => a.name))
                             netobjs.Add(netobj);
 
                         return netobjs;
 
-                    case dc_GallalinNFCmsgs.AddNetObject:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_net_obj_add:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         dfNetObject addnetobj = (dfNetObject)objs[1];
                         if (m_NetObjects.AddNetObject(addnetobj) == "")
-                            return dc_GallalinNFCmsgs.Success;
+                            return dc_GallalinNFCmsgs.msg_ok;
                         else
-                            return dc_GallalinNFCmsgs.GeneralError;
+                            return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.DelNetObject:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_net_obj_del:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         dfNetObject delnetobj = (dfNetObject)objs[1];
                         if (m_NetObjects.DelNetObject(delnetobj.id) == "")
-                            return dc_GallalinNFCmsgs.Success;
+                            return dc_GallalinNFCmsgs.msg_ok;
                         else
-                            return dc_GallalinNFCmsgs.GeneralError;
+                            return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.GetAppDef:
+                    case dc_GallalinNFCmsgs.msg_app_dfn_get_all:
                         dfAppDfnList apps = new dfAppDfnList();
                         DataRow[] dtArr = m_AppsTable.m_DataTable.Select("1=1");
                         foreach(DataRow dr in dtArr.OrderBy(a => a["name"]))
@@ -79,49 +78,49 @@ namespace Gallalin.NFC.Service.Int
                         }
                         return apps;
 
-                    case dc_GallalinNFCmsgs.AddAppDef:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_app_dfn_add:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         dfAppDfn dfnadd = (dfAppDfn)objs[1];
                         if (m_AppsTable.AddAppDfn(dfnadd.id, dfnadd.name, dfnadd.L4proto, dfnadd.portl, dfnadd.porth))
-                            return dc_GallalinNFCmsgs.Success;
+                            return dc_GallalinNFCmsgs.msg_ok;
                         else
-                            return dc_GallalinNFCmsgs.GeneralError;
+                            return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.DelAppDef:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_app_dfn_del:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         dfAppDfn dfndel = (dfAppDfn)objs[1];
                         if (m_AppsTable.DelAppDfn(dfndel.id))
-                            return dc_GallalinNFCmsgs.Success;
+                            return dc_GallalinNFCmsgs.msg_ok;
                         else
-                            return dc_GallalinNFCmsgs.GeneralError;
+                            return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.GetAppIncludePortInfo:
+                    case dc_GallalinNFCmsgs.msg_app_dfn_get_port_info:
                         return m_AppsTable.m_IncludePortInfo;
 
-                    case dc_GallalinNFCmsgs.EnableAppIncludePortInfo:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_app_dfn_include_port_info:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
                         m_AppsTable.m_IncludePortInfo = true;
-                        return dc_GallalinNFCmsgs.Success;
+                        return dc_GallalinNFCmsgs.msg_ok;
 
-                    case dc_GallalinNFCmsgs.DisableAppIncludePortInfo:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_app_dfn_remove_port_info:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
                         m_AppsTable.m_IncludePortInfo = false;
-                        return dc_GallalinNFCmsgs.Success;
+                        return dc_GallalinNFCmsgs.msg_ok;
                     
-                    case dc_GallalinNFCmsgs.GetConfig:
+                    case dc_GallalinNFCmsgs.msg_get_config:
                         return m_Config;
 
-                    case dc_GallalinNFCmsgs.GetTrialLicense:
+                    case dc_GallalinNFCmsgs.msg_get_trial_lic:
                         if(auth == 2) return new NFCGetLicenseResult { Success = false, Message = "Access denied" };
                         return GetTrialLic((string)objs[1]);
 
-                    case dc_GallalinNFCmsgs.GetCommercialLicense:
+                    case dc_GallalinNFCmsgs.msg_activate_lic:
                         if(auth == 2) return new NFCGetLicenseResult { Success = false, Message = "Access denied" };
                         return GetComLic((string)objs[1], (string)objs[2], (string)objs[3]);
 
-                    case dc_GallalinNFCmsgs.GetDevList:
+                    case dc_GallalinNFCmsgs.msg_get_all_service_objects:
                         DF_id_classnames dev_nameclass = new DF_id_classnames();
 
                         if (m_Config.SupportFDB)
@@ -154,7 +153,7 @@ namespace Gallalin.NFC.Service.Int
 
                         return dev_nameclass;
                     
-                    case dc_GallalinNFCmsgs.GetLogRecords:
+                    case dc_GallalinNFCmsgs.msg_get_service_log:
                         List<string> logs = new List<string>();
                         logs.Add("Subscribers list:");
                         foreach (WPCommRemoteConnection rc in m_SUBs)
@@ -169,13 +168,13 @@ namespace Gallalin.NFC.Service.Int
                         }
                         return logs;
 
-                    case dc_GallalinNFCmsgs.GetSNMPInfo:
+                    case dc_GallalinNFCmsgs.msg_update_snmp_info:
                         if (!backgroundWorkerSNMP.IsBusy)
                             backgroundWorkerSNMP.RunWorkerAsync();
                         
-                        return dc_GallalinNFCmsgs.Success;
+                        return dc_GallalinNFCmsgs.msg_ok;
 
-                    case dc_GallalinNFCmsgs.GetSNMPCheckPoint:
+                    case dc_GallalinNFCmsgs.msg_get_interface_checkpoint:
                         string ifID = (string)objs[1];
                         foreach (DFNetflowReceiver nfr in m_NFRs)
                             foreach (DFNFDevice dev in nfr.Devices)
@@ -184,12 +183,12 @@ namespace Gallalin.NFC.Service.Int
                                         if (dev.SNMPuse)
                                             return iface.SNMPgetCheckPoint(dev.DeviceAddr, dev.SNMPcomm);
                                         else
-                                            return dc_GallalinNFCmsgs.GeneralError;
+                                            return dc_GallalinNFCmsgs.msg_err;
 
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.GetDeviceList:
-                        if (objs.Count() > 1 && (dc_GallalinNFCmsgs)objs[1] == dc_GallalinNFCmsgs.GetSNMPInfo)
+                    case dc_GallalinNFCmsgs.msg_get_dvcs:
+                        if (objs.Count() > 1 && (dc_GallalinNFCmsgs)objs[1] == dc_GallalinNFCmsgs.msg_update_snmp_info)
                         {
                             backgroundWorkerSNMP.RunWorkerAsync();
                             while (backgroundWorkerSNMP.IsBusy)
@@ -223,8 +222,8 @@ namespace Gallalin.NFC.Service.Int
                         }
                         return devs;
 
-                    case dc_GallalinNFCmsgs.GetDevInterfaces:
-                        if (objs.Count() > 1 && (dc_GallalinNFCmsgs)objs[1] == dc_GallalinNFCmsgs.GetSNMPInfo)
+                    case dc_GallalinNFCmsgs.msg_get_device:
+                        if (objs.Count() > 1 && (dc_GallalinNFCmsgs)objs[1] == dc_GallalinNFCmsgs.msg_update_snmp_info)
                         {
                             backgroundWorkerSNMP.RunWorkerAsync();
                             while (backgroundWorkerSNMP.IsBusy)
@@ -272,9 +271,9 @@ namespace Gallalin.NFC.Service.Int
                                 }
                             }
                         }
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.GetDevInterface:
+                    case dc_GallalinNFCmsgs.msg_get_interface:
                         string ifid = (string)objs[1];
                         foreach (DFNetflowReceiver nfr in m_NFRs)
                         {
@@ -303,9 +302,9 @@ namespace Gallalin.NFC.Service.Int
                                 }
                             }
                         }
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.GetDevIFaceDFAssociations:
+                    case dc_GallalinNFCmsgs.msg_get_interface_tables:
                         string ifID_a = (string)objs[1];
                         foreach (DFNetflowReceiver nfr in m_NFRs)
                         {
@@ -323,17 +322,17 @@ namespace Gallalin.NFC.Service.Int
                                 }
                             }
                         }
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.GetDBstate:
+                    case dc_GallalinNFCmsgs.msg_get_dbc_info:
                         if((string)objs[1] == "FDB")
                             return m_FOverDBstate;
                         else if((string)objs[1] == "MDB")
                             return m_MainDBstate;
                         return null;
 
-                    case dc_GallalinNFCmsgs.StartDB:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_start_db:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         if ((string)objs[1] == "FDB")
                         {
@@ -347,10 +346,10 @@ namespace Gallalin.NFC.Service.Int
                             SaveSettings();
                             return m_MainDBstate;
                         }
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.StopDB:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_stop_db:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         FlushCachedRecords(0);
 
@@ -366,10 +365,10 @@ namespace Gallalin.NFC.Service.Int
                             SaveSettings();
                             return m_MainDBstate;
                         }
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.SetDBconnStr:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_update_db:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         if (((NFC_DBconn)objs[1]).id == "FDB")
                         {
@@ -380,7 +379,7 @@ namespace Gallalin.NFC.Service.Int
                             m_FOverDBstate.ConnectionString = m_FOverDB.ConnectionString;
                             SaveSettings();
                             
-                            if(m_FOverDBstate.State != NFC_DBState.Running)
+                            if(m_FOverDBstate.State != NFC_DBState.state_ok)
                                 StartDB("FDB");
                             return m_FOverDBstate;
                         }
@@ -393,26 +392,26 @@ namespace Gallalin.NFC.Service.Int
                             m_MainDBstate.ConnectionString = m_MainDB.ConnectionString;
                             SaveSettings();
 
-                            if(m_MainDBstate.State != NFC_DBState.Running)
+                            if(m_MainDBstate.State != NFC_DBState.state_ok)
                                 StartDB("MDB");
                             return m_MainDBstate;
                         }
 
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
                     // Subscribe complete... Here responce not object but status
 
-                    case dc_GallalinNFCmsgs.SubscribeAction:
+                    case dc_GallalinNFCmsgs.msg_subscribe_for_nf:
                         if (m_SUBs.Where(r => r.auth == ao).Count() <= 0)
                             m_SUBs.Add(m_WPComm.RemoteConnections.FirstOrDefault<WPCommRemoteConnection>(r => r.auth == ao));
-                        return GallalinNFCmsgs.Success;
+                        return GallalinNFCmsgs.msg_ok;
 
-                    case dc_GallalinNFCmsgs.UnSubscribeAction:
+                    case dc_GallalinNFCmsgs.msg_unsubscribe_for_nf:
                         m_SUBs.RemoveAll(r => r.auth == ao);
-                        return GallalinNFCmsgs.Success;
+                        return GallalinNFCmsgs.msg_ok;
 
                     // dc_NFlistener (dc_NFlisteners) object
-                    case dc_GallalinNFCmsgs.GetListenerStats:
+                    case dc_GallalinNFCmsgs.msg_get_nfr_info:
                         DFNetflowReceiver nfr_stats = m_NFRs.FirstOrDefault<DFNetflowReceiver>(nfr => nfr.id == (string)objs[1]);
                         if (nfr_stats != null)
                             return new NFC_NFlistener()
@@ -425,8 +424,8 @@ namespace Gallalin.NFC.Service.Int
                             };
                         return null;
 
-                    case dc_GallalinNFCmsgs.AddListener:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_add_listener:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         NFC_NFlistener nfr_listener = (NFC_NFlistener)objs[1];
 
@@ -436,14 +435,15 @@ namespace Gallalin.NFC.Service.Int
 
                         nfr_add.OnLogRecord += new OnLogRecordHandler(OnLogRecordHandler);
                         nfr_add.OnMissingPacketRcvr += new EventHandler(OnMissingPacketRcvrHandler);
+                        nfr_add.GetDeviceSNMPComm += new JALNERO.Network.Netflow.Int.dGetDeviceSNMPComm(GetDeviceSNMPComm);
 
                         m_NFRs.Add(nfr_add);
                         SaveSettings();
 
-                        return dc_GallalinNFCmsgs.Success;
+                        return dc_GallalinNFCmsgs.msg_ok;
 
-                    case dc_GallalinNFCmsgs.RemoveListener:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_delete_listener:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string del_listener = (string)objs[1];
                         foreach (DFNetflowReceiver del_nfr in m_NFRs.Where(nfr => nfr.id == del_listener))
@@ -451,49 +451,49 @@ namespace Gallalin.NFC.Service.Int
 
                         m_NFRs.RemoveAll(nfr => nfr.id == del_listener);
                         SaveSettings();
-                        return dc_GallalinNFCmsgs.Success;
+                        return dc_GallalinNFCmsgs.msg_ok;
 
-                    case dc_GallalinNFCmsgs.StartListener:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_start_listener:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string start_listener = (string)objs[1];
                         foreach (DFNetflowReceiver start_nfr in m_NFRs.Where(nfr => nfr.id == start_listener))
                         {
                             start_nfr.StartClient();
                             if (start_nfr.udp_started)
-                                return dc_GallalinNFCmsgs.Success;
+                                return dc_GallalinNFCmsgs.msg_ok;
                         }
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.StopListener:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_stop_listener:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string stop_listener = (string)objs[1];
                         foreach (DFNetflowReceiver stop_nfr in m_NFRs.Where(nfr => nfr.id == stop_listener))
                         {
                             stop_nfr.StopClient();
                             if (!stop_nfr.udp_started)
-                                return dc_GallalinNFCmsgs.Success;
+                                return dc_GallalinNFCmsgs.msg_ok;
                         }
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.AddChannel:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_channel_add:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         NFCS_AlertChannel add_ch = (NFCS_AlertChannel)objs[1];
                         m_Channels.Add(add_ch);
                         SaveSettings();
-                        return dc_GallalinNFCmsgs.Success;
+                        return dc_GallalinNFCmsgs.msg_ok;
 
-                    case dc_GallalinNFCmsgs.DelChannel:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_channel_remove:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string del_ch_id = (string)objs[1];
                         m_Channels.RemoveAll(ch => ch.id == del_ch_id);
                         SaveSettings();
-                        return dc_GallalinNFCmsgs.Success;
+                        return dc_GallalinNFCmsgs.msg_ok;
 
-                    case dc_GallalinNFCmsgs.GetChannel:
+                    case dc_GallalinNFCmsgs.msg_channel_get_info:
                         NFCS_AlertChannel ret_ch = m_Channels.FirstOrDefault<NFCS_AlertChannel>(nfr => nfr.id == (string)objs[1]);
                         if (auth == 2)
                         {   // Don't send out passwords to not fully authorized apps
@@ -518,38 +518,38 @@ namespace Gallalin.NFC.Service.Int
                         }
                         return ret_ch;
 
-                    case dc_GallalinNFCmsgs.GetDialUpList:
+                    case dc_GallalinNFCmsgs.msg_channel_get_ras_list:
                         DFWinRASi winras = new DFWinRASi();
                         return winras.GetRasEntries();
 
-                    case dc_GallalinNFCmsgs.EnableChannel:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_channel_start:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string ch_id = (string)objs[1];
                         foreach (NFCS_AlertChannel ch in m_Channels.Where(nfr => nfr.id == ch_id))
                         {
                             ch.Enabled = true;
                             SaveSettings();
-                            return dc_GallalinNFCmsgs.Success;
+                            return dc_GallalinNFCmsgs.msg_ok;
                         }
 
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.DisableChannel:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_channel_stop:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string dch_id = (string)objs[1];
                         foreach (NFCS_AlertChannel ch in m_Channels.Where(nfr => nfr.id == dch_id))
                         {
                             ch.Enabled = false;
                             SaveSettings();
-                            return dc_GallalinNFCmsgs.Success;
+                            return dc_GallalinNFCmsgs.msg_ok;
                         }
 
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.SetChannel:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_channel_update:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         NFCS_AlertChannel new_ch = (NFCS_AlertChannel)objs[1];
                         foreach (NFCS_AlertChannel ch in m_Channels.Where(nfr => nfr.id == new_ch.id))
@@ -569,12 +569,12 @@ namespace Gallalin.NFC.Service.Int
                             ch.MakeCall             = new_ch.MakeCall;
 
                             SaveSettings();
-                            return dc_GallalinNFCmsgs.Success;
+                            return dc_GallalinNFCmsgs.msg_ok;
                         }
 
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.GetSensor:
+                    case dc_GallalinNFCmsgs.msg_sensor_get_info:
                         NFCS_Sensor ret_sensor = m_Sensors.FirstOrDefault<NFCS_Sensor>(nfr => nfr.id == (string)objs[1]);
                         if(ret_sensor != null)
                             return new NFCS_Sensor
@@ -587,58 +587,58 @@ namespace Gallalin.NFC.Service.Int
                             };
                         return null;
 
-                    case dc_GallalinNFCmsgs.EnableSensor:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_sensor_start:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string sens_id = (string)objs[1];
                         foreach (NFCS_Sensor sens in m_Sensors.Where(nfr => nfr.id == sens_id))
                         {
                             sens.Enabled = true;
                             SaveSettings();
-                            return dc_GallalinNFCmsgs.Success;
+                            return dc_GallalinNFCmsgs.msg_ok;
                         }
 
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.DisableSensor:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_sensor_stop:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string dsens_id = (string)objs[1];
                         foreach (NFCS_Sensor dsens in m_Sensors.Where(nfr => nfr.id == dsens_id))
                         {
                             dsens.Enabled = false;
                             SaveSettings();
-                            return dc_GallalinNFCmsgs.Success;
+                            return dc_GallalinNFCmsgs.msg_ok;
                         }
 
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.EnableChannelUsage:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_sensor_enable_channel:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string esens_id = (string)objs[1];
                         foreach (NFCS_Sensor sens in m_Sensors.Where(nfr => nfr.id == esens_id))
                         {
                             sens.UseChannels = true;
                             SaveSettings();
-                            return dc_GallalinNFCmsgs.Success;
+                            return dc_GallalinNFCmsgs.msg_ok;
                         }
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.DisableChannelUsage:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_sensor_disable_channel:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string dsens_id2 = (string)objs[1];
                         foreach (NFCS_Sensor sens in m_Sensors.Where(nfr => nfr.id == dsens_id2))
                         {
                             sens.UseChannels = false;
                             SaveSettings();
-                            return dc_GallalinNFCmsgs.Success;
+                            return dc_GallalinNFCmsgs.msg_ok;
                         }
 
-                        return dc_GallalinNFCmsgs.GeneralError;
+                        return dc_GallalinNFCmsgs.msg_err;
 
-                    case dc_GallalinNFCmsgs.GetUserInfo:
+                    case dc_GallalinNFCmsgs.msg_user_get_info:
                         NFCuser getU = m_users.FirstOrDefault<NFCuser>(u => u.name.ToLower() == objs[1].ToString().ToLower());
                         if (auth == 2)
                         {
@@ -653,8 +653,8 @@ namespace Gallalin.NFC.Service.Int
                             return getU;
                         }
 
-                    case dc_GallalinNFCmsgs.SetUserInfo:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_user_update:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         foreach (NFCuser u in m_users.Where(u => u.name.ToLower() == objs[1].ToString().ToLower()))
                         {
@@ -663,44 +663,44 @@ namespace Gallalin.NFC.Service.Int
                         }
 
                         SaveSettings();
-                        return dc_GallalinNFCmsgs.Success;
+                        return dc_GallalinNFCmsgs.msg_ok;
 
-                    case dc_GallalinNFCmsgs.GetAggregatorInfo:
+                    case dc_GallalinNFCmsgs.msg_aggregator_info:
                         return m_Aggregator;
 
-                    case dc_GallalinNFCmsgs.EnableAggregator:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_aggregator_start:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         m_Aggregator.Enabled = true;
                         SaveSettings();
-                        return dc_GallalinNFCmsgs.Success;
+                        return dc_GallalinNFCmsgs.msg_ok;
 
-                    case dc_GallalinNFCmsgs.DisableAggregator:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_aggregator_stop:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         m_Aggregator.Enabled = false;
                         SaveSettings();
-                        return dc_GallalinNFCmsgs.Success;
+                        return dc_GallalinNFCmsgs.msg_ok;
 
-                    case dc_GallalinNFCmsgs.GetShortModeInfo:
+                    case dc_GallalinNFCmsgs.msg_shortmode_info:
                         return m_ShortMode;
 
-                    case dc_GallalinNFCmsgs.EnableShortMode:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_shortmode_start:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         m_ShortMode.Enabled = true;
                         SaveSettings();
-                        return dc_GallalinNFCmsgs.Success;
+                        return dc_GallalinNFCmsgs.msg_ok;
 
-                    case dc_GallalinNFCmsgs.DisableShortMode:
-                        if (auth == 2) return dc_GallalinNFCmsgs.AccessDenied;
+                    case dc_GallalinNFCmsgs.msg_shortmode_stop:
+                        if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         m_ShortMode.Enabled = false;
                         SaveSettings();
-                        return dc_GallalinNFCmsgs.Success;
+                        return dc_GallalinNFCmsgs.msg_ok;
 
                     default:
-                        return dc_GallalinNFCmsgs.UnknownMsg;
+                        return dc_GallalinNFCmsgs.msg_unknown;
                 }
                 
             }
@@ -709,7 +709,7 @@ namespace Gallalin.NFC.Service.Int
 
             }
 
-            return dc_GallalinNFCmsgs.GeneralError;
+            return dc_GallalinNFCmsgs.msg_err;
         }
     }
 }

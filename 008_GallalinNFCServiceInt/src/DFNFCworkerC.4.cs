@@ -10,10 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using System.Windows.Forms;
-using Gallalin.PRT.Common;
-using Gallalin.PRT.NFC.Net;
-using Gallalin.PRT.NFC;
-using Gallalin.NFC.Service.Types;
 using Gallalin.PRT.NFC.Types;
 
 namespace Gallalin.NFC.Service.Int

@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using System.Data.SqlClient;
 using JALNERO.Network.Netflow;
-using DF.Utility.Serialisation;
-using JALNERO.Network.Addressing;
 using JALNERO.Network.WinRAS;
 using System.Windows.Forms;
 using System.Security;

@@ -105,7 +105,7 @@ namespace Gallalin.NFC.Service.Int
                     {
                         m_FOverDBstate.ReadOnly = true;
                         m_FOverDBstate.id = "FDB";
-						m_FOverDBstate.State = NFC_DBState.FDB_StateErr;
+						m_FOverDBstate.State = NFC_DBState.state_off_failed;
 						m_FOverDB.ConnectionString = connectionString;
                         m_FOverDB.Open();
                     
@@ -113,7 +113,7 @@ namespace Gallalin.NFC.Service.Int
 						m_SqlCeCB = new SqlCommandBuilder(m_SqlCeDA);
 						m_SqlCeDA.InsertCommand = m_SqlCeCB.GetInsertCommand();
 
-						m_FOverDBstate.State = NFC_DBState.FDB_StateOK;
+						m_FOverDBstate.State = NFC_DBState.state_ok;
 						m_FOverDBstate.ConnectionString = m_FOverDB.ConnectionString;
 						m_FOverDBstate.ReadOnly = true;
 						m_FOverDBstate.id = "FDB";
@@ -121,13 +121,13 @@ namespace Gallalin.NFC.Service.Int
                     }
                     catch(Exception ex)
                     {
-                        m_FOverDBstate.State = NFC_DBState.FDB_StateErr;
+                        m_FOverDBstate.State = NFC_DBState.state_off_failed;
                         m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("failover DB connection failed: {0} ", ex.Message));
                     }
                 }
                 else
                 {
-                    m_FOverDBstate.State = NFC_DBState.FDB_NotSupported;
+                    m_FOverDBstate.State = NFC_DBState.state_disabled;
                 }                
 
                 if (m_Config.SupportMDB == true)
@@ -136,7 +136,7 @@ namespace Gallalin.NFC.Service.Int
                     m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("main DB connection strating...", new object[] { }));
                     try
                     {
-                        m_MainDBstate.State = NFC_DBState.MDB_StateTry;
+                        m_MainDBstate.State = NFC_DBState.state_unknown;
                         m_MainDB = new SqlConnection(dfHelper.UnpString(xmlNodeList[0].Attributes["connection_string"].Value, typeof(dfWPlace).ToString(), this));
                         m_SqlDA = new SqlDataAdapter("Select * From NFRecords Where ID=0", m_MainDB);
 
@@ -156,13 +156,13 @@ namespace Gallalin.NFC.Service.Int
 
                             m_SqlDA.InsertCommand = m_SqlCB.GetInsertCommand();
                             
-                            m_MainDBstate.State = NFC_DBState.MDB_StateOK;
+                            m_MainDBstate.State = NFC_DBState.state_ok;
                             m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("main DB connection started: {0}", m_MainDB.State == System.Data.ConnectionState.Open ));
                         }
                         else
                         {
                             timerFlush.Enabled = false;
-                            m_MainDBstate.State = NFC_DBState.MDB_Stopped;
+                            m_MainDBstate.State = NFC_DBState.state_off_admin;
                             m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("main DB connection started: {0}", m_MainDB.State == System.Data.ConnectionState.Open));
                         }
                     }
@@ -173,7 +173,7 @@ namespace Gallalin.NFC.Service.Int
                 }
                 else
                 {
-                    m_MainDBstate.State = NFC_DBState.MDB_NotSupported;
+                    m_MainDBstate.State = NFC_DBState.state_disabled;
                 }
 
 
@@ -242,10 +242,10 @@ namespace Gallalin.NFC.Service.Int
                             case NFCS_SensorType.Scanner:
                                 dfSensor = new NFCS_SensorScanner();
                                 break;
-                            case NFCS_SensorType.LineOverload:
+                            case NFCS_SensorType.Overload:
                                 dfSensor = new NFCS_SensorOverload();
                                 break;
-                            case NFCS_SensorType.DBError:
+                            case NFCS_SensorType.DB:
                                 dfSensor = new NFCS_SensorDB();
                                 break;
                             default:
@@ -406,7 +406,7 @@ namespace Gallalin.NFC.Service.Int
 				db_main_connection_string.Value = dfHelper.PckString(m_MainDB.ConnectionString, typeof(dfWPlace).ToString(), this);
 				db_main.Attributes.Append(db_main_connection_string);
 				XmlAttribute db_main_enabled = xmldoc.CreateAttribute("enabled");
-				if (m_MainDBstate.State == NFC_DBState.MDB_Stopped)
+				if (m_MainDBstate.State == NFC_DBState.state_off_admin)
 				{
 					db_main_enabled.Value = "0";
 				}

@@ -27,18 +27,18 @@ namespace Gallalin.NFC.Service.Int
             var lnaa = ao.Authenticated;
             try
             {
-                if (lnaa <= 0) return GallalinNFCmsgs.BaseAuthFail;
+                if (lnaa <= 0) return GallalinNFCmsgs.msg_access_denied;
 
                 var lnb = (GallalinNFCmsgs)lna[0];
                 switch (lnb)
                 {
-                    case GallalinNFCmsgs.DFgood: //0
-                        return GallalinNFCmsgs.DFgood;
+                    case GallalinNFCmsgs.msg_ok: //0
+                        return GallalinNFCmsgs.msg_ok;
 
                         ///////////////////////////
                         // NODES
                         ///////////////////////////           
-                    case GallalinNFCmsgs.GetAllNetObjects: //50
+                    case GallalinNFCmsgs.msg_net_obj_get_all: //50
                         var lne = new dfNetObjectList();
                         foreach (var lnf in
                             m_NetObjects.m_NetObjectList.OrderBy(a => a.name))
@@ -47,22 +47,22 @@ namespace Gallalin.NFC.Service.Int
                         }
                         return lne;
 
-                    case GallalinNFCmsgs.AddNetObject:
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_net_obj_add:
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var lnh = (dfNetObject)lna[1];
-                        if (m_NetObjects.AddNetObject(lnh) == "") return GallalinNFCmsgs.DFgood; 
-                        return GallalinNFCmsgs.DFbad;
+                        if (m_NetObjects.AddNetObject(lnh) == "") return GallalinNFCmsgs.msg_ok; 
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.DelNetObject:
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_net_obj_del:
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var lni = (dfNetObject)lna[1];
-                        if (m_NetObjects.DelNetObject(lni.id) == "") return GallalinNFCmsgs.DFgood;
-                        return GallalinNFCmsgs.DFbad;
+                        if (m_NetObjects.DelNetObject(lni.id) == "") return GallalinNFCmsgs.msg_ok;
+                        return GallalinNFCmsgs.msg_err;
 
                         ///////////////////////////
                         // APPS
                         ///////////////////////////  
-                    case GallalinNFCmsgs.GetAllAppDfn: //42
+                    case GallalinNFCmsgs.msg_app_dfn_get_all: //42
                         var lnj = new dfAppDfnList();
                         var lnk = m_AppsTable.m_DataTable.Select("1=1");
                         foreach (var lnl in lnk.OrderBy(a => a["name"]))
@@ -74,52 +74,52 @@ namespace Gallalin.NFC.Service.Int
                         }
                         return lnj;
 
-                    case GallalinNFCmsgs.AddAppDfn:
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_app_dfn_add:
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var lnm = (dfAppDfn)lna[1];
-                        if (m_AppsTable.AddAppDfn(lnm.id, lnm.name, lnm.L4proto, lnm.portl, lnm.porth)) return GallalinNFCmsgs.DFgood;
-                        return GallalinNFCmsgs.DFbad;
+                        if (m_AppsTable.AddAppDfn(lnm.id, lnm.name, lnm.L4proto, lnm.portl, lnm.porth)) return GallalinNFCmsgs.msg_ok;
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.DelAppDfn:
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_app_dfn_del:
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var lnn = (dfAppDfn)lna[1];
-                        if (m_AppsTable.DelAppDfn(lnn.id)) return GallalinNFCmsgs.DFgood;
-                        return GallalinNFCmsgs.DFbad;
+                        if (m_AppsTable.DelAppDfn(lnn.id)) return GallalinNFCmsgs.msg_ok;
+                        return GallalinNFCmsgs.msg_err;
 
                         ///////////////////////////
                         // APPS PORT
                         ///////////////////////////                 
 
-                    case GallalinNFCmsgs.GetAppGetIncPortInfo: //53
+                    case GallalinNFCmsgs.msg_app_dfn_get_port_info: //53
                         return m_AppsTable.m_IncludePortInfo;
 
-                    case GallalinNFCmsgs.SetAppSetIncPortInfoYes: //54
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_app_dfn_include_port_info: //54
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_AppsTable.m_IncludePortInfo = true;
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
-                    case GallalinNFCmsgs.SetAppSetIncPortInfoNo:
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_app_dfn_remove_port_info:
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_AppsTable.m_IncludePortInfo = false;
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
                         ///////////////////////////
                         // CONFIG
                         ///////////////////////////  
-                    case GallalinNFCmsgs.GetConfig: //2
+                    case GallalinNFCmsgs.msg_get_config: //2
                         return m_Config;
 
 
                         ///////////////////////////
                         // LICENSE
                         ///////////////////////////  
-                    case GallalinNFCmsgs.GetTrialLicense:
+                    case GallalinNFCmsgs.msg_get_trial_lic:
                         if (lnaa == 2) return new NFCGetLicenseResult { Message = "Access denied", Success = false };
 
                         var vla_DeviceID = (string)lna[1];
                         return GetTrialLic(vla_DeviceID);
 
-                    case GallalinNFCmsgs.GetComLicense:
+                    case GallalinNFCmsgs.msg_activate_lic:
                         if (lnaa == 2) return new NFCGetLicenseResult { Message = "Access denied", Success = false };
 
                         var vla_SN = (string)lna[1];
@@ -130,7 +130,7 @@ namespace Gallalin.NFC.Service.Int
                         ///////////////////////////
                         // COMMON STATE INFO 
                         /////////////////////////// 
-                    case GallalinNFCmsgs.GetSettingsSections: //9
+                    case GallalinNFCmsgs.msg_get_all_service_objects: //9
                         var lnl2 = new DF_id_classnames();
                         if (m_Config.SupportFDB) lnl2.Add(new DF_id_classname("FDB", "DFNFCconfig_DB"));
                         if (m_Config.SupportMDB) lnl2.Add(new DF_id_classname("MDB", "DFNFCconfig_DB"));
@@ -164,7 +164,7 @@ namespace Gallalin.NFC.Service.Int
                         }
                         return lnl2;
 
-                    case GallalinNFCmsgs.GetServiceLog: //20
+                    case GallalinNFCmsgs.msg_get_service_log: //20
                         var listt = new List<string>();
                         listt.Add("Subscribers list:");
                         foreach (var subs in m_SUBs)
@@ -177,14 +177,14 @@ namespace Gallalin.NFC.Service.Int
                         }
                         return listt;
 
-                    case GallalinNFCmsgs.GetSNMPstats: //3
+                    case GallalinNFCmsgs.msg_update_snmp_info: //3
                         if (!this.backgroundWorkerSNMP.IsBusy)
                         {
                             this.backgroundWorkerSNMP.RunWorkerAsync();
                         }
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
-                    case GallalinNFCmsgs.GetBriefNFstats: //19
+                    case GallalinNFCmsgs.msg_get_dvcs: //19
                         var lnl3 = new NFC_NFdevices();
                         foreach (var lnn2 in m_NFRs)
                         {
@@ -208,7 +208,7 @@ namespace Gallalin.NFC.Service.Int
                         }
                         return lnl3;
 
-                    case GallalinNFCmsgs.GetNFdeviceMinorInfo:  // 56
+                    case GallalinNFCmsgs.msg_channel_get_device_community:  // 56
                         var vl_devId_0 = (string)lna[1];
                         var snmpComm = new SNMPcommInfo
                                            {
@@ -217,14 +217,14 @@ namespace Gallalin.NFC.Service.Int
                                            };
                         return snmpComm;
 
-                    case GallalinNFCmsgs.SetNFdeviceMinorInfo:  // 57
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_channel_set_device_community:  // 57
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_devId = (string)lna[1];
                         var vl_SNMPcomm = (string)lna[2];
-                        if (GALVONOR.WP.dfHelper.SetIniValue(m_Config.SettingsFileName, "snmp_communities", vl_devId, vl_SNMPcomm, "")) return GallalinNFCmsgs.DFgood;
-                        return GallalinNFCmsgs.DFbad;
+                        if (GALVONOR.WP.dfHelper.SetIniValue(m_Config.SettingsFileName, "snmp_communities", vl_devId, vl_SNMPcomm, "")) return GallalinNFCmsgs.msg_ok;
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.GetNFdeviceInfo:  // 21
+                    case GallalinNFCmsgs.msg_get_device:  // 21
                         var vl_devId2 = (string)lna[1];
                         foreach (var lnn2 in m_NFRs)
                         {
@@ -265,9 +265,9 @@ namespace Gallalin.NFC.Service.Int
                                 }
                             }
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.GetNFIntSnmpCheckPointStatus:  // 23
+                    case GallalinNFCmsgs.msg_get_interface_checkpoint:  // 23
                         var vl_IntId = (string)lna[1];
                         foreach (var lnn2 in m_NFRs)
                         {
@@ -280,14 +280,14 @@ namespace Gallalin.NFC.Service.Int
                                         if (device.SNMPuse)
                                             return ife.SNMPgetCheckPoint(device.DeviceAddr, device.SNMPcomm);
                                         else
-                                            return GallalinNFCmsgs.DFbad;
+                                            return GallalinNFCmsgs.msg_err;
                                     }
                                 }
                             }
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.GetNFIntInfo: // 22
+                    case GallalinNFCmsgs.msg_get_interface: // 22
                         var vl_IntId2 = (string)lna[1];
                         foreach (var lnn2 in m_NFRs)
                         {
@@ -317,20 +317,20 @@ namespace Gallalin.NFC.Service.Int
                                 }
                             }
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
 
                         ////////////////////////////////////////
                         // Common. DB GET STATE
                         ////////////////////////////////////////
-                    case GallalinNFCmsgs.GetDbState: //15
+                    case GallalinNFCmsgs.msg_get_dbc_info: //15
                         if ((string)lna[1] == "FDB") return m_FOverDBstate;
                         if ((string)lna[1] == "MDB") return m_MainDBstate;
 
                         return null;
 
-                    case GallalinNFCmsgs.StartDb: //16
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_start_db: //16
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         if ((string)lna[1] == "FDB")
                         {
                             StartDB("FDB");
@@ -343,10 +343,10 @@ namespace Gallalin.NFC.Service.Int
                             SaveSettings();
                             return m_MainDBstate;
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.StopDb: //17
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_stop_db: //17
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         FlushCachedRecords(0);
                         if ((string)lna[1] == "FDB")
                         {
@@ -360,17 +360,17 @@ namespace Gallalin.NFC.Service.Int
                             SaveSettings();
                             return m_MainDBstate;
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.SetDb: //18
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_update_db: //18
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         if (((NFC_DBconn)lna[1]).id == "FDB")
                         {
                             if (m_FOverDB.State == ConnectionState.Open) m_FOverDB.Close();
                             m_FOverDB.ConnectionString = ((NFC_DBconn)lna[1]).ConnectionString;
                             m_FOverDBstate.ConnectionString = m_FOverDB.ConnectionString;
                             SaveSettings();
-                            if (m_FOverDBstate.State != NFC_DBState.open) StartDB("FDB");
+                            if (m_FOverDBstate.State != NFC_DBState.state_ok) StartDB("FDB");
                             return m_FOverDBstate;
                         }
                         if (((NFC_DBconn)lna[1]).id == "MDB")
@@ -379,26 +379,26 @@ namespace Gallalin.NFC.Service.Int
                             m_MainDB.ConnectionString = ((NFC_DBconn)lna[1]).ConnectionString;
                             m_MainDBstate.ConnectionString = m_MainDB.ConnectionString;
                             SaveSettings();
-                            if (m_MainDBstate.State != NFC_DBState.open)StartDB("MDB");
+                            if (m_MainDBstate.State != NFC_DBState.state_ok)StartDB("MDB");
                             return m_MainDBstate;
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
                         ////////////////////////////////////////
                         // Common. Subs add and remove
                         ////////////////////////////////////////
-                    case GallalinNFCmsgs.Subscribe: //SUBS 4
+                    case GallalinNFCmsgs.msg_subscribe_for_nf: //SUBS 4
                         if (m_SUBs.Where(r => r.auth == ao).Count() <= 0) m_SUBs.Add(m_WPComm.RemoteConnections.FirstOrDefault(r => r.auth == ao));
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
-                    case GallalinNFCmsgs.Unsubscribe: //SUBS 5
+                    case GallalinNFCmsgs.msg_unsubscribe_for_nf: //SUBS 5
                         m_SUBs.RemoveAll(r => r.auth == ao);
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
                         ////////////////////////////////////////
                         // Netflows
                         ////////////////////////////////////////
-                    case GallalinNFCmsgs.GetNFlistenerInfo: //10
+                    case GallalinNFCmsgs.msg_get_nfr_info: //10
                         var curNFR = m_NFRs.FirstOrDefault(nfr => nfr.id == (string)lna[1]);
                         if (curNFR != null)
                             return new NFC_NFlistener
@@ -411,65 +411,66 @@ namespace Gallalin.NFC.Service.Int
                                        };
                         return null;
 
-                    case GallalinNFCmsgs.AddNFlistener: //13
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_add_listener: //13
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var nflr = (NFC_NFlistener)lna[1];
                         var nfrcv = new DFNetflowReceiver();
                         nfrcv.id = nflr.id;
                         nfrcv.port = nflr.Port;
                         nfrcv.OnLogRecord += OnLogRecordHandler;
                         nfrcv.OnMissingPacketRcvr += OnMissingPacketRcvrHandler;
+                        nfrcv.GetDeviceSNMPComm += GetDeviceSNMPComm;
                         m_NFRs.Add(nfrcv);
                         SaveSettings();
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
-                    case GallalinNFCmsgs.RemNFlistener: //14
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_delete_listener: //14
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_del_listener = (string)lna[1];
                         foreach (var nfr in m_NFRs.Where(nfr => nfr.id == vl_del_listener)) nfr.StopClient();
                         m_NFRs.RemoveAll(nfr => nfr.id == vl_del_listener);
                         SaveSettings();
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
-                    case GallalinNFCmsgs.StartNFlistener: //11
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_start_listener: //11
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_start_listener = (string)lna[1];
                         foreach (var nfr in m_NFRs.Where(nfr => nfr.id == vl_start_listener))
                         {
                             nfr.StartClient();
-                            if (nfr.udp_started) return GallalinNFCmsgs.DFgood;
+                            if (nfr.udp_started) return GallalinNFCmsgs.msg_ok;
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.StopNFlistener: //12
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_stop_listener: //12
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_stop_listener = (string)lna[1];
                         foreach (var nfr in m_NFRs.Where(nfr => nfr.id == vl_stop_listener))
                         {
                             nfr.StopClient();
-                            if (!nfr.udp_started) return GallalinNFCmsgs.DFgood;
+                            if (!nfr.udp_started) return GallalinNFCmsgs.msg_ok;
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
                         ////////////////////////////////////////
                         // CHANNELS
                         //////////////////////////////////////// 
-                    case GallalinNFCmsgs.AddChannel: //24
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_channel_add: //24
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_ntf = (NFCS_AlertChannel)lna[1];
                         m_Channels.Add(vl_ntf);
                         SaveSettings();
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
-                    case GallalinNFCmsgs.RemChannel: //25
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_channel_remove: //25
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_ch_id = (string)lna[1];
                         m_Channels.RemoveAll(ch => ch.id == vl_ch_id);
                         SaveSettings();
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
 
-                    case GallalinNFCmsgs.GetChannel: //29
+                    case GallalinNFCmsgs.msg_channel_get_info: //29
                         var ch_dbg = m_Channels.FirstOrDefault(nfr => nfr.id == (string)lna[1]);
                         if (lnaa == 2)
                             return new NFCS_AlertChannel
@@ -493,34 +494,34 @@ namespace Gallalin.NFC.Service.Int
 
                         return ch_dbg;
 
-                    case GallalinNFCmsgs.GetRasEntries: //30
+                    case GallalinNFCmsgs.msg_channel_get_ras_list: //30
                         var rass = new DFWinRASi();
                         return rass.GetRasEntries();
 
-                    case GallalinNFCmsgs.StartChannel: //27
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_channel_start: //27
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_ch_id2 = (string)lna[1];
                         foreach (var nfr in m_Channels.Where(nfr => nfr.id == vl_ch_id2))
                         {
                             nfr.Enabled = true;
                             SaveSettings();
-                            return GallalinNFCmsgs.DFgood;
+                            return GallalinNFCmsgs.msg_ok;
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.StopChannel: //28
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_channel_stop: //28
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_ch_id3 = (string)lna[1];
                         foreach (var nfr in m_Channels.Where(nfr => nfr.id == vl_ch_id3))
                         {
                             nfr.Enabled = false;
                             SaveSettings();
-                            return GallalinNFCmsgs.DFgood;
+                            return GallalinNFCmsgs.msg_ok;
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.SaveChannel: //26
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_channel_update: //26
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_ch_id4 = (NFCS_AlertChannel)lna[1];
                         foreach (var nfr in m_Channels.Where(nfr => nfr.id == vl_ch_id4.id))
                         {
@@ -538,15 +539,15 @@ namespace Gallalin.NFC.Service.Int
                             nfr.SendEmail = vl_ch_id4.SendEmail;
                             nfr.MakeCall = vl_ch_id4.MakeCall;
                             SaveSettings();
-                            return GallalinNFCmsgs.DFgood;
+                            return GallalinNFCmsgs.msg_ok;
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
                         ////////////////////////////////////////
                         // SENSORS
                         ////////////////////////////////////////
 
-                    case GallalinNFCmsgs.GetSensor: //34
+                    case GallalinNFCmsgs.msg_sensor_get_info: //34
                         var s_dbg = m_Sensors.FirstOrDefault(nfr => nfr.id == (string)lna[1]);
                         if (s_dbg != null)
                         {
@@ -561,55 +562,55 @@ namespace Gallalin.NFC.Service.Int
                         }
                         return null;
 
-                    case GallalinNFCmsgs.StartSensor: //32
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_sensor_start: //32
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_sens_id2 = (string)lna[1];
                         foreach (var nfr in m_Sensors.Where(nfr => nfr.id == vl_sens_id2))
                         {
                             nfr.Enabled = true;
                             SaveSettings();
-                            return GallalinNFCmsgs.DFgood;
+                            return GallalinNFCmsgs.msg_ok;
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.StopSensor: //33
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_sensor_stop: //33
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_sens_id3 = (string)lna[1];
                         foreach (var nfr in m_Sensors.Where(nfr => nfr.id == vl_sens_id3))
                         {
                             nfr.Enabled = false;
                             SaveSettings();
-                            return GallalinNFCmsgs.DFgood;
+                            return GallalinNFCmsgs.msg_ok;
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.SetSensorUseChannels: //35
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_sensor_enable_channel: //35
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_sens_id4 = (string)lna[1];
                         foreach (var nfr in m_Sensors.Where(nfr => nfr.id == vl_sens_id4))
                         {
                             nfr.UseChannels = true;
                             SaveSettings();
-                            return GallalinNFCmsgs.DFgood;
+                            return GallalinNFCmsgs.msg_ok;
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
-                    case GallalinNFCmsgs.SetSensorNotUseChannels: //36
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_sensor_disable_channel: //36
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_sens_id5 = (string)lna[1];
                         foreach (var nfr in m_Sensors.Where(nfr => nfr.id == vl_sens_id5))
                         {
                             nfr.UseChannels = false;
                             SaveSettings();
-                            return GallalinNFCmsgs.DFgood;
+                            return GallalinNFCmsgs.msg_ok;
                         }
-                        return GallalinNFCmsgs.DFbad;
+                        return GallalinNFCmsgs.msg_err;
 
                         ////////////////////////////////////////
                         // ALA ACCESS CONTROL
                         //////////////////////////////////////// 
 
-                    case GallalinNFCmsgs.GetUser: //46
+                    case GallalinNFCmsgs.msg_user_get_info: //46
                         var ch_dbg2 = m_users.FirstOrDefault(u => u.name.ToLower() == lna[1].ToString().ToLower());
                         if (lnaa == 2)
                             return new NFCuser
@@ -620,70 +621,70 @@ namespace Gallalin.NFC.Service.Int
 
                         return ch_dbg2;
 
-                    case GallalinNFCmsgs.SetUser: //49
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_user_update: //49
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         foreach (var vl_usr in m_users.Where(u => u.name.ToLower() == lna[1].ToString().ToLower()))
                         {
                             vl_usr.password = lna[2].ToString();
                             vl_usr.level = (int)lna[3];
                         }
                         SaveSettings();
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
                         ////////////////////////////////////////
                         // Aggregator
                         //////////////////////////////////////// 
 
-                    case GallalinNFCmsgs.GetAggState: //37
+                    case GallalinNFCmsgs.msg_aggregator_info: //37
                         return m_Aggregator;
 
-                    case GallalinNFCmsgs.SetAggStateOn: //38
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_aggregator_start: //38
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_Aggregator.Enabled = true;
                         SaveSettings();
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
-                    case GallalinNFCmsgs.SetAggStateOff: //39
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_aggregator_stop: //39
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_Aggregator.Enabled = false;
                         SaveSettings();
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
-                    case GallalinNFCmsgs.GetShortModeState: //58
+                    case GallalinNFCmsgs.msg_shortmode_info: //58
                         return m_ShortMode;
 
-                    case GallalinNFCmsgs.SetShortModeStateOn: //59
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_shortmode_start: //59
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_ShortMode.Enabled = true;
                         SaveSettings();
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
-                    case GallalinNFCmsgs.SetShortModeStateOff: //60
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_shortmode_stop: //60
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_ShortMode.Enabled = false;
                         SaveSettings();
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
-                    case GallalinNFCmsgs.GetCleanupInfo: //61
+                    case GallalinNFCmsgs.msg_get_db_cleanup: //61
                         return m_dbCleanup;
 
-                    case GallalinNFCmsgs.SetCleanupInfo: //62
-                        if (lnaa == 2) return GallalinNFCmsgs.BaseAuthFail;
+                    case GallalinNFCmsgs.msg_set_db_cleanup: //62
+                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_Cln = (NFCdbCleanup)lna[1];
                         m_dbCleanup.Enabled = vl_Cln.Enabled;
                         m_dbCleanup.Length = vl_Cln.Length;
                         timerCleanup.Enabled = vl_Cln.Enabled;
                         SaveSettings();
-                        return GallalinNFCmsgs.DFgood;
+                        return GallalinNFCmsgs.msg_ok;
 
 
                     default:
-                        return GallalinNFCmsgs.NotImplemented;
+                        return GallalinNFCmsgs.msg_unknown;
                 }
             }
             catch (Exception)
             {
-                return GallalinNFCmsgs.DFbad;
+                return GallalinNFCmsgs.msg_err;
             }
         }
     }

@@ -11,14 +11,20 @@ namespace Gallalin.NFC.Types
         Beta,
         Freeware,
         Trial,
-        Commercial
+        Commercial,
+        Monitor,
+        Channels,
+        Unregistered
     }
 
     [Serializable()]
     public enum NFCWorkerCfgStatus
     {
         Unactivated,
-        Activated
+        Activated,
+        Empty,
+        NewerRun,
+        Official
     }
 
     [Serializable()]
