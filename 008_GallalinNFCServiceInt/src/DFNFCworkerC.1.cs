@@ -71,6 +71,8 @@ namespace Gallalin.NFC.Service.Int
             m_MainDBstate.id = "MDB";
             m_FOverDBstate.id = "FDB";
 
+            // the objects the change requests carry in DataContract form
+            m_WPComm.KnownTypes.AddRange(new Type[] { typeof(NFC_NFlistener), typeof(NFCS_AlertChannel), typeof(dfNetObject), typeof(dfAppDfn), typeof(NFC_DBconn), typeof(NFCdbCleanup) });
             m_WPComm.OnAuthUser = OnAuthUser;
             m_WPComm.OnGetAnswer = OnGetAnswer;
             m_WPComm.OnGetAnswerSrlz = OnGetAnswerSrlz;

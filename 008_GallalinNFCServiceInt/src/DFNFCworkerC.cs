@@ -66,7 +66,7 @@ namespace Gallalin.NFC.Service.Int
 				xmlNodeList = root.SelectNodes("wpcomm");
                 m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("starting wp controller on port {0}", xmlNodeList[0].Attributes["port"].Value));
                 
-                m_WPComm.LocalPort = Convert.ToInt16(xmlNodeList[0].Attributes["port"].Value);
+                m_WPComm.LocalPort = Convert.ToInt32(xmlNodeList[0].Attributes["port"].Value);
 
                 m_WPComm.Listen();
                 m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("wp controller on port {0} started: {1} ", xmlNodeList[0].Attributes["port"].Value, m_WPComm.LocalPort));
@@ -183,7 +183,7 @@ namespace Gallalin.NFC.Service.Int
 					m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("loading nf receiver {0}", xmlNode.Attributes["port"].Value) );
 					
 					DFNetflowReceiver dfNFRcvr = new DFNetflowReceiver();
-					dfNFRcvr.port = Convert.ToInt16(xmlNode.Attributes["port"].Value);
+					dfNFRcvr.port = Convert.ToInt32(xmlNode.Attributes["port"].Value);
 					dfNFRcvr.id = xmlNode.Attributes["id"].Value;
                     dfNFRcvr.OnLogRecord +=new OnLogRecordHandler(OnLogRecordHandler );
 					dfNFRcvr.OnMissingPacketRcvr +=new EventHandler(OnMissingPacketRcvrHandler );
