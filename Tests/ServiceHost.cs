@@ -89,6 +89,42 @@ namespace NFC.Tests
             return new object[] { inClient.Send(null, Header_DataFormat.DataContract, dc.ToArray()), inClient.Send(null, Header_DataFormat.Serialize, sr.ToArray()) };
         }
 
+        /// <summary>One NetFlow v9 record of the template the tests send.</summary>
+        public class Flow
+        {
+            public string Src = "127.0.0.5", Dst = "10.1.0.9";
+            public int SrcPort = 50001, DstPort = 443, Proto = 6, SrcMask = 0, In = 1, Out = 1, Dir = 0;
+            public uint Bytes = 1000, Packets = 2, First = 1000, Last = 3000;
+        }
+
+        /// <summary>
+        /// Sends a v9 packet (template 256 and its data) from 127.0.0.1 to the worker's listener and
+        /// waits until the worker has handed it on to its subscribers and sensors.
+        /// </summary>
+        public void Send(uint inEngineID, uint inSeq, params Flow[] inFlows)
+        {
+            List<byte> b = new List<byte>();
+            Action<int> u16 = v => { b.Add((byte)(v >> 8)); b.Add((byte)v); };
+            Action<uint> u32 = v => { u16((int)(v >> 16)); u16((int)(v & 0xFFFF)); };
+            int[] fields = { 8, 4, 12, 4, 7, 2, 11, 2, 4, 1, 9, 1, 1, 4, 2, 4, 10, 2, 14, 2, 61, 1, 22, 4, 21, 4 };
+            u16(9); u16(inFlows.Length + 1); u32(5000); u32((uint)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds); u32(inSeq); u32(inEngineID);
+            u16(0); u16(8 + fields.Length * 2); u16(256); u16(fields.Length / 2);
+            foreach (int f in fields) u16(f);
+            u16(256); u16(4 + 35 * inFlows.Length);
+            foreach (Flow f in inFlows)
+            {
+                b.AddRange(IPAddress.Parse(f.Src).GetAddressBytes()); b.AddRange(IPAddress.Parse(f.Dst).GetAddressBytes());
+                u16(f.SrcPort); u16(f.DstPort); b.Add((byte)f.Proto); b.Add((byte)f.SrcMask); u32(f.Bytes); u32(f.Packets);
+                u16(f.In); u16(f.Out); b.Add((byte)f.Dir); u32(f.First); u32(f.Last);
+            }
+            DateTime before = Worker.m_NFRs[0].LastPacketTime;
+            using (UdpClient tx = new UdpClient())
+                tx.Send(b.ToArray(), b.Count, new IPEndPoint(IPAddress.Loopback, NflPort));
+            for (int i = 0; i < 300 && Worker.m_NFRs[0].LastPacketTime == before; i++)
+                System.Threading.Thread.Sleep(100);
+            System.Threading.Thread.Sleep(300);
+        }
+
         public void Dispose()
         {
             Worker.Stop();
