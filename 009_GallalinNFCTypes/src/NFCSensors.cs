@@ -280,10 +280,44 @@ namespace Gallalin.NFC.Types
 
 
 
+    /// <summary>
+    /// Warns when an interface carries more than prm kbit/s over the last 60 seconds.
+    /// </summary>
     [Serializable()]
     public class NFCS_SensorOverload : NFCS_Sensor
     {
+        private class Load
+        {
+            public string IfName;
+            public DateTime Time = DateTime.Now;
+            public ulong Bytes;
+        }
 
+        List<Load> Loads = new List<Load>();
+
+        public override void Analyze(DFNFPacket inPacket)
+        {
+            if (inPacket == null) return;
+            foreach (DFNFRecord vl_r in inPacket.Records)
+                this.Loads.Add(new Load { IfName = inPacket.Header.SenderAddr + "::" + inPacket.Header.SrcID + "::" + vl_r.snmpIN, Bytes = vl_r.InBytes });
+            this.Loads.RemoveAll((a) => { return (DateTime.Now - a.Time) > TimeSpan.FromSeconds(60); });
+
+            foreach (IGrouping<string, Load> vl_if in this.Loads.GroupBy(a => a.IfName))
+            {
+                double vl_kbps = 8.0 * vl_if.Sum(a => (double)a.Bytes) / 60 / 1000;
+                if (vl_kbps > Convert.ToInt32(this.prm))
+                {
+                    this.Alert(String.Format("Overload detected on interface {0} ({1:0} kbit/s)", vl_if.Key, vl_kbps), NFCS_ServiceMessageIcon.Warning);
+                    this.Clear();
+                    return;
+                }
+            }
+        }
+
+        public override void Clear()
+        {
+            this.Loads.Clear();
+        }
     }
 
     [Serializable()]
