@@ -25,13 +25,14 @@ namespace NFC.Tests
         public string SetFileName = "settings-" + Guid.NewGuid().ToString("N") + ".xml";
         public string SetFilePath { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, SetFileName); } }
 
-        public ServiceHost(string inExtraXml = "")
+        public ServiceHost(string inExtraXml = "", string inMainDB = null)
         {
             Worker = new DFNFCworkerC();
             File.WriteAllText(SetFilePath, "<root><head ver=\"1.0\" name=\"Gallalin.NFC.Client Settings\"/>"
                 + "<wpcomm port=\"" + CtrlPort + "\"/><aggregator enabled=\"False\"/>"
                 + "<nfls><nfl port=\"" + NflPort + "\" id=\"00000000-0000-0000-0000-000000000001\"/></nfls>"
-                + "<users>" + User("admin", "adm1n", 1) + User("viewer", "v1ew", 2) + "</users>" + inExtraXml + "</root>");
+                + "<users>" + User("admin", "adm1n", 1) + User("viewer", "v1ew", 2) + "</users>" + inExtraXml
+                + (inMainDB == null ? "" : "<db_main connection_string=\"" + dfHelper.PckString(inMainDB, typeof(dfWPlace).ToString(), Worker) + "\" enabled=\"1\"/>") + "</root>");
             Licence(Worker);
             if (!Worker.LoadSettings())
                 throw new Exception(Worker.m_ServiceLog[0]);

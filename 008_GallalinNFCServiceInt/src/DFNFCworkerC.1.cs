@@ -51,7 +51,7 @@ namespace Gallalin.NFC.Service.Int
         private SqlBulkCopy m_SqlBC;
 
         private System.Timers.Timer timerFlush = new System.Timers.Timer(5000);
-        private System.Timers.Timer timerCleanup = new System.Timers.Timer(60000);
+        private System.Timers.Timer timerCleanup = new System.Timers.Timer(10000);
         private System.Timers.Timer timerSensors = new System.Timers.Timer(1000);
         private BackgroundWorker backgroundWorkerSNMP = new BackgroundWorker();
         private EventLog eventLog1 = new EventLog();
@@ -254,6 +254,8 @@ namespace Gallalin.NFC.Service.Int
                 }
                 catch (Exception ex)
                 {
+                    if (m_MainDBstate.State == NFC_DBState.state_ok)
+                        m_MainDBstate.State = NFC_DBState.state_off_failed;
                     m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("main DB write failed: {0}", ex.Message));
                     try
                     {

@@ -246,7 +246,7 @@ namespace Gallalin.NFC.Service.Int
                                 dfSensor = new NFCS_SensorOverload();
                                 break;
                             case NFCS_SensorType.DB:
-                                dfSensor = new NFCS_SensorDB();
+                                dfSensor = new NFCS_SensorDB { DB = m_MainDBstate };
                                 break;
                             default:
                                 dfSensor = new NFCS_Sensor();

@@ -320,10 +320,34 @@ namespace Gallalin.NFC.Types
         }
     }
 
+    /// <summary>
+    /// Warns once when the database it watches is not running, and reports once when it runs again.
+    /// </summary>
     [Serializable()]
     public class NFCS_SensorDB : NFCS_Sensor
     {
+        public NFC_DBconn DB;
+        bool Alerted;
 
+        public override void Analyze(DFNFPacket inPacket)
+        {
+            if (this.DB == null) return;
+            if (this.DB.State != NFC_DBState.state_ok && !this.Alerted)
+            {
+                this.Alerted = true;
+                this.Alert(String.Format("Database {0} is not running: {1}", this.DB.id, this.DB.State), NFCS_ServiceMessageIcon.Warning);
+            }
+            else if (this.DB.State == NFC_DBState.state_ok && this.Alerted)
+            {
+                this.Alerted = false;
+                this.Alert(String.Format("Database {0} is running again", this.DB.id), NFCS_ServiceMessageIcon.Information);
+            }
+        }
+
+        public override void Clear()
+        {
+            this.Alerted = false;
+        }
     }
 
 
