@@ -61,7 +61,7 @@ namespace DF307c
         public override void FormAdd(dfItemForm inForm)
         {
             base.FormAdd(inForm);
-            inForm.MdiParent = MainForm;
+            inForm.TopLevel = false;
 
             // The workspace's own form is the start page, so its tab gets a fixed title instead of
             // an item name.

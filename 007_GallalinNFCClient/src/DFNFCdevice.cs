@@ -14,9 +14,9 @@ namespace Gallalin.NFC.Client
         {
             this.ImageIndex = 31;
             this.ImageIndexSelected = 31;
-            this.ItemType = dfItemType.dfItem;
+            this.ItemType = dfItemType.itItem;
             this.CanOpen = true;
-            this.DefaultAction = dfItemDefaultAction.dfNewForm;
+            this.DefaultAction = dfItemDefaultAction.DefActOpen;
             (this.ItemFormTypes).Add(new dfNamedClass("Device Monitor", "Gallalin.NFC.Client.DFNFCdeviceOpen", "Gallalin.NFC.Client"));
         }
     }

@@ -14,7 +14,7 @@ namespace Gallalin.NFC.Client
             this.Text = "Devices";
             this.ImageIndex = 3;
             this.ImageIndexSelected = 4;
-            this.ItemType = dfItemType.dfItem;
+            this.ItemType = dfItemType.itItem;
         }
     }
 }

@@ -14,9 +14,9 @@ namespace Gallalin.NFC.Client
             this.Text = "Netflow Monitor";
             this.ImageIndex = 21;
             this.ImageIndexSelected = 21;
-            this.ItemType = dfItemType.dfItem;
+            this.ItemType = dfItemType.itItem;
             this.CanOpen = true;
-            this.DefaultAction = dfItemDefaultAction.dfNewForm;
+            this.DefaultAction = dfItemDefaultAction.DefActOpen;
             (this.ItemFormTypes).Add(new dfNamedClass("Netflow Monitor", "Gallalin.NFC.Client.DFNFCmonitorOpen", "Gallalin.NFC.Client"));
         }
     }

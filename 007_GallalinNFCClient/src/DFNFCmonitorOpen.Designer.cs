@@ -471,7 +471,7 @@ namespace Gallalin.NFC.Client
 			// 
 			// imageList1
 			// 
-			this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+			for (int i = 0; i < 12; i++) this.imageList1.Images.Add(new System.Drawing.Bitmap(16, 16));
 			this.imageList1.TransparentColor = System.Drawing.Color.Fuchsia;
 			this.imageList1.Images.SetKeyName(0, "NetworkDevice.bmp");
 			this.imageList1.Images.SetKeyName(1, "Card.bmp");

@@ -7,10 +7,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Data;
 using System.Net.Sockets;
-using DF;
 using JALNERO.Network.Netflow;
 using System.Linq;
-using DF.Xml;
 using JALNERO.Network;
 using JALNERO.Network.Netflow.Int;
 using Gallalin.NFC.Client.Properties;
@@ -48,9 +46,9 @@ namespace Gallalin.NFC.Client
 
 			HelpLink = "http://help.example/OnlineHelp.aspx?IDR=12895&IDN=109&V=1.0.35";
 
-			// Item.Parent must be a DFNFCclient or the cast throws. The client keeps a reference
+			// The client is the item's parent (a device item's grandparent). It keeps a reference
 			// back to this form until dfOnClose.
-			m_NFCclient = (DFNFCclient)Item.Parent;
+			m_NFCclient = (DFNFCclient)(Item.Parent as DFNFCclient ?? Item.Parent.Parent);
 			m_NFCclient.m_MonitorForm = this;
 
 			m_Devices = new DFNFCM_Devices();
@@ -572,7 +570,7 @@ namespace Gallalin.NFC.Client
 			m_NFCclient.ReloadNetObjects();
 			// The client reloads its local definitions before asking the service to reload
 			// devices.
-			m_NFCclient.m_WPComm.Send((Socket)null, Header_DataFormat.Serialized_Object, (object)new object[]{ GallalinNFCmsgs.NFC_ReloadDevices });
+			m_NFCclient.m_WPComm.Send((Socket)null, Header_DataFormat.Serialize, (object)new object[]{ GallalinNFCmsgs.msg_update_snmp_info });
 		}
 
 		private void mi_Open_Click(object sender, EventArgs e)

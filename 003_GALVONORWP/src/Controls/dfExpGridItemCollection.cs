@@ -55,6 +55,8 @@ namespace GALVONOR.WP.Controls
 					int RowBeforeFooter = inParent.HeaderRow.Index + 1;
 					ExpGrid.dataGridView1.Rows.InsertCopy(0, RowBeforeFooter);
 					inParent.FooterRow = ExpGrid.dataGridView1.Rows[RowBeforeFooter];
+					// Mono's InsertCopy does not copy the hidden state of row 0.
+					inParent.FooterRow.Visible = false;
 				}
 				int RowIndex = inParent.FooterRow.Index;
 				// Inserting at the footer index pushes the footer down, so the new row lands just

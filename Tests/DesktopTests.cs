@@ -1,0 +1,87 @@
+using System;
+using System.Drawing.Printing;
+using System.Linq;
+using System.Windows.Forms;
+using DF307c;
+using Gallalin.NFC.Client;
+using GALVONOR.WP;
+using Xunit;
+using Flow = NFC.Tests.ServiceHost.Flow;
+
+namespace NFC.Tests
+{
+    /// <summary>The desktop client DF307c under Xvfb, against a worker started behind the licence.</summary>
+    public class DesktopTests
+    {
+        [Fact]
+        public void TheProgramStartsWithItsTreeAndStartPage()
+        {
+            using (ServiceHost s = new ServiceHost())
+            using (DesktopHost d = new DesktopHost(s))
+            {
+                Assert.Equal(new[] { "Desktop", "Printers", "Gallalin NFC [127.0.0.1]", "Netflow Monitor", "Devices" },
+                    d.UI(() => new[] { d.W.tv1.Nodes[0].Text, d.W.tv1.Nodes[0].Nodes[0].Text, d.W.tv1.Nodes[0].Nodes[1].Text, d.W.tv1.Nodes[0].Nodes[1].Nodes[0].Text, d.W.tv1.Nodes[0].Nodes[1].Nodes[1].Text }));
+                Assert.Equal("Start Page", d.UI(() => d.W.tabControl1.TabPages[0].Text));
+                Assert.IsType<DF307WPw>(d.WPlace.Forms[0]);
+            }
+        }
+
+        [Fact]
+        public void SelectingBuildsTheMenuDoubleClickOpensAndCloseRemovesTheTab()
+        {
+            using (ServiceHost s = new ServiceHost())
+            using (DesktopHost d = new DesktopHost(s))
+            {
+                DFNFCmonitor monitor = d.Item<DFNFCmonitor>();
+                d.UI(() => d.W.tv1.SelectedNode = monitor.TNode);
+                Assert.Equal(new[] { "Netflow Monitor" }, d.UI(() => d.W.miItem.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray()));
+                Assert.True(d.UI(() => d.W.miItem.Enabled));
+
+                d.DoubleClick(monitor);
+                dfItemForm form = monitor.ItemForms.Single();
+                Assert.Equal(new object[] { 2, "Netflow Monitor", true }, d.UI(() => new object[] { d.W.tabControl1.TabPages.Count, d.W.tabControl1.SelectedTab.Text, form.Parent == d.W.tabControl1.SelectedTab }));
+                d.UI(() => monitor.FormClose(form));
+                Assert.Equal(1, d.UI(() => d.W.tabControl1.TabPages.Count));
+                Assert.Empty(monitor.ItemForms);
+                Assert.True(form.IsDisposed);
+            }
+        }
+
+        [Fact]
+        public void PrintersAreListedAndOneIsSelected()
+        {
+            Assert.NotEmpty(PrinterSettings.InstalledPrinters);
+            using (ServiceHost s = new ServiceHost())
+            using (DesktopHost d = new DesktopHost(s))
+            {
+                dfItem printers = d.WPlace.Items.Single(i => i is DF307wpPrinters);
+                d.UI(() => printers.OnRefresh());
+                string[] names = PrinterSettings.InstalledPrinters.Cast<string>().ToArray();
+                Assert.Equal(names, d.UI(() => printers.Items.Select(i => i.Text).ToArray()));
+                DF307wpPrinter last = (DF307wpPrinter)printers.Items.Last();
+                d.UI(() => last.Select(null, EventArgs.Empty));
+                Assert.Equal(names.Last(), d.WPlace.WPPrintDialog.PrinterSettings.PrinterName);
+                Assert.Equal(20, d.UI(() => printers.Items.Last().ImageIndex));
+            }
+        }
+
+        [Fact]
+        public void TheClientLogsInListsTheDevicesAndShowsARefusal()
+        {
+            using (ServiceHost s = new ServiceHost())
+            {
+                s.Send(71, 1, new Flow());
+                using (DesktopHost d = new DesktopHost(s))
+                {
+                    Assert.Equal(new[] { "127.0.0.1::00-00-00-47" }, d.UI(() => d.Item<DFNFCdevices>().Items.Select(i => i.TNode.Text).ToArray()));
+                    Assert.Single(s.Worker.m_SUBs);
+                }
+                using (DesktopHost d = new DesktopHost(s, "wrong"))
+                {
+                    Assert.StartsWith("Gallalin NFC [127.0.0.1]: ", d.UI(() => d.Client.TNode.Text));
+                    Assert.Empty(d.Item<DFNFCdevices>().Items);
+                }
+            }
+        }
+    }
+}
