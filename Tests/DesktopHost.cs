@@ -23,6 +23,7 @@ namespace NFC.Tests
         {
             Service = inService;
             DFNFCclient settings = new DFNFCclient();
+            System.IO.File.Delete(settings.m_SettingsFile);
             settings.m_WPComm.server = "127.0.0.1";
             settings.m_WPComm.server_port = Service.CtrlPort;
             settings.m_WPComm.user = "admin";

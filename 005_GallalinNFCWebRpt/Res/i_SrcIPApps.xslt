@@ -1,0 +1,11 @@
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+  <xsl:output method="html" omit-xml-declaration="yes"/>
+  <xsl:template match="/">
+    <table>
+      <tr><th>Application</th><th>KB</th><th>Report</th></tr>
+      <xsl:for-each select="/*/a">
+        <tr><td><a id="open_dtls|Template=i_AppSrcDsts|NextLevel=2|InterfaceID={@InterfaceID}|App={@App}|SrcIP={@SrcIP}" href="javascript:__doPostBack('open_dtls|Template=i_AppSrcDsts|NextLevel=2|InterfaceID={@InterfaceID}|App={@App}|SrcIP={@SrcIP}','')"><xsl:value-of select="@App"/></a></td><td><xsl:value-of select="@KB"/></td><td><a href="Application.aspx?id_a={@App}">application</a></td></tr>
+      </xsl:for-each>
+    </table>
+  </xsl:template>
+</xsl:stylesheet>
