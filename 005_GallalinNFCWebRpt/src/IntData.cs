@@ -190,22 +190,22 @@ namespace Gallalin.NFC.WebRpt
             xDevLoc.Value = dev.SNMPlocation;
             xDev.Attributes.Append(xDevLoc);
             XmlElement xIfs = doc.CreateElement("ifs");
-            foreach (DFNFdeviceIf Ifc in dev.dfIfTable)
+            foreach (DFNFInterface Ifc in dev.dfNFInterfaces)
             {
                 XmlElement xIf = doc.CreateElement("if");
                 XmlAttribute xIfID = doc.CreateAttribute("id");
                 // Interface ids reuse the "device::number" form, so each id carries its device id
                 // as a prefix and can be split the same way as the device id.
-                xIfID.Value = inDevID + "::" + Ifc.num;
+                xIfID.Value = inDevID + "::" + Ifc.InterfaceNum;
                 xIf.Attributes.Append(xIfID);
                 XmlAttribute xIfName = doc.CreateAttribute("name");
-                xIfName.Value = Ifc.name;
+                xIfName.Value = Ifc.SNMPname;
                 xIf.Attributes.Append(xIfName);
                 XmlAttribute xIfIP = doc.CreateAttribute("ip");
-                xIfIP.Value = Ifc.ip;
+                xIfIP.Value = string.Join(" ", Ifc.IPs.Select(a => a.ip));
                 xIf.Attributes.Append(xIfIP);
                 XmlAttribute xIfMsk = doc.CreateAttribute("msk");
-                xIfMsk.Value = Ifc.msk;
+                xIfMsk.Value = string.Join(" ", Ifc.IPs.Select(a => a.msk));
                 xIf.Attributes.Append(xIfMsk);
                 xIfs.AppendChild(xIf);
             }

@@ -6,7 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.DataVisualization.Charting;
-using IntHelper;
 using System.Collections.Generic;
 using Gallalin.NFC.Types;
 
