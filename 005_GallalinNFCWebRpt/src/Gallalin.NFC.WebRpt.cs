@@ -140,7 +140,7 @@ namespace Gallalin.NFC.WebRpt
 		/// Storage means rows loaded from the database are written straight into the fields. No
 		/// change events fire while a query fills an NFRecord, only on later assignments.
 		/// </summary>
-		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_LogTime", DbType="DateTime")]
+		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="LogDate", Storage="_LogTime", DbType="DateTime")]
 		public System.Nullable<System.DateTime> LogTime
 		{
 			get
@@ -217,7 +217,7 @@ namespace Gallalin.NFC.WebRpt
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_DeviceTime", DbType="DateTime")]
+		[global::System.Data.Linq.Mapping.ColumnAttribute(Name="DeviceDate", Storage="_DeviceTime", DbType="DateTime")]
 		public System.Nullable<System.DateTime> DeviceTime
 		{
 			get
@@ -885,8 +885,8 @@ namespace Gallalin.NFC.WebRpt
 		}
 		
 		/// <summary>
-		/// The view exposes LogDate and DeviceDate. NFRecord has LogTime and DeviceTime instead, so
-		/// nothing lines the two up by name.
+		/// The view exposes LogDate and DeviceDate, the columns NFRecord's LogTime and DeviceTime
+		/// map to.
 		/// </summary>
 		[global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_LogDate", DbType="DateTime")]
 		public System.Nullable<System.DateTime> LogDate
