@@ -174,8 +174,7 @@ namespace NFC.Tests
                 b.Get("Settings.aspx");
                 Assert.Contains("btnGetTrial", b.Async(W.U, W.P + "Menu3", "3"));
                 Assert.Equal("You are not logged on. License not updated.", W.Text(b.Async(W.U, W.P + "btnGetTrial", null), "txtLicResult"));
-                // activation's catch reads the missing licence again (Settings.aspx.cs:287): the exception escapes
-                Assert.Matches(@"^\d+\|error\|500\|", b.Async(W.U, W.P + "btnActivate", null));
+                Assert.Equal("You are not logged on. License not updated.", W.Text(b.Async(W.U, W.P + "btnActivate", null), "txtLicResult"));
                 Assert.Contains("btnLogin", b.Async(W.U, W.P + "Menu3", "0"));
                 Assert.Contains("value=\"admin\"", b.Async(W.U, W.P + "btnLogin", null, W.P + "txtLogin", "admin", W.P + "txtPassword", ""));
                 Assert.Contains("txtNewPwd1", b.Async(W.U, W.P + "Menu3", "2"));

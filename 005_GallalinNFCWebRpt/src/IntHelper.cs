@@ -408,7 +408,8 @@ namespace Gallalin.NFC.WebRpt
             }
             catch (Exception ex)
             {
-                return null;
+                // no (readable) licence: the unlicensed defaults, as for a wrong version line
+                return cfg;
             }
         }
 
