@@ -24,7 +24,7 @@ namespace NFC.Tests
         static object Srlz(WPCommC c, params object[] inRequest) { return c.Send(null, Header_DataFormat.Serialize, inRequest); }
         static object Dc(WPCommC c, params object[] inRequest) { return c.Send(null, Header_DataFormat.DataContract, inRequest); }
 
-        static object Scalar(string inSql, params object[] inParams)
+        internal static object Scalar(string inSql, params object[] inParams)
         {
             using (SqlConnection db = new SqlConnection(MainDB))
             {
@@ -36,7 +36,7 @@ namespace NFC.Tests
             }
         }
 
-        static void UseMainDB(WPCommC c, string inConnectionString)
+        internal static void UseMainDB(WPCommC c, string inConnectionString)
         {
             Assert.Equal(NFC_DBState.state_ok, ((NFC_DBconn)Srlz(c, M.msg_update_db, new NFC_DBconn { id = "MDB", ConnectionString = inConnectionString })).State);
         }

@@ -27,6 +27,9 @@ namespace NFC.Tests
                 File.Copy(f, Path.Combine(Root, Path.GetFileName(f)));
             foreach (string f in Directory.GetFiles(Path.Combine(site, "bin")))
                 File.Copy(f, Path.Combine(Root, "bin", Path.GetFileName(f)));
+            Directory.CreateDirectory(Path.Combine(Root, "Res"));
+            foreach (string f in Directory.GetFiles(Path.Combine(site, "Res")))
+                File.Copy(f, Path.Combine(Root, "Res", Path.GetFileName(f)));
             TcpListener l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
@@ -68,10 +71,12 @@ namespace NFC.Tests
 
         public string Get(string inPath) { return Send(m_base + inPath, null); }
 
-        /// <summary>An async postback from inPanel; a null argument clicks the button inTarget.</summary>
+        /// <summary>An async postback from inPanel; a null argument clicks the button inTarget; a target holding '|' is a link's command.</summary>
         public string Async(string inPanel, string inTarget, string inArg, params string[] inFields)
         {
-            List<string> f = new List<string> { "ctl00$Scriptmanager1", inPanel + "|" + inTarget, "__EVENTTARGET", inArg == null ? "" : inTarget, "__EVENTARGUMENT", inArg ?? "" };
+            // a link's __doPostBack('cmd|k=v',''): the master's script posts "panel|cmd|k=v" first, in a field of its own, and the panel as the source
+            List<string> f = inTarget.Contains("|") ? new List<string> { "cmd", inPanel + "|" + inTarget, "ctl00$Scriptmanager1", inPanel + "|" + inPanel, "__EVENTTARGET", inTarget, "__EVENTARGUMENT", inArg ?? "" }
+                : new List<string> { "ctl00$Scriptmanager1", inPanel + "|" + inTarget, "__EVENTTARGET", inArg == null ? "" : inTarget, "__EVENTARGUMENT", inArg ?? "" };
             f.AddRange(m_hidden.Where(a => a.Key != "__EVENTTARGET" && a.Key != "__EVENTARGUMENT").SelectMany(a => new[] { a.Key, a.Value }));
             f.AddRange(inFields);
             if (inArg == null) f.AddRange(new[] { inTarget, "x" });
