@@ -10,6 +10,7 @@ using Gallalin.Net;
 using Gallalin.NFC.Types;
 using Gallalin.PRT.Net;
 using Xunit;
+using static NFC.Tests.ServiceHost;
 using M = Gallalin.NFC.Types.GallalinNFCmsgs;
 using D = Gallalin.PRT.NFC.Types.dc_GallalinNFCmsgs;
 using Flow = NFC.Tests.ServiceHost.Flow;
@@ -21,8 +22,6 @@ namespace NFC.Tests
     {
         public static string MainDB = "Data Source=127.0.0.1,1433;Initial Catalog=GallalinNFC;User ID=sa;Password=nfc";
 
-        static object Srlz(WPCommC c, params object[] inRequest) { return c.Send(null, Header_DataFormat.Serialize, inRequest); }
-        static object Dc(WPCommC c, params object[] inRequest) { return c.Send(null, Header_DataFormat.DataContract, inRequest); }
 
         internal static object Scalar(string inSql, params object[] inParams)
         {

@@ -10,6 +10,7 @@ using Gallalin.PRT.NFC.Types;
 using JALNERO.Network.Netflow.Int;
 using JALNERO.Network.SNMP;
 using Xunit;
+using static NFC.Tests.ServiceHost;
 using M = Gallalin.NFC.Types.GallalinNFCmsgs;
 using D = Gallalin.PRT.NFC.Types.dc_GallalinNFCmsgs;
 using Flow = NFC.Tests.ServiceHost.Flow;
@@ -19,8 +20,6 @@ namespace NFC.Tests
     /// <summary>The service's processing of the NetFlow packets it receives over UDP.</summary>
     public class FlowTests
     {
-        static object Srlz(WPCommC c, params object[] inRequest) { return c.Send(null, Header_DataFormat.Serialize, inRequest); }
-        static object Dc(WPCommC c, params object[] inRequest) { return c.Send(null, Header_DataFormat.DataContract, inRequest); }
         static object F(object inObj, string inField) { return inObj.GetType().GetField(inField).GetValue(inObj); }
         static IList Cache(ServiceHost h, string inName) { return (IList)typeof(Gallalin.NFC.Service.Int.DFNFCworkerC).GetField(inName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(h.Worker); }
 

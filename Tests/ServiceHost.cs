@@ -81,6 +81,9 @@ namespace NFC.Tests
             return c;
         }
 
+        public static object Srlz(WPCommC c, params object[] inRequest) { return c.Send(null, Header_DataFormat.Serialize, inRequest); }
+        public static object Dc(WPCommC c, params object[] inRequest) { return c.Send(null, Header_DataFormat.DataContract, inRequest); }
+
         /// <summary>Asks both handlers: DataContract (OnGetAnswer) and Serialize (OnGetAnswerSrlz).</summary>
         public static object[] Ask(WPCommC inClient, dc_GallalinNFCmsgs inDc, GallalinNFCmsgs inMsg, params object[] inArgs)
         {

@@ -11,6 +11,7 @@ using Gallalin.PRT.NFC.Types;
 using GALVONOR.WP;
 using JALNERO.Network.WinRAS;
 using Xunit;
+using static NFC.Tests.ServiceHost;
 using M = Gallalin.NFC.Types.GallalinNFCmsgs;
 using D = Gallalin.PRT.NFC.Types.dc_GallalinNFCmsgs;
 
@@ -19,8 +20,6 @@ namespace NFC.Tests
     /// <summary>The service's jobs, asked by a WPCommC client over TCP on 127.0.0.1.</summary>
     public class ServiceTests
     {
-        static object Srlz(WPCommC c, params object[] inRequest) { return c.Send(null, Header_DataFormat.Serialize, inRequest); }
-        static object Dc(WPCommC c, params object[] inRequest) { return c.Send(null, Header_DataFormat.DataContract, inRequest); }
         static readonly object[] BothOk = { D.msg_ok, M.msg_ok };
 
         [Fact]
