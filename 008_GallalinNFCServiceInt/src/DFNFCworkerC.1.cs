@@ -76,7 +76,7 @@ namespace Gallalin.NFC.Service.Int
             m_WPComm.OnAuthUser = OnAuthUser;
             m_WPComm.OnGetAnswer = OnGetAnswer;
             m_WPComm.OnGetAnswerSrlz = OnGetAnswerSrlz;
-            m_WPComm.OnClientDisconnected = rc => m_SUBs.RemoveAll(s => s == null || s.socket == rc.socket);
+            m_WPComm.OnClientDisconnected = rc => m_SUBs.RemoveAll(s => s == null || rc != null && s.socket == rc.socket);
 
             timerFlush.Elapsed += (s, e) => FlushCachedRecords(0);
             timerCleanup.Elapsed += timerCleanup_Elapsed;
