@@ -19,9 +19,17 @@ dotnet build NetflowCollector.slnx
 rm -f /tmp/nfc-ci.db
 mono stubs/SqlServer/bin/Debug/SqlServerStandIn.exe --port 1433 --db /tmp/nfc-ci.db > /tmp/nfc-standin.log 2>&1 &
 echo $! > /tmp/nfc-standin.pid
-trap 'kill "$(cat /tmp/nfc-standin.pid)" 2>/dev/null || true' EXIT
+# Xvfb on a display it finds free itself (-displayfd), for the desktop tests
+rm -f /tmp/nfc-xvfb.display
+Xvfb -displayfd 3 -screen 0 1280x1024x24 -nolisten tcp 3>/tmp/nfc-xvfb.display >/tmp/nfc-xvfb.log 2>&1 &
+echo $! > /tmp/nfc-xvfb.pid
+trap 'kill "$(cat /tmp/nfc-standin.pid)" "$(cat /tmp/nfc-xvfb.pid)" 2>/dev/null || true' EXIT
 for i in $(seq 50); do grep -q listening /tmp/nfc-standin.log && break; sleep 0.2; done
+for i in $(seq 150); do [ -s /tmp/nfc-xvfb.display ] && break; sleep 0.2; done
+export DISPLAY=":$(cat /tmp/nfc-xvfb.display)"
+echo "Xvfb on display $DISPLAY"
 rc=0
-xvfb-run -a dotnet test NetflowCollector.slnx --no-build 2>&1 | tee /tmp/nfc-test.log || rc=$?
+dotnet test NetflowCollector.slnx --no-build 2>&1 | tee /tmp/nfc-test.log || rc=$?
 grep -E "(Passed|Failed)! " /tmp/nfc-test.log | sed -E 's/.*Failed: +([0-9]+), Passed: +([0-9]+).*/\2 passed, \1 failed/'
+[ "$rc" = 0 ] || { echo "Xvfb's log:"; tail -20 /tmp/nfc-xvfb.log; }
 exit "$rc"
