@@ -162,11 +162,6 @@ namespace Gallalin.PRT.NFC.Types
     {
     }
 
-    /// <summary>
-    /// This type has no DataContract attributes, so serialization relies on its public read/write
-    /// properties. Header holds arbitrary objects, so each runtime type placed in it must be
-    /// serializable.
-    /// </summary>
     public class dc_TableRow
     {
         public string Name { get; set; }
@@ -175,6 +170,11 @@ namespace Gallalin.PRT.NFC.Types
         public object Val3 { get; set; }
     }
 
+    /// <summary>
+    /// This type has no DataContract attributes, so serialization relies on its public read/write
+    /// properties. Header holds arbitrary objects, so each runtime type placed in it must be
+    /// serializable.
+    /// </summary>
     public class dc_DataTable
     {
         /// <summary>
