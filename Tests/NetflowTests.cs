@@ -30,8 +30,8 @@ namespace NFC.Tests
             return b.ToArray();
         }
 
-        // template 256: src, dst, src port, dst port, bytes, in if, out if = 20 bytes a record
-        static byte[] V9(uint seq, bool withTemplate, params int[] recs)
+        // template 256: src, dst, src port, dst port, bytes, in if, out if = 20 bytes a record; the data flowset padded by pad bytes
+        static byte[] V9(uint seq, bool withTemplate, int pad, params int[] recs)
         {
             var b = new List<byte>();
             U16(b, 9); U16(b, recs.Length + (withTemplate ? 1 : 0)); U32(b, 1000); U32(b, 1500000000); U32(b, seq); U32(b, 1);
@@ -41,11 +41,12 @@ namespace NFC.Tests
                 foreach (int f in new[] { 8, 4, 12, 4, 7, 2, 11, 2, 1, 4, 10, 2, 14, 2 })
                     U16(b, f);
             }
-            U16(b, 256); U16(b, 4 + 20 * recs.Length);
+            U16(b, 256); U16(b, 4 + 20 * recs.Length + pad);
             foreach (int n in recs)
             {
                 IP(b, "127.0.3." + n); IP(b, "127.0.4." + n); U16(b, 2000 + n); U16(b, 443); U32(b, (uint)(1000 * n)); U16(b, 1); U16(b, 4);
             }
+            b.AddRange(new byte[pad]);
             return b.ToArray();
         }
 
@@ -84,11 +85,11 @@ namespace NFC.Tests
                     Assert.Equal(2ul, v5.Records[1].snmpOUT);
                     Assert.Equal("127.0.0.1::00-00-00-07", v5.Header.SenderAddr + "::" + v5.Header.SrcID);
 
-                    var t = roundTrip(V9(1, true, 1, 2));
+                    var t = roundTrip(V9(1, true, 0, 1, 2));
                     Assert.Equal(2, t.Records.Count);
                     Assert.Equal("127.0.3.1", t.Records[0].v4srcIP);
 
-                    var d = roundTrip(V9(2, false, 3, 4, 5));
+                    var d = roundTrip(V9(2, false, 2, 3, 4, 5));
                     Assert.Equal(3, d.Records.Count);
                     DFNFRecord last = d.Records[2];
                     Assert.Equal("127.0.3.5", last.v4srcIP);

@@ -336,7 +336,7 @@ namespace JALNERO.Network.Netflow.Int
             DFNFTemplate vl_t = dfTemplates[vl_id];
             if (vl_t != null)
             {
-               while (vl_ps < i + vl_fl)
+               while (vl_ps + vl_t.Fields.Sum(f => f.FLength) <= i + vl_fl)
                {
                   inPacket.Records.Add(vl_t.GetRecord(inBytes, vl_ps, out vl_ps));
                   vl_ps++;
