@@ -65,7 +65,9 @@ namespace NFC.Tests
         {
             using (ServiceHost h = new ServiceHost())
             {
-                UseMainDB(h.Client(), MainDB);
+                WPCommC c = h.Client();
+                UseMainDB(c, MainDB.Replace("Password=nfc", "Password=old"));
+                UseMainDB(c, MainDB);
                 Scalar("Delete From NFRecords Where DeviceID = @p0", "00-00-00-29");
                 h.Send(41, 1, new Flow { Src = "127.0.0.41", Dst = "10.4.1.1", SrcPort = 51000, DstPort = 80, Bytes = 4100, Packets = 41, In = 3, Out = 4, Dir = 1, SrcMask = 24 });
                 h.Worker.Stop();

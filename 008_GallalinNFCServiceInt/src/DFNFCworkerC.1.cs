@@ -70,6 +70,8 @@ namespace Gallalin.NFC.Service.Int
             m_AppsTable = new dfAppsTable(AppDomain.CurrentDomain.BaseDirectory + "\\appdfn.xml");
             m_MainDBstate.id = "MDB";
             m_FOverDBstate.id = "FDB";
+            m_MainDB.StateChange += DB_StateChange;
+            m_FOverDB.StateChange += DB_StateChange;
 
             // the objects the change requests carry in DataContract form
             m_WPComm.KnownTypes.AddRange(new Type[] { typeof(NFC_NFlistener), typeof(NFCS_AlertChannel), typeof(dfNetObject), typeof(dfAppDfn), typeof(NFC_DBconn), typeof(NFCdbCleanup) });
@@ -148,6 +150,16 @@ namespace Gallalin.NFC.Service.Int
             {
                 m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("license not applied: {0}", ex.Message));
             }
+        }
+
+        /// <summary>
+        /// A database whose connection closes is no longer running, so a request starts it again.
+        /// </summary>
+        private void DB_StateChange(object sender, StateChangeEventArgs e)
+        {
+            if (e.CurrentState != ConnectionState.Closed) return;
+            if (sender == m_MainDB) m_MainDBstate.State = NFC_DBState.state_off_failed;
+            if (sender == m_FOverDB) m_FOverDBstate.State = NFC_DBState.state_off_failed;
         }
 
         private void StartDB(string inDB)

@@ -138,6 +138,7 @@ namespace Gallalin.NFC.Service.Int
                     {
                         m_MainDBstate.State = NFC_DBState.state_unknown;
                         m_MainDB = new SqlConnection(dfHelper.UnpString(xmlNodeList[0].Attributes["connection_string"].Value, typeof(dfWPlace).ToString(), this));
+                        m_MainDB.StateChange += DB_StateChange;
                         m_SqlDA = new SqlDataAdapter("Select * From NFRecords Where ID=0", m_MainDB);
 
                         m_SqlCB = new SqlCommandBuilder(m_SqlDA);
