@@ -81,6 +81,7 @@ namespace NFC.Tests
                     for (int i = 0; i < 100 && h.Worker.m_Channels[0].LastRun == DateTime.MinValue; i++)
                         Thread.Sleep(100);
                     Thread.Sleep(200);
+                    Assert.Single(h.Worker.m_ServiceLog.ToArray(), l => l.Contains("Port scanner"));
                     Assert.False(new DFWinRASi().IsConnected());
                     string got = File.ReadAllText(mail);
                     Assert.StartsWith("LOGIN ops", got);

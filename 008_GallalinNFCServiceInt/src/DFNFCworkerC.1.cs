@@ -374,19 +374,24 @@ namespace Gallalin.NFC.Service.Int
             }
         }
 
+        /// <summary>
+        /// One analysis at a time (timer and packets): a sensor alerts, and clears its state, before
+        /// the next run sees it.
+        /// </summary>
         private void AnalyzeSensors(DFNFPacket inPacket)
         {
-            foreach (NFCS_Sensor sensor in m_Sensors.Where(s => s.Enabled).ToList())
-            {
-                try
+            lock (m_Sensors)
+                foreach (NFCS_Sensor sensor in m_Sensors.Where(s => s.Enabled).ToList())
                 {
-                    sensor.Analyze(inPacket);
+                    try
+                    {
+                        sensor.Analyze(inPacket);
+                    }
+                    catch (Exception ex)
+                    {
+                        m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("{0} failed: {1}", sensor.Text, ex.Message));
+                    }
                 }
-                catch (Exception ex)
-                {
-                    m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("{0} failed: {1}", sensor.Text, ex.Message));
-                }
-            }
         }
 
         private void PostToSubscribers(object inData)
