@@ -108,6 +108,8 @@ namespace NFC.Tests
                 Assert.Equal(BothOk, ServiceHost.Ask(c, D.msg_app_dfn_remove_port_info, M.msg_app_dfn_remove_port_info));
                 Assert.Equal(new object[] { false, false }, ServiceHost.Ask(c, D.msg_app_dfn_get_port_info, M.msg_app_dfn_get_port_info));
                 Assert.Equal("unknown tcp", h.Worker.m_AppsTable.GetProtoInfo(6, 50000, 40000, h.Worker.m_AppsTable.m_IncludePortInfo).name);
+                c.Disconnect();
+                Assert.False(h.Restart().Worker.m_AppsTable.m_IncludePortInfo);
             }
         }
 

@@ -102,11 +102,13 @@ namespace Gallalin.NFC.Service.Int
                     case dc_GallalinNFCmsgs.msg_app_dfn_include_port_info:
                         if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
                         m_AppsTable.m_IncludePortInfo = true;
+                        SaveSettings();
                         return dc_GallalinNFCmsgs.msg_ok;
 
                     case dc_GallalinNFCmsgs.msg_app_dfn_remove_port_info:
                         if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
                         m_AppsTable.m_IncludePortInfo = false;
+                        SaveSettings();
                         return dc_GallalinNFCmsgs.msg_ok;
                     
                     case dc_GallalinNFCmsgs.msg_get_config:

@@ -96,11 +96,13 @@ namespace Gallalin.NFC.Service.Int
                     case GallalinNFCmsgs.msg_app_dfn_include_port_info: //54
                         if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_AppsTable.m_IncludePortInfo = true;
+                        SaveSettings();
                         return GallalinNFCmsgs.msg_ok;
 
                     case GallalinNFCmsgs.msg_app_dfn_remove_port_info:
                         if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_AppsTable.m_IncludePortInfo = false;
+                        SaveSettings();
                         return GallalinNFCmsgs.msg_ok;
 
                         ///////////////////////////
