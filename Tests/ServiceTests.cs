@@ -76,6 +76,9 @@ namespace NFC.Tests
                 Assert.All(ServiceHost.Ask(c, D.msg_get_nfr_info, M.msg_get_nfr_info, id), o => Assert.True(((NFC_NFlistener)o).Started));
                 Assert.Equal(D.msg_ok, Dc(c, D.msg_stop_listener, id));
                 Assert.True(UdpPortFree(port));
+                string busy = Guid.NewGuid().ToString();
+                Assert.Equal(D.msg_ok, Dc(c, D.msg_add_listener, new NFC_NFlistener { id = busy, Port = h.NflPort }));
+                Assert.Equal(M.msg_err, Srlz(c, M.msg_start_listener, busy));
 
                 c.Disconnect();
                 c = h.Restart().Client();

@@ -55,7 +55,10 @@ namespace JALNERO.Network.Netflow
          try
          {
             IPEndPoint e = new IPEndPoint(IPAddress.Any, port);
-            UdpClient u = new UdpClient(e);
+            // Mono sets SO_REUSEADDR on every socket: without it, a port in use fails to bind as on .NET
+            UdpClient u = new UdpClient();
+            u.ExclusiveAddressUse = true;
+            u.Client.Bind(e);
 
             s.e = e;
             s.u = u;
