@@ -78,6 +78,8 @@ namespace NFC.Tests
                 }
                 using (DesktopHost d = new DesktopHost(s, "wrong"))
                 {
+                    d.DoubleClick(d.Item<DFNFCmonitor>());
+                    Assert.Empty(((DFNFCmonitorOpen)d.Item<DFNFCmonitor>().ItemForms.Single()).m_Devices);
                     Assert.StartsWith("Gallalin NFC [127.0.0.1]: ", d.UI(() => d.Client.TNode.Text));
                     Assert.Empty(d.Item<DFNFCdevices>().Items);
                 }

@@ -205,6 +205,7 @@ namespace Gallalin.Net
 
         public virtual object Send(Socket socket, Header_DataFormat Format, object inData)
         {
+            if (!Connected) return null;
             m_MRE_StopNextSend.WaitOne();
 			m_MRE_StopNextSend.Reset();
 			
