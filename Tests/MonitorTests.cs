@@ -164,6 +164,7 @@ namespace NFC.Tests
                 ListView list = F<ListView>(m, "listView1");
                 for (int i = 0; i < 100 && d.UI(() => list.Items.Count) == 0; i++) Thread.Sleep(100);
                 Assert.Equal("SNMP info update successful", d.UI(() => list.Items[0].Text));
+                Assert.Null(m.m_SelectedIf);
             }
         }
 

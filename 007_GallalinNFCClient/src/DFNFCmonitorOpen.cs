@@ -97,8 +97,8 @@ namespace Gallalin.NFC.Client
 			else
 				icon = 7;
 			listView1.Items.Insert(0, new ListViewItem(inMsg.Message, icon));
-			// Only a successful SNMP update message clears the visible grid rows and the device
-			// list, so both are rebuilt from fresh data.
+			// Only a successful SNMP update message clears the visible grid rows, the device
+			// list and the selected interface, so all are rebuilt from fresh data.
 			if (inMsg.Message.Contains("SNMP") && inMsg.Message.Contains("update") && inMsg.Message.Contains("successful")) 
 			{
 				// Walk backwards because RemoveAt shifts the indices of all later rows.
@@ -108,6 +108,7 @@ namespace Gallalin.NFC.Client
 						dfExpGrid1.dataGridView1.Rows.RemoveAt(i);
 				}
 				m_Devices.Clear();
+				m_SelectedIf = null;
 			}
 		}
 		public void OnPacket(DFNFPacket inPacket)
