@@ -408,8 +408,8 @@ namespace Gallalin.NFC.WebRpt
             }
             catch (Exception ex)
             {
-                // no (readable) licence: the unlicensed defaults, as for a wrong version line
-                return cfg;
+                // no (readable) licence: the unlicensed defaults set above, not what a licence gave before failing
+                return new NFCWorkerCfg { BestBefore = DateTime.Now.Date, TimeLimited = true };
             }
         }
 
