@@ -1,5 +1,6 @@
-// The stand-in's SQL side: splits T-SQL batches into statements, rewrites what SQLite lacks,
-// runs them on the SQLite file and writes their results, row counts and errors as TDS tokens.
+// Part of the SQL Server stand-in (see Program.cs), its SQL side: splits T-SQL batches into statements,
+// rewrites what SQLite lacks, runs them on the SQLite file and writes their results, row counts and
+// errors as TDS tokens.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -23,8 +24,6 @@ namespace SqlServerStandIn
         public bool IsName { get { return K == K.Word || K == K.QId; } }
         public string Up { get { return T.ToUpperInvariant(); } }
     }
-
-    class ForXml { public bool Raw, Elements; public string Name, Root; }
 
     partial class Engine
     {
@@ -165,7 +164,7 @@ namespace SqlServerStandIn
             }
             bool query = kw == "SELECT" || kw == "WITH";
             if (s.FmtOnly && !query) return;
-            ForXml fx = query ? StripForXml(st) : null;
+            bool forXml = query && StripForXml(st);
             var vars = new List<string>();
             string sql = Render(Rewrite(st), vars);
             fnError = null;
@@ -191,7 +190,7 @@ namespace SqlServerStandIn
                     for (object[] row; !s.FmtOnly && rd.Read(); rows.Add(row)) rd.GetValues(row = new object[cols.Count]);
                     ThrowFnError();
                     Resolve(cols, rows, st);
-                    if (fx != null) { WriteXml(fx, st, cols, rows, s, w, doneTok); return; }
+                    if (forXml) { WriteXml(st, cols, rows, s, w, doneTok); return; }
                     w.ColMetadata(cols);
                     if (s.NoBrowse) w.KeyInfo(cols);
                     foreach (object[] row in rows) w.Row(cols, row);
@@ -287,24 +286,19 @@ namespace SqlServerStandIn
             }
         }
 
-        void WriteXml(ForXml fx, List<Tok> st, List<Col> cols, List<object[]> rows, Session s, TokenWriter w, int doneTok)
+        /// <summary>FOR XML AUTO: an element a row, named after the first FROM source, its values as attributes.</summary>
+        void WriteXml(List<Tok> st, List<Col> cols, List<object[]> rows, Session s, TokenWriter w, int doneTok)
         {
-            string el = XmlConvert.EncodeName(fx.Raw ? fx.Name ?? "row" : AutoName(st));
+            string el = XmlConvert.EncodeName(AutoName(st));
             var sb = new StringBuilder();
             foreach (object[] row in rows)
             {
                 sb.Append('<').Append(el);
-                if (fx.Elements) sb.Append('>');
                 for (int i = 0; i < cols.Count; i++)
-                {
-                    if (row[i] == null || row[i] is DBNull) continue;
-                    string n = XmlConvert.EncodeLocalName(cols[i].Name), v = XmlText(cols[i], row[i]);
-                    if (fx.Elements) sb.Append('<').Append(n).Append('>').Append(Esc(v, false)).Append("</").Append(n).Append('>');
-                    else sb.Append(' ').Append(n).Append("=\"").Append(Esc(v, true)).Append('"');
-                }
-                sb.Append(fx.Elements ? "</" + el + ">" : "/>");
+                    if (row[i] != null && !(row[i] is DBNull))
+                        sb.Append(' ').Append(XmlConvert.EncodeLocalName(cols[i].Name)).Append("=\"").Append(Esc(XmlText(cols[i], row[i]))).Append('"');
+                sb.Append("/>");
             }
-            if (fx.Root != null && sb.Length > 0) sb.Insert(0, "<" + fx.Root + ">").Append("</" + fx.Root + ">");
             var xcols = new List<Col> { new Col { Name = XmlColumn, Type = Tds.NTEXT, Decl = "ntext" } };
             w.ColMetadata(xcols);
             string xml = sb.ToString();
@@ -326,10 +320,10 @@ namespace SqlServerStandIn
             }
         }
 
-        static string Esc(string v, bool attr)
+        static string Esc(string v)
         {
-            v = v.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\r", "&#x0D;");
-            return attr ? v.Replace("\"", "&quot;").Replace("\n", "&#x0A;").Replace("\t", "&#x09;") : v;
+            return v.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\r", "&#x0D;")
+                .Replace("\"", "&quot;").Replace("\n", "&#x0A;").Replace("\t", "&#x09;");
         }
 
         static SqlErr Translate(Exception e)
@@ -358,10 +352,7 @@ namespace SqlServerStandIn
             "yyyy-MM-dd", "yyyyMMdd", "yyyyMMdd HH:mm:ss.FFFFFFF", "yyyyMMdd HH:mm" };
 
         /// <summary>CONVERT's date styles.</summary>
-        static readonly Dictionary<int, string> Styles = new Dictionary<int, string> {
-            { 112, "yyyyMMdd" }, { 23, "yyyy-MM-dd" }, { 120, "yyyy-MM-dd HH:mm:ss" }, { 20, "yyyy-MM-dd HH:mm:ss" },
-            { 121, "yyyy-MM-dd HH:mm:ss.fff" }, { 126, "yyyy-MM-dd'T'HH:mm:ss.fff" }, { 108, "HH:mm:ss" },
-            { 101, "MM/dd/yyyy" }, { 102, "yyyy.MM.dd" }, { 103, "dd/MM/yyyy" }, { 104, "dd.MM.yyyy" } };
+        static readonly Dictionary<int, string> Styles = new Dictionary<int, string> { { 112, "yyyyMMdd" } };
 
         public static DateTime ParseDate(string s, int style = 0)
         {

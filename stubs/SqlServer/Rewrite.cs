@@ -1,5 +1,6 @@
-// T-SQL as the project sends it, turned into SQLite: tokens, statements, the rewriting of what SQLite
-// lacks, FOR XML clauses, the T-SQL types select items imply, and T-SQL's date and CONVERT functions.
+// Part of the SQL Server stand-in (see Program.cs): T-SQL as the project sends it, turned into SQLite:
+// tokens, statements, the rewriting of what SQLite lacks, FOR XML AUTO, the T-SQL types select items
+// imply, and T-SQL's date and CONVERT functions.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -143,12 +144,9 @@ namespace SqlServerStandIn
             return res;
         }
 
-        static readonly Dictionary<string, string> Renames = new Dictionary<string, string>
-            { { "ISNULL", "IFNULL" }, { "LEN", "LENGTH" }, { "SUBSTRING", "SUBSTR" }, { "SCOPE_IDENTITY", "last_insert_rowid" } };
-
         /// <summary>T-SQL to SQLite: dbo. and catalog prefixes dropped, TOP n → LIMIT n, IDENTITY → INTEGER
-        /// PRIMARY KEY AUTOINCREMENT, CAST → CONVERT, date parts quoted for the registered functions,
-        /// @@TRANCOUNT/@@IDENTITY/@@ROWCOUNT, and '+' between strings → '||'.</summary>
+        /// PRIMARY KEY AUTOINCREMENT, date parts quoted for the registered functions, @@TRANCOUNT, and
+        /// '+' between strings → '||'.</summary>
         static List<Tok> Rewrite(List<Tok> st)
         {
             var o = new List<Tok>();
@@ -170,13 +168,11 @@ namespace SqlServerStandIn
                 if (t.K == K.Var && t.T.StartsWith("@@"))
                 {
                     if (t.Up == "@@TRANCOUNT") o.Add(new Tok(K.Num, "0"));
-                    else if (t.Up == "@@IDENTITY" || t.Up == "@@ROWCOUNT") o.AddRange(new[] { W(t.Up == "@@IDENTITY" ? "last_insert_rowid" : "changes"), Op("("), Op(")") });
                     else throw new SqlErr(137, "Must declare the scalar variable \"" + t.T + "\".");
                     continue;
                 }
                 if (t.K == K.Word)
                 {
-                    string rn;
                     switch (t.Up)
                     {
                         case "TOP":
@@ -194,10 +190,6 @@ namespace SqlServerStandIn
                             if (identity && o.Count >= 2 && o[o.Count - 2].Is("PRIMARY")) { o.Add(W("AUTOINCREMENT")); identity = false; }
                             continue;
                         case "CLUSTERED": case "NONCLUSTERED": continue;
-                        case "WITH":
-                            if (next.IsOp("(") && i + 2 < st.Count && st[i + 2].Is("NOLOCK")) { i = Match(st, i + 1); continue; }
-                            break;
-                        case "CURRENT_TIMESTAMP": o.AddRange(new[] { W("GETDATE"), Op("("), Op(")") }); continue;
                         case "DATEADD": case "DATEDIFF":
                             if (!next.IsOp("(") || i + 2 >= st.Count || st[i + 2].K != K.Word) break;
                             o.Add(t); o.Add(next); o.Add(new Tok(K.Str, st[i + 2].T.ToLowerInvariant()));   // the date part as text
@@ -209,18 +201,6 @@ namespace SqlServerStandIn
                             o.Add(t); o.Add(next); o.Add(new Tok(K.Str, TypeText(st.GetRange(i + 2, j - i - 2))));
                             i = j - 1; depth++;
                             continue;
-                        case "CAST":      // CAST(x AS type) → CONVERT('type', x)
-                            if (!next.IsOp("(")) break;
-                            int e = Match(st, i + 1), a = Find(st, i + 2, x => x.Is("AS"));
-                            if (a >= e) throw new SqlErr(102, "Incorrect syntax near 'CAST'.");
-                            o.AddRange(new[] { W("CONVERT"), Op("("), new Tok(K.Str, TypeText(st.GetRange(a + 1, e - a - 1))), Op(",") });
-                            o.AddRange(Rewrite(st.GetRange(i + 2, a - i - 2)));
-                            o.Add(Op(")"));
-                            i = e;
-                            continue;
-                        default:
-                            if (Renames.TryGetValue(t.Up, out rn) && next.IsOp("(")) { o.Add(W(rn)); continue; }
-                            break;
                     }
                 }
                 o.Add(t);
@@ -280,34 +260,18 @@ namespace SqlServerStandIn
 
         static string TypeText(IEnumerable<Tok> toks) { return string.Concat(toks.Select(t => t.T)); }
 
-        /// <summary>Cuts "FOR XML RAW|AUTO [, ELEMENTS] [, ROOT('r')] [, TYPE]" off a statement.</summary>
-        static ForXml StripForXml(List<Tok> st)
+        /// <summary>Cuts "FOR XML AUTO" off a statement; true if it was there.</summary>
+        static bool StripForXml(List<Tok> st)
         {
             for (int i = Find(st, 0, x => x.Is("FOR")); i + 1 < st.Count; i = Find(st, i + 1, x => x.Is("FOR")))
             {
                 if (!st[i + 1].Is("XML")) continue;
-                var fx = new ForXml();
-                int j = i + 2;
-                Tok mode = j < st.Count ? st[j++] : Op("");
-                if (!mode.Is("RAW") && !mode.Is("AUTO")) throw new SqlErr(6800, "FOR XML " + mode.T + " is not supported by the SQL Server stand-in (RAW and AUTO are).");
-                fx.Raw = mode.Is("RAW");
-                if (fx.Raw && j + 2 < st.Count && st[j].IsOp("(")) { fx.Name = st[j + 1].T; j += 3; }
-                while (j + 1 < st.Count && st[j].IsOp(","))
-                {
-                    Tok opt = st[j + 1];
-                    j += 2;
-                    if (opt.Is("ELEMENTS")) fx.Elements = true;
-                    else if (opt.Is("ROOT"))
-                    {
-                        fx.Root = "root";
-                        if (j + 2 < st.Count && st[j].IsOp("(")) { fx.Root = st[j + 1].T; j += 3; }
-                    }
-                    while (j < st.Count && !st[j].IsOp(",")) j++;   // XSINIL, TYPE, BINARY BASE64: nothing to do
-                }
+                if (i + 2 >= st.Count || !st[i + 2].Is("AUTO") || i + 3 < st.Count)
+                    throw new SqlErr(6800, "Only FOR XML AUTO is supported by the SQL Server stand-in.");
                 st.RemoveRange(i, st.Count - i);
-                return fx;
+                return true;
             }
-            return null;
+            return false;
         }
 
         static readonly HashSet<string> NotAlias = new HashSet<string>(StringComparer.OrdinalIgnoreCase) {
@@ -375,21 +339,18 @@ namespace SqlServerStandIn
         {
             string type;
             if (e.Count == 1 && e[0].IsName) return colTypes.TryGetValue(e[0].T, out type) ? type : null;
-            if (e.Count == 1 && e[0].K == K.Var) return e[0].Up == "@@TRANCOUNT" || e[0].Up == "@@ROWCOUNT" ? "int" : null;
+            if (e.Count == 1 && e[0].K == K.Var) return e[0].Up == "@@TRANCOUNT" ? "int" : null;
             if (e.Count == 3 && e[1].IsOp(".") && e[2].IsName) return colTypes.TryGetValue(e[2].T, out type) ? type : null;
             if (e.Count < 3 || e[0].K != K.Word || !e[1].IsOp("(") || Match(e, 1) != e.Count - 1) return null;
             List<Tok> args = e.GetRange(2, e.Count - 3);
             int comma = ArgEnd(args, 0);
             switch (e[0].Up)
             {
-                case "COUNT": case "DATEDIFF": case "LEN": case "LENGTH": return "int";
+                case "COUNT": case "DATEDIFF": return "int";
                 case "COUNT_BIG": return "bigint";
-                case "DATEADD": case "GETDATE": return "datetime";
+                case "DATEADD": return "datetime";
                 case "CONVERT": return args.Count > 0 && args[0].K == K.Str ? args[0].T : TypeText(args.Take(comma));
-                case "CAST":
-                    int a = args.FindLastIndex(x => x.Is("AS"));
-                    return a >= 0 ? TypeText(args.Skip(a + 1)) : null;
-                case "SUM": case "AVG": case "MIN": case "MAX": case "ISNULL": case "IFNULL": case "COALESCE":
+                case "SUM": case "AVG": case "MIN": case "MAX": case "COALESCE":
                     string h = Hint(args.GetRange(0, comma));
                     bool small = h != null && (h.StartsWith("tinyint") || h.StartsWith("smallint") || h.StartsWith("bit"));
                     return small && (e[0].Is("SUM") || e[0].Is("AVG")) ? "int" : h;
@@ -401,7 +362,7 @@ namespace SqlServerStandIn
 
         public static void RegisterFunctions()
         {
-            foreach (Type t in new[] { typeof(FGetDate), typeof(FDateAdd), typeof(FDateDiff), typeof(FConvert), typeof(FCountBig) })
+            foreach (Type t in new[] { typeof(FDateAdd), typeof(FDateDiff), typeof(FConvert), typeof(FCountBig) })
                 SqliteFunction.RegisterFunction(t);
         }
 
@@ -419,56 +380,35 @@ namespace SqlServerStandIn
             protected abstract object Call(object[] a);
         }
 
-        [SqliteFunction(Name = "GETDATE", Arguments = 0, FuncType = FunctionType.Scalar)]
-        class FGetDate : TFunc { protected override object Call(object[] a) { return Canon(DateTime.Now); } }
-
         [SqliteFunction(Name = "DATEADD", Arguments = 3, FuncType = FunctionType.Scalar)]
         class FDateAdd : TFunc
         {
-            protected override object Call(object[] a)
-            {
-                DateTime d = ToDate(a[2]);
-                string p = Part(a[0]);
-                long n = (long)Convert.ToDouble(a[1], Inv);
-                return Canon(Months(p) > 0 ? d.AddMonths((int)(n * Months(p))) : d.AddTicks(n * Ticks(p)));
-            }
+            protected override object Call(object[] a) { return Canon(ToDate(a[2]).AddTicks((long)Convert.ToDouble(a[1], Inv) * Ticks(a[0]))); }
         }
 
         /// <summary>DATEDIFF counts the boundaries of the part crossed, as T-SQL does.</summary>
         [SqliteFunction(Name = "DATEDIFF", Arguments = 3, FuncType = FunctionType.Scalar)]
         class FDateDiff : TFunc
         {
-            protected override object Call(object[] a)
-            {
-                DateTime x = ToDate(a[1]), y = ToDate(a[2]);
-                string p = Part(a[0]);
-                int m = Months(p);
-                if (m > 0) return (y.Year * 12 + y.Month - 1) / m - (x.Year * 12 + x.Month - 1) / m;
-                if (p == "week") { x = x.Date.AddDays(-(int)x.DayOfWeek); y = y.Date.AddDays(-(int)y.DayOfWeek); }
-                return y.Ticks / Ticks(p) - x.Ticks / Ticks(p);
-            }
+            protected override object Call(object[] a) { long t = Ticks(a[0]); return ToDate(a[2]).Ticks / t - ToDate(a[1]).Ticks / t; }
         }
 
-        static readonly Dictionary<string, string> Parts = new Dictionary<string, string> {
-            { "yy", "year" }, { "yyyy", "year" }, { "qq", "quarter" }, { "q", "quarter" }, { "mm", "month" }, { "m", "month" },
-            { "dd", "day" }, { "d", "day" }, { "wk", "week" }, { "ww", "week" }, { "hh", "hour" }, { "mi", "minute" }, { "n", "minute" }, { "ss", "second" },
-            { "s", "second" }, { "ms", "millisecond" } };
-
-        static string Part(object p) { string s = ToText(p).ToLowerInvariant(), n; return Parts.TryGetValue(s, out n) ? n : s; }
-        static int Months(string p) { return p == "year" ? 12 : p == "quarter" ? 3 : p == "month" ? 1 : 0; }
-        static long Ticks(string p)
+        /// <summary>The date parts the project sends: minute and day.</summary>
+        static long Ticks(object part)
         {
-            return p == "week" ? 7 * TimeSpan.TicksPerDay : p == "hour" ? TimeSpan.TicksPerHour : p == "minute" ? TimeSpan.TicksPerMinute
-                : p == "second" ? TimeSpan.TicksPerSecond : p == "millisecond" ? TimeSpan.TicksPerMillisecond : TimeSpan.TicksPerDay;
+            string p = ToText(part).ToLowerInvariant();
+            if (p == "minute") return TimeSpan.TicksPerMinute;
+            if (p == "day") return TimeSpan.TicksPerDay;
+            throw new SqlErr(155, "'" + p + "' is not a date part the SQL Server stand-in takes (minute, day).");
         }
 
-        /// <summary>CONVERT('type', value[, style]), also what CAST becomes.</summary>
+        /// <summary>CONVERT('type', value[, style]).</summary>
         [SqliteFunction(Name = "CONVERT", Arguments = -1, FuncType = FunctionType.Scalar)]
         class FConvert : TFunc
         {
             protected override object Call(object[] a)
             {
-                string type = ToText(a[0]), s = a[1] as string, f;
+                string type = ToText(a[0]), s = a[1] as string;
                 int style = a.Length > 2 ? Convert.ToInt32(a[2], Inv) : 0;
                 long l;
                 Col c = Col.FromDecl("", type);
@@ -486,7 +426,7 @@ namespace SqlServerStandIn
                     case Tds.GUIDN: return Tds.ToGuid(a[1]).ToString().ToUpperInvariant();
                     case Tds.VARBINARY: return a[1];
                 }
-                string text = s != null && IsDateText(s) && Styles.TryGetValue(style, out f) ? ParseDate(s).ToString(f, Inv) : ToText(a[1]);
+                string text = ToText(a[1]);
                 int max = c.Len < 0 ? int.MaxValue : c.Type == Tds.NVARCHAR ? c.Len / 2 : c.Len;
                 return text.Length > max ? text.Substring(0, max) : text;
             }

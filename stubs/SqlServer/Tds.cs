@@ -1,4 +1,5 @@
-// TDS 7.4 (MS-TDS) for the stand-in: packets, the client's requests, and the tokens of the answers.
+// Part of the SQL Server stand-in (see Program.cs): TDS 7.4 (MS-TDS), its packets, the client's
+// requests, and the tokens of the answers.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -364,11 +365,10 @@ namespace SqlServerStandIn
                             var r = new Rd(m);
                             r.SkipAllHeaders();
                             string sql = r.Rest();
-                            Log("batch: " + sql);
                             engine.Batch(sql, null, this, w, false);
                             break;
                         case 0x03: Rpc(m, w); break;
-                        case 0x07: Log("bulk load: " + m.Length + " bytes"); engine.BulkLoad(new Rd(m), this, w); break;
+                        case 0x07: engine.BulkLoad(new Rd(m), this, w); break;
                         case 0x06: w.Done(0xFD, Tds.DONE_ATTN, 0, 0); break;
                         default:
                             w.Error(40000 + type, "The SQL Server stand-in does not take TDS message type 0x" + type.ToString("X2") + ".");
@@ -379,11 +379,9 @@ namespace SqlServerStandIn
                     if (type == 0x10) packetSize = loginPacketSize;
                 }
             }
-            catch (Exception ex) { Log("connection ended: " + ex.Message); }
+            catch (Exception) { }
             finally { client.Close(); }
         }
-
-        static void Log(string s) { if (Program.Trace) Console.Error.WriteLine(s); }
 
         byte[] Read(out byte type, out byte status)
         {
@@ -440,7 +438,6 @@ namespace SqlServerStandIn
             loginPacketSize = size >= 512 && size <= 32767 ? size : 4096;
             int dbOff = BitConverter.ToUInt16(m, 68), dbLen = BitConverter.ToUInt16(m, 70);
             string db = dbLen > 0 ? Encoding.Unicode.GetString(m, dbOff, 2 * dbLen) : "master";
-            Log("login, database " + db + ", packet size " + loginPacketSize);
             w.EnvChange(1, db, "master");
             w.EnvCollation();
             w.EnvChange(2, "us_english", "");
@@ -471,7 +468,6 @@ namespace SqlServerStandIn
                     }
                 }
                 catch (SqlErr e) { w.Error(e.Number, e.Message); w.Done(0xFE, Tds.DONE_ERROR, 0, 0); return; }
-                Log("rpc " + proc + ": " + string.Join(", ", prms));
                 engine.Proc(proc, prms, this, w);
                 if (r.More) r.U8();   // batch separator
             }

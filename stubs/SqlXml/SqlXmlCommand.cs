@@ -3,13 +3,12 @@
 // (005, IntHelper.cs) calls: SqlXmlCommand(connection string), CommandType = Template, CommandText,
 // CreateParameter() and ExecuteStream().
 //
-// ExecuteStream reads the template (CommandText: a file path, or the template text itself when it
-// starts with '<'), binds the parameters its <sql:header> declares (<sql:param name="x">default</sql:param>;
-// a created parameter named "@x" or "x" gives the value, else the default; created parameters the
-// template does not declare are ignored) as nvarchar SqlClient parameters @x, runs each <sql:query>
-// through System.Data.SqlClient and returns, as a seekable UTF-8 stream, the template's root element
-// with the header dropped and each query replaced by the XML its FOR XML result rows join into.
-// Other nodes of the template are kept.
+// ExecuteStream reads the template (CommandText: a file path), binds the parameters its <sql:header>
+// declares (<sql:param name="x">default</sql:param>; a created parameter named "@x" or "x" gives the
+// value, else the default; created parameters the template does not declare are ignored) as nvarchar
+// SqlClient parameters @x, runs each <sql:query> through System.Data.SqlClient and returns, as a
+// seekable UTF-8 stream, the template's root element with the header dropped and each query replaced
+// by the XML its FOR XML result rows join into. Other nodes of the template are kept.
 //
 // The connection string may be the site's OLE DB one (Provider=SQLOLEDB;Data Source=...;Initial
 // Catalog=...; User ID/Password or Integrated Security=SSPI): Provider and OLE DB-only keys are dropped.
@@ -95,7 +94,6 @@ namespace Microsoft.Data.SqlXml
         string TemplateText()
         {
             string t = CommandText ?? "";
-            if (t.TrimStart().StartsWith("<")) return t;
             if (!File.Exists(t) && Path.DirectorySeparatorChar == '/') t = t.Replace('\\', '/');   // the site builds paths with '\'
             return File.ReadAllText(t);
         }

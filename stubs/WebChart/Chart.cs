@@ -15,7 +15,7 @@ using System.Web.UI.WebControls;
 namespace System.Web.UI.DataVisualization.Charting
 {
     public enum SeriesChartType { Column, Bar }
-    public enum ChartValueType { Auto, Date, String, Int32 }
+    public enum ChartValueType { Date, String, Int32 }
 
     public class Title { public string Name { get; set; } public string Text { get; set; } }
 
