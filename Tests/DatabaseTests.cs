@@ -17,7 +17,7 @@ using Flow = NFC.Tests.ServiceHost.Flow;
 
 namespace NFC.Tests
 {
-    /// <summary>The service keeps flows in the database: the SQL Server stand-in that .ci/run starts on 127.0.0.1:1433.</summary>
+    /// <summary>The service keeps flows in the database: the SQL Server stand-in that Tests/run.sh starts on 127.0.0.1:1433.</summary>
     public class DatabaseTests
     {
         public static string MainDB = "Data Source=127.0.0.1,1433;Initial Catalog=GallalinNFC;User ID=sa;Password=nfc";

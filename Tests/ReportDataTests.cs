@@ -11,7 +11,7 @@ using Flow = NFC.Tests.ServiceHost.Flow;
 namespace NFC.Tests
 {
     /// <summary>
-    /// Issue 10: the report's figures from records the service put into NFRecords (the stand-in on 127.0.0.1:1433):
+    /// The report's figures from records the service put into NFRecords (the stand-in on 127.0.0.1:1433):
     /// the Interface, Application and IP address pages served by xsp4, and the home page's data behind the licence check.
     /// </summary>
     public class ReportDataTests

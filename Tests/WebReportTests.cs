@@ -131,7 +131,7 @@ namespace NFC.Tests
         }
     }
 
-    /// <summary>Issue 9: the report site's pages served by xsp4 on 127.0.0.1.</summary>
+    /// <summary>The report site's pages served by xsp4 on 127.0.0.1.</summary>
     public class WebReportTests
     {
         const string Iface = "Interface.aspx?id_i=127.0.0.1::0::1";

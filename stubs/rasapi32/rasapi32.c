@@ -4,7 +4,7 @@
  * there (CharSet.Auto = 1-byte chars). Nothing is dialled: the phonebook is the file named by
  * the environment variable NFC_RAS_PHONEBOOK (one entry name per line), RasDial of a listed
  * entry marks it connected (RASCS_Connected) until RasHangUp.
- * Build (run by .ci/run; 002's csproj copies the library beside the assemblies):
+ * Build (run by Tests/run.sh; 002's csproj copies the library beside the assemblies):
  *   gcc -shared -fPIC -O2 -Wall -o stubs/rasapi32/librasapi32.so stubs/rasapi32/rasapi32.c
  */
 #include <stdint.h>
