@@ -95,6 +95,8 @@ namespace NFC.Tests
                 Assert.Equal(new object[] { "ssh", 0L, 1000L }, new[] { tables[0].Rows[2].Name, tables[0].Rows[2].Val1, tables[0].Rows[2].Val2 });
                 Assert.Equal(new object[] { "https", "unknown private", 3000L }, new[] { tables[1].Rows[1].Name, tables[1].Rows[1].Val1, tables[1].Rows[1].Val2 });
                 Assert.Equal(2, tables[1].Rows.Count);
+                h.Send(13, 2, Enumerable.Range(0, 10).Select(n => new Flow { DstPort = 40000 + n, In = 5, Out = 5 }).ToArray());
+                Assert.Equal(11, ((dc_DataTables)Dc(c, D.msg_get_interface_tables, "127.0.0.1::00-00-00-0D::5"))[0].Rows.Count);
 
                 dc_Interface i = (dc_Interface)Dc(c, D.msg_get_interface, ifID);
                 Assert.Equal(2.0, i.CacheInfo.CacheTimeSpanSecs);

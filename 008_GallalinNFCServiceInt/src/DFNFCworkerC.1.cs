@@ -519,7 +519,7 @@ namespace Gallalin.NFC.Service.Int
                 }).OrderByDescending(a => a.rAll).ToList();
                 foreach (var x in items.Take(10))
                     table.Rows.Add(new dc_TableRow { Name = x.Key, Val1 = x.rIN, Val2 = x.rAll, Val3 = Math.Round(1000 * 8.0 * x.rAll / 1024.0 / interval, 0) });
-                if (items.Count >= 10)
+                if (items.Count > 10)
                     table.Rows.Add(new dc_TableRow { Name = "All over", Val2 = items.Skip(10).Sum(a => a.rAll) });
                 return table;
             }
