@@ -10,6 +10,7 @@ using Gallalin.PRT.Net;
 using JALNERO.Network.WinRAS;
 using Xunit;
 using M = Gallalin.NFC.Types.GallalinNFCmsgs;
+using static NFC.Tests.ServiceHost;
 using Flow = NFC.Tests.ServiceHost.Flow;
 
 namespace NFC.Tests
@@ -17,22 +18,6 @@ namespace NFC.Tests
     /// <summary>Sensors' alerts reach the subscribers and the log; channels dial up and send e-mail.</summary>
     public class AlertTests
     {
-        static BlockingCollection<object> Subscribe(WPCommC c)
-        {
-            BlockingCollection<object> posts = new BlockingCollection<object>();
-            c.OnReceivePost = o => posts.Add(o);
-            Assert.Equal(M.msg_ok, c.Send(null, Header_DataFormat.Serialize, new object[] { M.msg_subscribe_for_nf }));
-            return posts;
-        }
-
-        static NFCS_ServiceMessage Next(BlockingCollection<object> inPosts, string inText)
-        {
-            object o;
-            while (inPosts.TryTake(out o, 20000))
-                if (o is NFCS_ServiceMessage && ((NFCS_ServiceMessage)o).Message.Contains(inText)) return (NFCS_ServiceMessage)o;
-            throw new Exception("no message " + inText);
-        }
-
         [Fact]
         public void SilenceAndOverloadAlertsReachSubscribersAndTheLog()
         {

@@ -122,26 +122,16 @@ namespace NFC.Tests
             using (ServiceHost h = new ServiceHost(sensors, MainDB.Replace("1433", port.ToString())))
             {
                 WPCommC c = h.Client();
-                BlockingCollection<object> posts = new BlockingCollection<object>();
-                c.OnReceivePost = o => posts.Add(o);
-                Assert.Equal(M.msg_ok, Srlz(c, M.msg_subscribe_for_nf));
+                BlockingCollection<object> posts = Subscribe(c);
                 Assert.Equal(NFC_DBState.state_ok, h.Worker.m_MainDBstate.State);
                 Srlz(c, M.msg_stop_db, "MDB");
-                Assert.Equal("Database MDB is not running: state_off_admin", Next(posts, "Database MDB"));
+                Assert.Equal("Database MDB is not running: state_off_admin", Next(posts, "Database MDB").Message);
                 Srlz(c, M.msg_start_db, "MDB");
-                Assert.Equal("Database MDB is running again", Next(posts, "Database MDB"));
+                Assert.Equal("Database MDB is running again", Next(posts, "Database MDB").Message);
                 standIn.Kill();
                 h.Send(42, 1, new Flow());
-                Assert.Equal("Database MDB is not running: state_off_failed", Next(posts, "Database MDB"));
+                Assert.Equal("Database MDB is not running: state_off_failed", Next(posts, "Database MDB").Message);
             }
-        }
-
-        static string Next(BlockingCollection<object> inPosts, string inText)
-        {
-            object o;
-            while (inPosts.TryTake(out o, 20000))
-                if (o is NFCS_ServiceMessage && ((NFCS_ServiceMessage)o).Message.Contains(inText)) return ((NFCS_ServiceMessage)o).Message;
-            throw new Exception("no message " + inText);
         }
     }
 }

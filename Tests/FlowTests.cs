@@ -23,22 +23,6 @@ namespace NFC.Tests
         static object F(object inObj, string inField) { return inObj.GetType().GetField(inField).GetValue(inObj); }
         static IList Cache(ServiceHost h, string inName) { return (IList)typeof(Gallalin.NFC.Service.Int.DFNFCworkerC).GetField(inName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(h.Worker); }
 
-        static BlockingCollection<object> Subscribe(WPCommC c)
-        {
-            BlockingCollection<object> posts = new BlockingCollection<object>();
-            c.OnReceivePost = o => posts.Add(o);
-            Assert.Equal(M.msg_ok, Srlz(c, M.msg_subscribe_for_nf));
-            return posts;
-        }
-
-        static T Next<T>(BlockingCollection<object> inPosts, Func<T, bool> inWhere)
-        {
-            object o;
-            while (inPosts.TryTake(out o, 20000))
-                if (o is T && inWhere((T)o)) return (T)o;
-            throw new Exception("no " + typeof(T).Name + " posted");
-        }
-
         [Fact]
         public void RecordsAreClassifiedAggregatedShortenedAndCached()
         {
@@ -121,7 +105,7 @@ namespace NFC.Tests
 
                 Assert.Equal(M.msg_ok, Srlz(c, M.msg_channel_set_device_community, other, "public"));
                 Assert.Equal(D.msg_ok, Dc(c, D.msg_update_snmp_info));
-                Next<NFCS_ServiceMessage>(posts, m => m.Message.Contains("SNMP info update successful"));
+                Next(posts, "SNMP info update successful");
                 Assert.Equal(new[] { "nfc-test-host", "NFC test rack" }, ((dc_Devices)Dc(c, D.msg_get_dvcs)).Where(a => a.DeviceID == other).Select(a => new[] { a.SNMPname, a.SNMPlocation }).Single());
 
                 NFC_NFdevice nd = (NFC_NFdevice)Srlz(c, M.msg_get_device, dev);
@@ -142,7 +126,7 @@ namespace NFC.Tests
                 BlockingCollection<object> posts = Subscribe(h.Client());
                 h.Send(15, 1, new Flow());
                 h.Send(15, 5, new Flow());
-                NFCS_ServiceMessage m = Next<NFCS_ServiceMessage>(posts, a => a.Message.Contains("missing"));
+                NFCS_ServiceMessage m = Next(posts, "missing");
                 Assert.Equal(NFCS_ServiceMessageIcon.Warning, m.Icon);
                 Assert.Contains("127.0.0.1::00-00-00-0F", m.Message);
             }

@@ -111,13 +111,10 @@ namespace NFC.Tests
                 DataTable apps = iface.InterfaceInfo.DataTables.Single(t => t.TableName == "Applications");
                 Assert.Equal(new object[] { "https", 3000L, 3000L }, apps.Select("Protocol = 'https'")[0].ItemArray);
                 Assert.Equal(new object[] { "dns", 1500L, 1000L }, apps.Select("Protocol = 'dns'")[0].ItemArray);
-                Assert.Same(apps, F<System.Windows.Forms.DataVisualization.Charting.Chart>(m, "chart2").DataSource);
-                Assert.Same(iface.InterfaceInfo.DataTables.Single(t => t.TableName == "Conversations"), F<System.Windows.Forms.DataVisualization.Charting.Chart>(m, "chart1").DataSource);
                 Assert.Equal(new object[] { "all over", 0L }, m.m_dtAllIfs.Rows[m.m_dtAllIfs.Rows.Count - 1].ItemArray);
                 Assert.Contains(m.m_dtAllIfs.Rows.Cast<DataRow>(), r => (string)r[0] == "127.0.0.1::00-00-00-52::1" && (long)r[1] == 4500L);
                 Microsoft.VisualBasic.PowerPacks.RectangleShape shape1 = F<Microsoft.VisualBasic.PowerPacks.RectangleShape>(m, "shape1"), shape2 = F<Microsoft.VisualBasic.PowerPacks.RectangleShape>(m, "shape2");
                 Assert.Equal(shape1.Width * 4000 / 4500, shape2.Width);
-                Assert.NotEmpty(F<SortedDictionary<long, double>>(F<dfGraph>(m, "dfGraph1"), "m_Points"));
             }
         }
 

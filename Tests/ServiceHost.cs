@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -10,6 +11,7 @@ using Gallalin.PRT.Net;
 using Gallalin.PRT.NFC.Types;
 using GALVONOR.WP;
 using JALNERO.Network.Netflow.Int;
+using Xunit;
 
 namespace NFC.Tests
 {
@@ -83,6 +85,30 @@ namespace NFC.Tests
 
         public static object Srlz(WPCommC c, params object[] inRequest) { return c.Send(null, Header_DataFormat.Serialize, inRequest); }
         public static object Dc(WPCommC c, params object[] inRequest) { return c.Send(null, Header_DataFormat.DataContract, inRequest); }
+
+        /// <summary>Subscribes the client to the service's posts (packets and service messages).</summary>
+        public static BlockingCollection<object> Subscribe(WPCommC c)
+        {
+            BlockingCollection<object> posts = new BlockingCollection<object>();
+            c.OnReceivePost = o => posts.Add(o);
+            Assert.Equal(GallalinNFCmsgs.msg_ok, Srlz(c, GallalinNFCmsgs.msg_subscribe_for_nf));
+            return posts;
+        }
+
+        /// <summary>The next post of type T that matches, each waited for up to 20 s.</summary>
+        public static T Next<T>(BlockingCollection<object> inPosts, Func<T, bool> inWhere)
+        {
+            object o;
+            while (inPosts.TryTake(out o, 20000))
+                if (o is T && inWhere((T)o)) return (T)o;
+            throw new Exception("no " + typeof(T).Name + " posted");
+        }
+
+        /// <summary>The next service message that holds the text.</summary>
+        public static NFCS_ServiceMessage Next(BlockingCollection<object> inPosts, string inText)
+        {
+            return Next<NFCS_ServiceMessage>(inPosts, m => m.Message.Contains(inText));
+        }
 
         /// <summary>Asks both handlers: DataContract (OnGetAnswer) and Serialize (OnGetAnswerSrlz).</summary>
         public static object[] Ask(WPCommC inClient, dc_GallalinNFCmsgs inDc, GallalinNFCmsgs inMsg, params object[] inArgs)

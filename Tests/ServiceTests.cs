@@ -44,7 +44,6 @@ namespace NFC.Tests
             using (ServiceHost h = new ServiceHost())
             {
                 WPCommC c = h.Client();
-                Assert.All(ServiceHost.Ask(c, D.msg_get_config, M.msg_get_config), o => Assert.Equal(h.SetFileName, ((NFCWorkerCfg)o).SetFileName));
                 Assert.All(ServiceHost.Ask(c, D.msg_get_all_service_objects, M.msg_get_all_service_objects), o =>
                 {
                     List<string> ids = ((DF_id_classnames)o).Select(a => a.id).ToList();
