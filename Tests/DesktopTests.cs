@@ -82,6 +82,9 @@ namespace NFC.Tests
                     Assert.Empty(((DFNFCmonitorOpen)d.Item<DFNFCmonitor>().ItemForms.Single()).m_Devices);
                     Assert.StartsWith("Gallalin NFC [127.0.0.1]: ", d.UI(() => d.Client.TNode.Text));
                     Assert.Empty(d.Item<DFNFCdevices>().Items);
+                    d.Client.SetSettings("nfc_client", "password", dfHelper.PckString("adm1n", typeof(dfWPlace).ToString(), d.Client));
+                    d.UI(() => d.Client.OnRefresh());
+                    Assert.Equal("Gallalin NFC [127.0.0.1]", d.UI(() => d.Client.TNode.Text));
                 }
             }
         }

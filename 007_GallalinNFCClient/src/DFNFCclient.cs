@@ -37,16 +37,17 @@ namespace Gallalin.NFC.Client
         }
 
         /// <summary>
-        /// Reconnects with the saved settings and rebuilds the children.
+        /// Reconnects with the saved settings and rebuilds the children (read first: a monitor
+        /// form that closes with its child saves the client's settings).
         /// </summary>
         public override bool OnRefresh()
         {
-            base.OnRefresh();
             m_WPComm.Disconnect();
             m_WPComm.server = GetSettings("nfc_client", "server", "localhost");
             m_WPComm.server_port = Convert.ToInt32(GetSettings("nfc_client", "port", "8100"));
             m_WPComm.user = GetSettings("nfc_client", "user", "admin");
             m_WPComm.password = dfHelper.UnpString(GetSettings("nfc_client", "password", ""), typeof(dfWPlace).ToString(), this);
+            base.OnRefresh();
 
             DFNFCmonitor monitor = new DFNFCmonitor();
             monitor.Init(this, TNode.Nodes.Add(""));
