@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # The README's test command: builds the solution, starts what the tests talk to on this machine
 # (snmpd and the SQL Server stand-in on loopback, a CUPS queue, the rasapi32 stand-in) and runs all
-# tests under Xvfb, then prints "N passed, N failed".
+# tests under Xvfb, then prints "N passed, N failed". Arguments go to dotnet test (e.g. --filter NAME).
 set -euo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
@@ -29,7 +29,7 @@ for i in $(seq 150); do [ -s /tmp/nfc-xvfb.display ] && break; sleep 0.2; done
 export DISPLAY=":$(cat /tmp/nfc-xvfb.display)"
 echo "Xvfb on display $DISPLAY"
 rc=0
-dotnet test NetflowCollector.slnx --no-build 2>&1 | tee /tmp/nfc-test.log || rc=$?
+dotnet test NetflowCollector.slnx --no-build "$@" 2>&1 | tee /tmp/nfc-test.log || rc=$?
 grep -E "(Passed|Failed)! " /tmp/nfc-test.log | sed -E 's/.*Failed: +([0-9]+), Passed: +([0-9]+).*/\2 passed, \1 failed/'
 [ "$rc" = 0 ] || { echo "Xvfb's log:"; tail -20 /tmp/nfc-xvfb.log; }
 exit "$rc"
