@@ -1,10 +1,13 @@
 using System;
 using System.Drawing.Printing;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using DF307c;
 using Gallalin.NFC.Client;
 using GALVONOR.WP;
+using GALVONOR.WP.WPComm;
 using Xunit;
 using Flow = NFC.Tests.ServiceHost.Flow;
 
@@ -87,6 +90,22 @@ namespace NFC.Tests
                     Assert.Equal("Gallalin NFC [127.0.0.1]", d.UI(() => d.Client.TNode.Text));
                 }
             }
+        }
+
+        [Fact]
+        public void TheUdpLinkAnswersARequestWithItsLogin()
+        {
+            dfWPComm srv = new dfWPComm();
+            using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                srv.m_LocalPort = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            srv.OnGetAnswer = (objs, e, user, password) => user + ":" + password + ":" + objs[0] + ":" + objs[1];
+            srv.Listen();
+            try
+            {
+                dfWPComm cli = new dfWPComm { m_user = "admin", m_password = "s3cret" };
+                Assert.Equal("admin:s3cret:msg:5", cli.Send("127.0.0.1", srv.m_LocalPort, new object[] { "msg", 5 }));
+            }
+            finally { srv.StopListen(); }
         }
     }
 }

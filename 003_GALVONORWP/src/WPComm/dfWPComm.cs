@@ -5,6 +5,9 @@ using System;
 
 using System.IO;
 
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace GALVONOR.WP.WPComm
@@ -38,6 +41,22 @@ namespace GALVONOR.WP.WPComm
 
     public delegate object OnGetAnswerEvent(object[] objs, IPEndPoint e, string user, string password);
 
+    /// <summary>
+    /// Reads only the known types (primitives, strings and their arrays need none); any other is refused.
+    /// </summary>
+    class dfWPcommBinder : SerializationBinder
+    {
+        public List<Type> KnownTypes;
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type t = KnownTypes.Find(k => k.FullName == typeName && k.Assembly.GetName().Name == new AssemblyName(assemblyName).Name);
+            if (t == null)
+                throw new SerializationException("Unknown type " + typeName);
+            return t;
+        }
+    }
+
     public class dfWPComm
     {
         public int m_LocalPort = 8100;
@@ -53,6 +72,8 @@ namespace GALVONOR.WP.WPComm
         public bool m_LocalPortFixed = false;
 
         public OnGetAnswerEvent OnGetAnswer;
+        // the link's own types; its users add the types their data objects carry
+        public List<Type> KnownTypes = new List<Type> { typeof(dfWPcommTransportObj), typeof(dfWPcommTransportObjType), typeof(Guid) };
         private UdpState last_s = new UdpState();
         private bool m_Closing = false;
 
@@ -73,9 +94,10 @@ namespace GALVONOR.WP.WPComm
                     s.e = LPort;
                     s.u = Udp;
 
-                    Udp.BeginReceive(new AsyncCallback(ReceiveCallback), s);
+                    // started before the first datagram can reach ReceiveCallback
                     m_Started = true;
                     last_s = s;
+                    Udp.BeginReceive(new AsyncCallback(ReceiveCallback), s);
                 }
                 catch
                 {
@@ -118,6 +140,7 @@ namespace GALVONOR.WP.WPComm
                 EndPoint ep = BAddr;
 
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new dfWPcommBinder { KnownTypes = KnownTypes };
 
                 dfWPcommTransportObj data = new dfWPcommTransportObj();
                 System.Guid cGuid = data.ConvID;
@@ -134,7 +157,8 @@ namespace GALVONOR.WP.WPComm
                 byte[] InBuff = new byte[m_BuffSize];
                 Udp.SendTo(buff, buff.Length, SocketFlags.None, BAddr);
                 int BytesReceived = Udp.ReceiveFrom(InBuff, ref ep);
-                if (BytesReceived > 0)
+                // only a reply from the address asked is read
+                if (BytesReceived > 0 && BAddr.Equals(ep))
                 {
                     MemoryStream inStream = new MemoryStream(InBuff);
                     try
@@ -207,7 +231,8 @@ namespace GALVONOR.WP.WPComm
             }
             catch (Exception)
             {
-                return;
+                // a failed receive (e.g. an unreachable port reported for an earlier reply) still arms the next one below
+                receiveBytes = new byte[0];
             }
 
             if (receiveBytes.Length > 0)
@@ -216,6 +241,7 @@ namespace GALVONOR.WP.WPComm
                 try
                 {
                     BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new dfWPcommBinder { KnownTypes = KnownTypes };
                     dfWPcommTransportObj iData = (dfWPcommTransportObj)bf.Deserialize(stream);
                     switch (iData.DataType)
                     {
