@@ -3,6 +3,7 @@ using System.Drawing.Printing;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using DF307c;
 using Gallalin.NFC.Client;
@@ -90,6 +91,27 @@ namespace NFC.Tests
                     Assert.Equal("Gallalin NFC [127.0.0.1]", d.UI(() => d.Client.TNode.Text));
                 }
             }
+        }
+
+        /// <summary>A form that stays open, as one whose user cancels the close.</summary>
+        public class StayingForm : dfItemForm
+        {
+            public override bool dfOnCloseQuery() { return false; }
+        }
+
+        [Fact]
+        public void DeletingStopsAtAChildWhoseFormStaysOpen()
+        {
+            dfWPlace wp = new dfWPlace();
+            wp.WPlace = wp;
+            dfItem folder = new dfItem(), child = new dfItem();
+            folder.Init(wp);
+            child.Init(folder);
+            child.ItemForms.Add(new StayingForm());
+            Task delete = Task.Run(() => folder.OnDelete());
+            Assert.True(delete.Wait(10000));
+            Assert.Same(folder, wp.Items.Single());
+            Assert.Same(child, folder.Items.Single());
         }
 
         [Fact]

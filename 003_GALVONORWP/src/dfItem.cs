@@ -116,8 +116,9 @@ namespace GALVONOR.WP
 		public virtual void OnDelete(){
 			CleanUpChildren();
 			// FormClose removes the form from ItemForms on success, so the count shrinks. If any
-			// form refuses to close, deletion stops and the node, list item and parent link stay
-			// in place.
+			// form, or a child's, refuses to close, deletion stops and the node, list item and
+			// parent link stay in place.
+			if(Items.Count>0) return;
 			while(ItemForms.Count>0){
 				if(!FormClose(ItemForms[ItemForms.Count-1])) return;
 			}
@@ -128,10 +129,12 @@ namespace GALVONOR.WP
 		}
 		
 		public virtual void CleanUpChildren(){
-			// Always takes index 0 because each child's OnDelete removes it from this list. An
-			// override that leaves the child in Items keeps this loop running.
+			// Always takes index 0 because each child's OnDelete removes it from this list; a child
+			// that stays (a form of it refused to close) stops the loop.
 			while(Items.Count>0){
-				Items[0].OnDelete();
+				dfItem child = Items[0];
+				child.OnDelete();
+				if(Items.Count>0 && Items[0]==child) return;
 			}
 		}
 		
