@@ -99,6 +99,14 @@ namespace NFC.Tests
         }
 
         [Fact]
+        public void AGridRowShowsANullValueAsAnEmptyCell()
+        {
+            dfExpGrid grid = new dfExpGrid();
+            dfExpGridItem row = grid.Items.Add(null, new object[] { "eth0", null, "up" }, null, "interface", "eth0");
+            Assert.Equal(new object[] { "eth0", "", "up" }, new[] { 1, 2, 3 }.Select(i => row.HeaderRow.Cells[i].Value).ToArray());
+        }
+
+        [Fact]
         public void RecalculationUpdatesTablesChartsBarAndGraph()
         {
             using (ServiceHost s = new ServiceHost())

@@ -51,8 +51,8 @@ namespace GALVONOR.WP.Controls
 							N.HeaderText = "Column" + (Index).ToString();
 							HeaderRow.DataGridView.Columns.Add(N);
 						}
-						// A null value throws here.
-						HeaderRow.Cells[Index].Value = V.ToString();
+						// A null value shows as an empty cell.
+						HeaderRow.Cells[Index].Value = Convert.ToString(V);
 						Index++;
 					}
 				}
