@@ -7,6 +7,7 @@ using System.Drawing;
 using Microsoft.Reporting.WinForms;
 using System.Drawing.Printing;
 using System.Drawing.Imaging;
+using System.Globalization;
 
 using System.Reflection;
 using System.Windows.Forms;
@@ -53,15 +54,16 @@ namespace GALVONOR.WP
             string deviceInfo =
               "<DeviceInfo>" +
               "  <OutputFormat>EMF</OutputFormat>" +
-              "  <PageWidth>" + 100 * repPageSetup.PaperSize.Width + "in</PageWidth>" +
-              "  <PageHeight>" + 100 * repPageSetup.PaperSize.Height + "in</PageHeight>" +
-              "  <MarginTop>" + 100 * repPageSetup.Margins.Top + "in</MarginTop>" +
-              "  <MarginLeft>" + 100 * repPageSetup.Margins.Left + "in</MarginLeft>" +
-              "  <MarginRight>" + 100 * repPageSetup.Margins.Right + "in</MarginRight>" +
-              "  <MarginBottom>" + 100 * repPageSetup.Margins.Bottom + "in</MarginBottom>" +
+              "  <PageWidth>" + (repPageSetup.PaperSize.Width / 100.0).ToString(CultureInfo.InvariantCulture) + "in</PageWidth>" +
+              "  <PageHeight>" + (repPageSetup.PaperSize.Height / 100.0).ToString(CultureInfo.InvariantCulture) + "in</PageHeight>" +
+              "  <MarginTop>" + (repPageSetup.Margins.Top / 100.0).ToString(CultureInfo.InvariantCulture) + "in</MarginTop>" +
+              "  <MarginLeft>" + (repPageSetup.Margins.Left / 100.0).ToString(CultureInfo.InvariantCulture) + "in</MarginLeft>" +
+              "  <MarginRight>" + (repPageSetup.Margins.Right / 100.0).ToString(CultureInfo.InvariantCulture) + "in</MarginRight>" +
+              "  <MarginBottom>" + (repPageSetup.Margins.Bottom / 100.0).ToString(CultureInfo.InvariantCulture) + "in</MarginBottom>" +
               "</DeviceInfo>";
 
             //Clean up from any previous use.
+            Dispose();
             m_streams = new List<Stream>();
 
             //Create the report streams
@@ -79,8 +81,8 @@ namespace GALVONOR.WP
         //----------------------------------------------------
         private void PrintPage(object sender, PrintPageEventArgs ev)
         {
-            Metafile pageImage = new Metafile(m_streams[m_currentPageIndex]);
-            ev.Graphics.DrawImage(pageImage, ev.PageBounds);
+            using (Metafile pageImage = new Metafile(m_streams[m_currentPageIndex]))
+                ev.Graphics.DrawImage(pageImage, ev.PageBounds);
             m_currentPageIndex++;
             ev.HasMorePages = (m_currentPageIndex < m_streams.Count);
         }
@@ -135,15 +137,16 @@ namespace GALVONOR.WP
             string deviceInfo =
               "<DeviceInfo>" +
               "  <OutputFormat>EMF</OutputFormat>" +
-              "  <PageWidth>" + 100 * repPageSetup.PaperSize.Width + "in</PageWidth>" +
-              "  <PageHeight>" + 100 * repPageSetup.PaperSize.Height + "in</PageHeight>" +
-              "  <MarginTop>" + 100 * repPageSetup.Margins.Top + "in</MarginTop>" +
-              "  <MarginLeft>" + 100 * repPageSetup.Margins.Left + "in</MarginLeft>" +
-              "  <MarginRight>" + 100 * repPageSetup.Margins.Right + "in</MarginRight>" +
-              "  <MarginBottom>" + 100 * repPageSetup.Margins.Bottom + "in</MarginBottom>" +
+              "  <PageWidth>" + (repPageSetup.PaperSize.Width / 100.0).ToString(CultureInfo.InvariantCulture) + "in</PageWidth>" +
+              "  <PageHeight>" + (repPageSetup.PaperSize.Height / 100.0).ToString(CultureInfo.InvariantCulture) + "in</PageHeight>" +
+              "  <MarginTop>" + (repPageSetup.Margins.Top / 100.0).ToString(CultureInfo.InvariantCulture) + "in</MarginTop>" +
+              "  <MarginLeft>" + (repPageSetup.Margins.Left / 100.0).ToString(CultureInfo.InvariantCulture) + "in</MarginLeft>" +
+              "  <MarginRight>" + (repPageSetup.Margins.Right / 100.0).ToString(CultureInfo.InvariantCulture) + "in</MarginRight>" +
+              "  <MarginBottom>" + (repPageSetup.Margins.Bottom / 100.0).ToString(CultureInfo.InvariantCulture) + "in</MarginBottom>" +
               "</DeviceInfo>";
 
             // Clean up from any previous use.
+            Dispose();
             m_streams = new List<Stream>();
 
             // Create the report streams
@@ -155,9 +158,9 @@ namespace GALVONOR.WP
             if (inFormat == "PDF")
                 inReport.Render(inFormat, deviceInfo, CreateStreamFile, out warnings); // "Excel" "Word" "PDF"
 
-            // Set up to print the report
+            // Close the file, so it is complete and free for other use
             foreach (Stream stream in m_streams)
-                stream.Position = 0;
+                stream.Close();
         }
 
         public void PrintLocalReport(LocalReport inReport, PrinterSettings inPrinterSettings)
