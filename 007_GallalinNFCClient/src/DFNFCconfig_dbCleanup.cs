@@ -56,9 +56,11 @@ namespace Gallalin.NFC.Client
                         ImgIndx = 12;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // Image 14 marks a failed read, and the state shows the exception message.
                 ImgIndx = 14;
+                State = ex.Message;
             }
         }
         public override bool Edit()
@@ -67,8 +69,10 @@ namespace Gallalin.NFC.Client
             {
                 f.Text = "DB cleanup";
                 // The dialog is filled from a fresh read, not from the cached fields; a null reply
-                // throws at the next line.
+                // edits nothing.
                 NFCdbCleanup s = (NFCdbCleanup)m_WPComm.Send(null, Header_DataFormat.jsonNewSerializerBytesCompress, GallalinNFCmsgs.serverRead_serverDbCleanup);
+                if (s == null)
+                    return false;
                 f.checkBox1.Checked = s.Enabled;
                 f.numericUpDown1.Value = s.Length;
                 if (f.ShowDialog() == DialogResult.OK)

@@ -187,16 +187,17 @@ namespace Gallalin.NFC.Client
 					string adminOper = "Admin:" + (iface.InterfaceInfo.SNMPAdminStatus == "1" ? "Up" : iface.InterfaceInfo.SNMPAdminStatus == "2" ? "Down" : "Unknown") +
 					"; Oper:" + (iface.InterfaceInfo.SNMPOperStatus == "1" ? "Up" : iface.InterfaceInfo.SNMPOperStatus == "2" ? "Down" : "Unknown");
 					string ipAddr = iface.InterfaceInfo.IPs.Count() > 0 ? iface.InterfaceInfo.IPs[0].ip : "";
+					string linkSpeed = "";
 					try
 					{
 					if(Convert.ToInt32(iface.InterfaceInfo.SNMPlinkSpeed) > 1000000)
-					    { string.Concat(Convert.ToString(Convert.ToInt32(iface.InterfaceInfo.SNMPlinkSpeed) / 1000000), " Mb");}
+					    { linkSpeed = string.Concat(Convert.ToString(Convert.ToInt32(iface.InterfaceInfo.SNMPlinkSpeed) / 1000000), " Mb");}
 					else
-					    {Convert.ToString(Convert.ToInt32(iface.InterfaceInfo.SNMPlinkSpeed));}
+					    {linkSpeed = Convert.ToString(Convert.ToInt32(iface.InterfaceInfo.SNMPlinkSpeed));}
 					}
 					catch (Exception) {}
 					
-					var b = dfExpGrid1.Items.Add(a, new object[] { iface.InterfaceInfo.InterfaceID, iface.InterfaceInfo.SNMPname, iface.InterfaceInfo.InterfaceDesc, ipAddr, adminOper }, iface, "interface", iface.InterfaceInfo.InterfaceID);
+					var b = dfExpGrid1.Items.Add(a, new object[] { iface.InterfaceInfo.InterfaceID, iface.InterfaceInfo.SNMPname, iface.InterfaceInfo.InterfaceDesc, ipAddr, adminOper, linkSpeed }, iface, "interface", iface.InterfaceInfo.InterfaceID);
 					b.HeaderRow.DefaultCellStyle = dfExpGrid1._CellStyle_Group2;
 					b.ImageIndex = iface.SuspendRecalc ? 11 : 1;
 					// A Down admin or oper status (code "2") overrides the paused or normal icon.
@@ -447,6 +448,7 @@ namespace Gallalin.NFC.Client
 				foreach (ToolStripMenuItem a in mi_TimeWindow.DropDownItems)
 				{
 					a.Checked = (string)a.Tag == m_Devices.m_TTL.ToString();
+					a.Click -= new EventHandler(mi_TimeWindowClick);
 					a.Click += new EventHandler(mi_TimeWindowClick);
 				}
 			}
@@ -455,6 +457,7 @@ namespace Gallalin.NFC.Client
 				foreach (ToolStripMenuItem a in mi_Bandwidth.DropDownItems)
 				{
 					a.Checked = (string)a.Tag == m_Devices.m_Bandwidth.ToString();
+					a.Click -= new EventHandler(mi_BandwidthClick);
 					a.Click += new EventHandler(mi_BandwidthClick);
 				}
 			}
