@@ -180,6 +180,8 @@ namespace NFC.Tests
                 Assert.Contains("btnGetTrial", b.Async(W.U, W.P + "Menu3", "3"));
                 Assert.Equal("You are not logged on. License not updated.", W.Text(b.Async(W.U, W.P + "btnGetTrial", null), "txtLicResult"));
                 Assert.Equal("You are not logged on. License not updated.", W.Text(b.Async(W.U, W.P + "btnActivate", null), "txtLicResult"));
+                b.Async(W.U, W.P + "Menu3", "1");
+                Assert.Equal("You are not logged on. Changes not saved.", W.Text(b.Async(W.U, W.P + "Button1", null, W.P + "txtServer", "127.0.0.1,1433", W.P + "txtUser", "sa", W.P + "txtDB", "GallalinNFC"), "LabelMsg"));
                 Assert.Contains("btnLogin", b.Async(W.U, W.P + "Menu3", "0"));
                 Assert.Contains("value=\"admin\"", b.Async(W.U, W.P + "btnLogin", null, W.P + "txtLogin", "admin", W.P + "txtPassword", ""));
                 Assert.Contains("txtNewPwd1", b.Async(W.U, W.P + "Menu3", "2"));
@@ -193,6 +195,8 @@ namespace NFC.Tests
                 b = new Browser(s.Url);
                 b.Get(Iface);
                 Assert.Equal(s.Url + Iface, b.Url);
+                b.Get("Settings.aspx");
+                Assert.DoesNotContain("127.0.0.1,1433", b.Async(W.U, W.P + "Menu3", "1"));
             }
         }
 

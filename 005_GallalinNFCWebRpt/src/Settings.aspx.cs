@@ -78,19 +78,22 @@ namespace Gallalin.NFC.WebRpt
                         txtLoggedAs.Text = Session["LoggedUser"].ToString();
                     }
                     
-                    // update database data
-                    System.Data.Common.DbConnectionStringBuilder csb = new System.Data.Common.DbConnectionStringBuilder();
-                    csb.ConnectionString = IntHelper.GetConnectionString();
-                    txtServer.Text = csb["Data source"].ToString();
-                    txtDB.Text = csb["Initial Catalog"].ToString();
-                    if(csb.ContainsKey("Integrated Security") && csb["Integrated Security"].ToString() == "SSPI")
+                    // update database data (for a logged user only)
+                    if (Session["LoggedUser"] != null && Session["LoggedUser"].ToString() != "")
                     {
-                        cbxSSPI.Checked = true;
-                    }
-                    else
-                    {
-                        txtUser.Text = csb["User ID"].ToString();
-                        txtPwd.Text = csb["Password"].ToString();
+                        System.Data.Common.DbConnectionStringBuilder csb = new System.Data.Common.DbConnectionStringBuilder();
+                        csb.ConnectionString = IntHelper.GetConnectionString();
+                        txtServer.Text = csb["Data source"].ToString();
+                        txtDB.Text = csb["Initial Catalog"].ToString();
+                        if(csb.ContainsKey("Integrated Security") && csb["Integrated Security"].ToString() == "SSPI")
+                        {
+                            cbxSSPI.Checked = true;
+                        }
+                        else
+                        {
+                            txtUser.Text = csb["User ID"].ToString();
+                            txtPwd.Text = csb["Password"].ToString();
+                        }
                     }
                 }
             }
@@ -106,6 +109,11 @@ namespace Gallalin.NFC.WebRpt
             {
 
 
+                if (Session["LoggedUser"] == null || Session["LoggedUser"].ToString() == "")
+                {
+                    throw new Exception("You are not logged on. Changes not saved.");
+                }
+
                 string csString = GetNewString();
 
                 OleDbConnection cn = new OleDbConnection();
@@ -113,11 +121,6 @@ namespace Gallalin.NFC.WebRpt
                 cn.Open();
                 cn.Close();
                 LabelMsg.Text = "Connection succsessful.";
-
-                if (Session["LoggedUser"] == null || Session["LoggedUser"].ToString() == "")
-                {
-                    throw new Exception("You are not logged on. Changes not saved.");
-                }
 
                 LabelMsg.Text = IntHelper.SaveConnectionString(csString);
                 Session["ConnectionString"] = csString;
