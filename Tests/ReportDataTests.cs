@@ -18,6 +18,8 @@ namespace NFC.Tests
     {
         const uint KB = 1024;
         static readonly string Day = DateTime.Today.ToShortDateString();
+        /// <summary>The OLE DB string Settings saves (as its GetNewString builds it), for the data behind the pages.</summary>
+        const string Cn = "Provider=SQLOLEDB;Data Source=127.0.0.1,1433;User ID=sa;Password=x;Initial Catalog=GallalinNFC;persist security info=False";
 
         static string Dev(uint inEngineID) { return "127.0.0.1::00-00-00-" + inEngineID.ToString("X2"); }
 
@@ -115,6 +117,7 @@ namespace NFC.Tests
 
                 h = b.Async(W.P + "upResult4", W.P + "Chart4", day);
                 Assert.Equal(new[] { "ssh =901 kbit/sec", "smtp =279 kbit/sec", "ftp =139 kbit/sec", "ssh =901 kbit/sec", "smtp =279 kbit/sec", "ftp =139 kbit/sec" }, Points(h, "Chart4"));
+                Assert.Equal(new[] { "ssh|901|901", "smtp|279|279", "ftp|139|139" }, IntData.GetBWDaily(Cn, day, day, id).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
                 Assert.Equal(new[] { Day + " =8 MB", Day + " =1 MB" }, Points(b.Async(W.P + "upResult4", W.P + "LinkButton3", ""), "Chart4"));
             }
         }
@@ -200,7 +203,7 @@ namespace NFC.Tests
             // with the session's values: the OLE DB string Settings saves (as its GetNewString builds it) and SD = ED = today
             Gallalin.NFC.Types.NFCWorkerCfg cfg = IntHelper.GetConfig();
             Assert.True(cfg.TimeLimited && cfg.BestBefore <= DateTime.Now.Date);
-            string cn = "Provider=SQLOLEDB;Data Source=127.0.0.1,1433;User ID=sa;Password=x;Initial Catalog=GallalinNFC;persist security info=False", sd = DateTime.Today.ToString(), dev = Dev(0x66);
+            string cn = Cn, sd = DateTime.Today.ToString(), dev = Dev(0x66);
 
             string list = IntData.GetDeviceList_string(cn, sd, sd);
             string[] rows = Rows(list);

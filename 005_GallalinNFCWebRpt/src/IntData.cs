@@ -270,7 +270,7 @@ namespace Gallalin.NFC.WebRpt
             // Here it is "src".
             return IntHelper.GetSqlXmlAsDataTable(AppDomain.CurrentDomain.BaseDirectory + "\\Res\\i_BWbyDate.xml",
                 new IntHelper.dfPrm[] {
-                        new IntHelper.dfPrm("Interface", inInterface),
+                        new IntHelper.dfPrm("InterfaceID", inInterface),
                         new IntHelper.dfPrm("SD", dates.sqlSD),
                         new IntHelper.dfPrm("ED", dates.sqlED),
                         new IntHelper.dfPrm("SDdsp", dates.sqlSDdsp),
