@@ -66,21 +66,23 @@ namespace Gallalin.NFC.WebRpt
             DataTable myDataTable = new DataTable(inTableName);
             try
             {
-                OleDbConnection myCon = new OleDbConnection(inConnectionString);
-                myCon.Open();
-                OleDbDataAdapter myAdp = new OleDbDataAdapter("", myCon);
-                myAdp.SelectCommand.CommandType = CommandType.Text;
-                myAdp.SelectCommand.CommandText = File.ReadAllText(inSQLFileName);
-                foreach (dfPrm prm in prms)
+                using (OleDbConnection myCon = new OleDbConnection(inConnectionString))
                 {
-                    OleDbParameter p = myAdp.SelectCommand.CreateParameter();
-                    p.ParameterName = prm.PrmName;
-                    p.Value = prm.PrmValue;
-                    myAdp.SelectCommand.Parameters.Add(p);
+                    myCon.Open();
+                    OleDbDataAdapter myAdp = new OleDbDataAdapter("", myCon);
+                    myAdp.SelectCommand.CommandType = CommandType.Text;
+                    myAdp.SelectCommand.CommandText = File.ReadAllText(inSQLFileName);
+                    foreach (dfPrm prm in prms)
+                    {
+                        OleDbParameter p = myAdp.SelectCommand.CreateParameter();
+                        p.ParameterName = prm.PrmName;
+                        p.Value = prm.PrmValue;
+                        myAdp.SelectCommand.Parameters.Add(p);
+                    }
+                    using (OleDbDataReader myReader = myAdp.SelectCommand.ExecuteReader())
+                        myDataTable.Load(myReader);
+                    return myDataTable;
                 }
-                OleDbDataReader myReader = myAdp.SelectCommand.ExecuteReader();
-                myDataTable.Load(myReader);
-                return myDataTable;
             }
             catch (Exception ex)
             {
