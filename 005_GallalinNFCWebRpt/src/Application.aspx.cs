@@ -61,8 +61,10 @@ namespace Gallalin.NFC.WebRpt
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Label1.Text = ex.Message;
+                upResult.Update();
             }
 
         }

@@ -110,8 +110,12 @@ namespace Gallalin.NFC.WebRpt
                     return;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Label1.Text = ex.Message;
+                Label2.Text = "";
+                Label3.Text = "";
+                Label4.Text = "";
             }
             finally
             {

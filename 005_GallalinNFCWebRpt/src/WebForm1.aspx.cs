@@ -64,7 +64,11 @@ namespace Gallalin.NFC.WebRpt
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Label1.Text = ex.Message;
+                upResult.Update();
+            }
             finally
             { }
         }

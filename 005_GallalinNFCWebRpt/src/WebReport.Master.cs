@@ -46,7 +46,7 @@ namespace Gallalin.NFC.WebRpt
         protected void UpdateDateRangePanel()
         {
             Menu2.Items[0].Text = Session["DateRangeText"].ToString();
-            if (Session["DateRangeText"] == "Today")
+            if (Session["DateRangeText"].ToString() == "Today")
                 Label1.InnerHtml = DateTime.Parse(Session["SD"].ToString()).Date.ToLongDateString();
             else
                 Label1.InnerHtml = DateTime.Parse(Session["SD"].ToString()).Date.ToLongDateString() + " - " + DateTime.Parse(Session["ED"].ToString()).Date.ToLongDateString();
