@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using Gallalin.Net;
 using Gallalin.NFC.Types;
 using Gallalin.PRT.Net;
@@ -94,6 +95,36 @@ namespace NFC.Tests
             {
                 Assert.Equal("Login failed", Assert.Throws<Exception>(() => cli.Connect()).Message);
                 Assert.Empty(srv.RemoteConnections);
+            }
+            finally
+            {
+                srv.StopListen();
+            }
+        }
+
+        [Serializable]
+        public class Note
+        {
+            public static int Read;
+            [OnDeserialized]
+            void Count(StreamingContext c) { Read++; }
+        }
+
+        [Fact]
+        public void BinaryRequestBeforeLoginIsNotReadAndEndsTheConnection()
+        {
+            WPCommS srv = StartServer();
+            try
+            {
+                using (var raw = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+                {
+                    raw.ReceiveTimeout = 10000;
+                    raw.Connect("127.0.0.1", srv.LocalPort);
+                    raw.Send(srv.BuildDataPacket(Header_Type.Ask, Header_DataFormat.Serialize, Guid.NewGuid(),
+                        new object[] { GallalinNFCmsgs.msg_get_config, new Note() }));
+                    Assert.Equal(0, raw.Receive(new byte[24]));
+                }
+                Assert.Equal(0, Note.Read);
             }
             finally
             {

@@ -174,11 +174,14 @@ namespace Gallalin.Net
 
         private StateObject GetAnswerStateObject(Socket inSocket, byte[] Data)
         {
-            DataPacket dp = ParseDataPacket(inSocket, Data);
+            WPCommRemoteConnection rc;
+            lock (RemoteConnections) rc = RemoteConnections.FirstOrDefault(a => a.socket == inSocket);
+            // BinaryFormatter reads only a logged-in connection's packets
+            DataPacket dp = rc != null || Data[1] != (byte)Header_DataFormat.Serialize ? ParseDataPacket(inSocket, Data) : null;
 
             if (dp == null)
             {
-                if (RemoteConnections.FirstOrDefault(a => a.socket == inSocket && a.auth.Authenticated > 0) == null)
+                if (rc == null)
                     inSocket.Close();
                 return null;
             }
@@ -221,7 +224,7 @@ namespace Gallalin.Net
                     {
 
                         object rslt = null;
-                        rslt = OnGetAnswer(dp.Data, RemoteConnections.FirstOrDefault(a => a.socket == inSocket).auth);
+                        rslt = OnGetAnswer(dp.Data, rc.auth);
                         state.buffer = BuildDataPacket(Header_Type.Answer, dp.Format, dp.id, rslt);
                         state.Size = state.buffer.Length;
                     }
@@ -230,7 +233,7 @@ namespace Gallalin.Net
                     {
 
                         object rslt = null;
-                        rslt = OnGetAnswerSrlz(dp.Data, RemoteConnections.FirstOrDefault(a => a.socket == inSocket).auth);
+                        rslt = OnGetAnswerSrlz(dp.Data, rc.auth);
 
                         state.buffer = BuildDataPacket(Header_Type.Answer, dp.Format, dp.id, rslt);
                         state.Size = state.buffer.Length;
