@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization;
+using System.Threading;
+using System.Threading.Tasks;
 using Gallalin.Net;
 using Gallalin.NFC.Types;
 using Gallalin.PRT.Net;
@@ -128,6 +130,27 @@ namespace NFC.Tests
             }
             finally
             {
+                srv.StopListen();
+            }
+        }
+
+        [Fact]
+        public void FailedRequestEndsTheConnection()
+        {
+            WPCommS srv = StartServer();
+            srv.OnGetAnswerSrlz = (obj, ao) => { throw new InvalidOperationException("handler failed"); };
+            WPCommC cli = NewClient(srv, "s3cret");
+            try
+            {
+                cli.Connect();
+                Task.Run(() => cli.Send(null, Header_DataFormat.Serialize, new object[] { GallalinNFCmsgs.msg_get_config }));
+                for (int i = 0; i < 50 && cli.Connected; i++)
+                    Thread.Sleep(100);
+                Assert.False(cli.Connected);
+            }
+            finally
+            {
+                cli.Disconnect();
                 srv.StopListen();
             }
         }

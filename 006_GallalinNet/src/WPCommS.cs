@@ -168,6 +168,7 @@ namespace Gallalin.Net
 
             catch (Exception)
             {
+                ((StateObject)ar.AsyncState).workSocket.Close();     // a frame not read or answered ends the connection
             }
         }
 
