@@ -196,6 +196,7 @@ namespace Gallalin.Net
                 if (dp.Data.GetType() == typeof(AuthObject))
                 {
                     AuthObject ao = (AuthObject)dp.Data;
+                    ao.Authenticated = 0;
 
                     if (ao.Step == 0)
                         ao.Hash = WPCommZ.PckString(GetNewString(), m_AuthVersion, m_AuthCString);
