@@ -126,9 +126,12 @@ namespace Gallalin.Net
                 }
                 catch (Exception)
                 {
-                    if (OnClientDisconnected != null)
-                        OnClientDisconnected(RemoteConnections.FirstOrDefault(a => a.socket == client));
-                    RemoteConnections.RemoveAll(a => a.socket == client);
+                    lock (RemoteConnections)
+                    {
+                        if (OnClientDisconnected != null)
+                            OnClientDisconnected(RemoteConnections.FirstOrDefault(a => a.socket == client));
+                        RemoteConnections.RemoveAll(a => a.socket == client);
+                    }
                     client.Disconnect(false);
                     client.Close();
                     return;
@@ -213,7 +216,7 @@ namespace Gallalin.Net
 
                     if (ao.Authenticated > 0)
                     {
-                        RemoteConnections.Add(new WPCommRemoteConnection(inSocket, ao));
+                        lock (RemoteConnections) RemoteConnections.Add(new WPCommRemoteConnection(inSocket, ao));
                         if (OnClientConnected != null)
                             OnClientConnected(new WPCommRemoteConnection(inSocket, ao));
                     }
@@ -268,6 +271,8 @@ namespace Gallalin.Net
 			
             try
 			{
+            lock (RemoteConnections)
+            {
             RemoteConnections.RemoveAll(a => a.socket.Connected == false);
 
             foreach (WPCommRemoteConnection rc in RemoteConnections.Where(a => a.socket == socket || socket == null))
@@ -281,6 +286,7 @@ namespace Gallalin.Net
                 state.Size = state.buffer.Length;
                 rc.socket.BeginSend(state.buffer, state.Done, state.Size, SocketFlags.Partial, new AsyncCallback(SendCallback), state);
 
+            }
             }
 			}
 			finally
