@@ -77,6 +77,8 @@ namespace Gallalin.Net
             }
             catch (Exception)
             {
+                try { listener.BeginAccept(new AsyncCallback(AcceptCallback), listener); }   // a failed accept arms the next; a closed listener throws
+                catch (Exception) { }
             }
         }
         protected virtual void SendCallback(IAsyncResult ar)
