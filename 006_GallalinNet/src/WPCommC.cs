@@ -83,6 +83,7 @@ namespace Gallalin.Net
             }
             catch (Exception)
             {
+                return;
             }
 
             state.Done += bytesSnd;

@@ -95,6 +95,7 @@ namespace Gallalin.Net
             }
             catch (Exception)
             {
+                return;
             }
 
             try
