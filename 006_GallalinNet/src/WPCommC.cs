@@ -133,7 +133,7 @@ namespace Gallalin.Net
                 client.BeginReceive(state.buffer, 0, 24, SocketFlags.Partial, new AsyncCallback(ReceiveCallback), state);
 
                 if (dp.Type == Header_Type.Answer)
-                    m_Answers.Add(dp);
+                    lock (m_Answers) m_Answers.Add(dp);
 
                 if (dp.Type == Header_Type.Post)
                     if (OnReceivePost != null)
@@ -224,6 +224,7 @@ namespace Gallalin.Net
 
             for (int i = 0; i < m_Timeout; i++)
             {
+                lock (m_Answers)
                 if (m_Answers.FirstOrDefault(a => a.id == vl_Guid) != null)
                 {
                     result = m_Answers.FirstOrDefault(a => a.id == vl_Guid).Data;
