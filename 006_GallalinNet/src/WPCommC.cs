@@ -142,6 +142,8 @@ namespace Gallalin.Net
 
             catch (Exception)
             {
+                if (((StateObject)ar.AsyncState).Done > 0)
+                    ((StateObject)ar.AsyncState).workSocket.Close();     // a frame cut off (its length beyond the buffer) ends the connection
             }
         }
 
