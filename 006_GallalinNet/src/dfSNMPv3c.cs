@@ -74,7 +74,7 @@ namespace Gallalin.Net
         private SNMPv3Message SendV3(SNMPv3Message srcMsg, SNMPv3agent dst,SNMPv3pduType inMsgType, List<SNMPv3varBind> inVBL)
         {
             SNMPv3Message ret = srcMsg;
-            byte[] authKey, privKey;
+            byte[] authKey = new byte[0], privKey = new byte[0];
 
             try
             {
@@ -82,8 +82,8 @@ namespace Gallalin.Net
                 {
                     authKey = HelperPRT.HexStringToByteArray(dst.pwdAuth, false);
                 }
-                else
-                {   //convert
+                else if (dst.pwdAuth.Length > 0)
+                {   //convert (an empty password, with no auth, makes no key)
                     authKey = this.PwdToKeyMD5(System.Text.Encoding.UTF8.GetBytes(dst.pwdAuth), ret.msgSecurityParametersSeq.msgAuthoritativeEngineID);
                 }
 
@@ -91,7 +91,7 @@ namespace Gallalin.Net
                 {
                     privKey = HelperPRT.HexStringToByteArray(dst.pwdPriv, false);
                 }
-                else
+                else if (dst.pwdPriv.Length > 0)
                 {
                     privKey = this.PwdToKeyMD5(System.Text.Encoding.UTF8.GetBytes(dst.pwdPriv), ret.msgSecurityParametersSeq.msgAuthoritativeEngineID);
                 }
