@@ -130,7 +130,8 @@ namespace Gallalin.Net
                     ret.msgSecurityParametersSeq.MD5digest = this.GetMD5digest(authKey, ret.GetBytes());
                 }
 
-                ret = new SNMPv3Message(Send(dst, ret.GetBytes()));
+                byte[] reply = Send(dst, ret.GetBytes());
+                ret = new SNMPv3Message(reply);
 
                 if (ret.msgGlobalData.msgFlags == SNMPv3secLevel.authPriv)
                 {
@@ -145,6 +146,16 @@ namespace Gallalin.Net
                         ret.transportErrorPrm = ret.msgData.plaintext.VarBindList.FirstOrDefault().OID;
                     }
                     throw new Exception("Report received");
+                }
+
+                if (dst.secLevel == SNMPv3secLevel.authPriv || dst.secLevel == SNMPv3secLevel.authNoPriv)
+                {   // an answer comes at the level asked, its digest taken over the reply with the digest zeroed
+                    byte[] digest = ret.msgSecurityParametersSeq.MD5digest;
+                    if (ret.msgGlobalData.msgFlags != dst.secLevel || digest.Length != 12)
+                        throw new Exception("Wrong digest");
+                    Array.Clear(reply, Enumerable.Range(0, reply.Length - 11).First(i => reply.Skip(i).Take(12).SequenceEqual(digest)), 12);
+                    if (!this.GetMD5digest(authKey, reply).SequenceEqual(digest))
+                        throw new Exception("Wrong digest");
                 }
 
                 if (ret.msgData.plaintext.Error != SNMPv3pduError.SNMP_ERR_NOERROR)
