@@ -301,9 +301,10 @@ namespace Gallalin.Net
 
         private byte[] Send(SNMPv3agent dst, byte[] inBytes)
         {
+            Socket udpClient = null;
             try
             {
-                Socket udpClient = new Socket(AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
+                udpClient = new Socket(AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
                 udpClient.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, this.rcvTimeOut);
                 IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(dst.host), dst.port);
                 EndPoint RemoteEP = endPoint;
@@ -326,6 +327,10 @@ namespace Gallalin.Net
             catch (System.Exception)
             {
                 throw;
+            }
+            finally
+            {
+                if (udpClient != null) udpClient.Close();
             }
         }
     }
