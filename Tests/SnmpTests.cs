@@ -1,7 +1,11 @@
 using System.Linq;
+using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using JALNERO.Network.Netflow.Int;
+using JALNERO.Network.SNMP;
 using Xunit;
 
 namespace NFC.Tests
@@ -30,6 +34,21 @@ namespace NFC.Tests
                 .Select(u => u.Address.ToString()).OrderBy(s => s);
             var walked = dev.dfNFInterfaces.SelectMany(i => i.IPs).Select(a => a.ip).OrderBy(s => s);
             Assert.Equal(local, walked);
+        }
+
+        [Fact]
+        public void ManagerSetsAndGetsObjectsOfAnyArc()
+        {
+            var m = new DFSNMPMgr();
+            // snmpEnableAuthenTraps.0 = 2 (disabled, its default), writable with community "private"
+            Assert.Equal("2", m.snmpSet("127.0.0.1", "private", "1.3.6.1.2.1.11.30.0", 2));
+
+            // udpLocalPort of a socket bound here: its index holds the port, an arc above 16383
+            using (var u = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                string port = ((IPEndPoint)u.Client.LocalEndPoint).Port.ToString();
+                Assert.Equal(port, m.snmpGet("127.0.0.1", "public", "1.3.6.1.2.1.7.5.1.2.127.0.0.1." + port));
+            }
         }
 
         [Fact]

@@ -47,10 +47,10 @@ namespace JALNERO.Network.SNMP
       {
 		  for (tempInt=0; tempInt<oidcount; tempInt++)
 		  {
-			  // Arcs up to 127 take one byte. Larger arcs take two base-128 bytes with the high
-			  // bit on the first, and miblen counts the extra byte. For example, 311 becomes 0x82
+			  // Arcs up to 127 take one byte. Larger arcs take base-128 bytes with the high bit on
+			  // all but the last, and miblen counts the extra bytes. For example, 311 becomes 0x82
 			  // 0x37.
-			  n=	Convert.ToInt16(splitchr[tempInt]);
+			  n=	Convert.ToInt32(splitchr[tempInt]);
 			  if (n<=127)
 			  {
 				  mib[mibindex]	= Convert.ToByte(n);
@@ -58,10 +58,9 @@ namespace JALNERO.Network.SNMP
 			  }
 			  else
 			  {
-          mib[mibindex]	= Convert.ToByte(128	 + (n/128)		);
-          mib[mibindex + 1]	= Convert.ToByte(n - (n/128)*128);
-				  mibindex			+=2;
-				  miblen++;
+          for (int b = 28; b > 0; b -= 7)
+            if ((n >> b) > 0) { mib[mibindex++] = Convert.ToByte(128 + ((n >> b) & 127)); miblen++; }
+          mib[mibindex++] = Convert.ToByte(n & 127);
 			  }
 		  }
   
@@ -135,8 +134,8 @@ namespace JALNERO.Network.SNMP
 		  sndbuff[p++] = 0x05;
 		  sndbuff[p++] = 0x00;
 
-      Socket s=new Socket(AddressFamily.InterNetwork,SocketType.Dgram,ProtocolType.Udp);
-			
+      using (Socket s=new Socket(AddressFamily.InterNetwork,SocketType.Dgram,ProtocolType.Udp))
+      {
       // A 4000 ms timeout raises a SocketException, which ends in the 0xFF marker.
       s.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, 4000);
 
@@ -156,6 +155,7 @@ namespace JALNERO.Network.SNMP
           return in_buffer.Take(1).ToArray();
         }
         return in_buffer.Take(iRawBytesCount).ToArray();
+      }
       }
       catch (Exception ex)
       {
@@ -190,7 +190,7 @@ namespace JALNERO.Network.SNMP
 
 		  for (tempInt=0; tempInt<oidcount; tempInt++)
 		  {
-			  n=	Convert.ToInt16(splitchr[tempInt]);
+			  n=	Convert.ToInt32(splitchr[tempInt]);
 			  if (n<=127)
 			  {
 				  mib[mibindex]	= Convert.ToByte(n);
@@ -198,10 +198,9 @@ namespace JALNERO.Network.SNMP
 			  }
 			  else
 			  {
-          mib[mibindex] = Convert.ToByte(128 + (n / 128));
-          mib[mibindex + 1] = Convert.ToByte(n - (n / 128) * 128);
-				  mibindex			+=2;
-				  miblen++;
+          for (int b = 28; b > 0; b -= 7)
+            if ((n >> b) > 0) { mib[mibindex++] = Convert.ToByte(128 + ((n >> b) & 127)); miblen++; }
+          mib[mibindex++] = Convert.ToByte(n & 127);
 			  }
 		  }
   
@@ -238,9 +237,10 @@ namespace JALNERO.Network.SNMP
 		  sndbuff[p++] = 0x01;
 		  sndbuff[p++] = 0x00;
 		  sndbuff[p++] = 0x30;
-		  sndbuff[p++] = Convert.ToByte(6+miblen-1);
+			// This and the varbind length are one more than in prvGet because the value takes 3
+			// bytes instead of NULL's 2.
+		  sndbuff[p++] = Convert.ToByte(6+miblen-1+1);
 		  sndbuff[p++] = 0x30;
-			// This is one more than in prvGet because the value takes 3 bytes instead of NULL's 2.
 			sndbuff[p++] = Convert.ToByte((6 + miblen - 1 - 2 + 1));
 		  sndbuff[p++] = 0x06;
 		  sndbuff[p++] = Convert.ToByte(miblen-1);
@@ -255,8 +255,8 @@ namespace JALNERO.Network.SNMP
 		  sndbuff[p++] = inValue;
 
 
-      Socket s=new Socket(AddressFamily.InterNetwork,SocketType.Dgram,ProtocolType.Udp);
-			
+      using (Socket s=new Socket(AddressFamily.InterNetwork,SocketType.Dgram,ProtocolType.Udp))
+      {
 			s.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, 4000);
 
       // The host may be a name, and the first resolved address is used.
@@ -277,6 +277,7 @@ namespace JALNERO.Network.SNMP
       catch (SocketException)
       {
         sndbuff[0] = 0xFF;
+      }
       }
       return sndbuff;
 		}
