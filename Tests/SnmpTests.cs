@@ -37,6 +37,18 @@ namespace NFC.Tests
         }
 
         [Fact]
+        public void WalkEndsWhereTheAddressTableIsOutOfView()
+        {
+            // community "sysonly" sees the system group only (Tests/snmpd.conf)
+            var dev = new DFNFDevice("127.0.0.1", "00-00-00-03");
+            dev.GetDeviceSNMPComm += id => "sysonly";
+            Assert.True(Task.Run(() => dev.SNMPupdateInfo()).Wait(60000));
+
+            Assert.Equal("nfc-test-host", dev.SNMPname);
+            Assert.Empty(dev.dfNFInterfaces);
+        }
+
+        [Fact]
         public void ManagerSetsAndGetsObjectsOfAnyArc()
         {
             var m = new DFSNMPMgr();

@@ -83,9 +83,9 @@ namespace JALNERO.Network.Netflow.Int
 
       void SNMPupdateIfTable()
       {
-         // IP-MIB::ipAdEntIfIndex
+         // IP-MIB::ipAdEntAddr, the column the walk follows
          string vl_snmpIPtbl = "1.3.6.1.2.1.4.20";
-         string vl_snmpIFnum = "1.3.6.1.2.1.4.20.1.2";
+         string vl_snmpIPaddr = "1.3.6.1.2.1.4.20.1.1.";
          string vl_snmpOid;
 
          string vl_ip = "";
@@ -104,6 +104,8 @@ namespace JALNERO.Network.Netflow.Int
             // дабы уменьшить число запросов, лучше считать сначала IP - адреса и маски
 
             vl_ip = m.snmpGetNext(DeviceAddr, SNMPcomm, vl_snmpIPtbl, out vl_snmpOid);
+            if (vl_snmpOid.IndexOf(vl_snmpIPaddr) != 0)
+               return;
             vl_if = m.snmpGet(DeviceAddr, SNMPcomm, vl_snmpIPtbl + ".1.2." + vl_ip);
             vl_msk = m.snmpGet(DeviceAddr, SNMPcomm, vl_snmpIPtbl + ".1.3." + vl_ip);
 
@@ -141,7 +143,7 @@ namespace JALNERO.Network.Netflow.Int
                vl_ifAdm = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.7." + vl_if);
                vl_ifOper = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.8." + vl_if);
 
-               if (vl_snmpOid.IndexOf(vl_snmpIFnum) == 0)
+               if (vl_snmpOid.IndexOf(vl_snmpIPaddr) != 0)
                   break;
 
                vl_dfNFInterface = dfNFInterfaces.FirstOrDefault(a => a.InterfaceID == DeviceID + "::" + vl_if);
