@@ -27,6 +27,12 @@ namespace NFC.Tests
             Assert.Equal("1", lo.SNMPAdminStatus);
             Assert.Contains(lo.IPs, a => a.ip == "127.0.0.1" && a.msk == "255.0.0.0");
 
+            // a checkpoint carries the agent's uptime: two taken a second apart are about 100 ticks apart
+            DFSNMPinterfaceCheckPoint before = lo.SNMPgetCheckPoint("127.0.0.1", "public");
+            Thread.Sleep(1000);
+            DFSNMPinterfaceCheckPoint after = lo.SNMPgetCheckPoint("127.0.0.1", "public");
+            Assert.InRange(after.sys_uptime - before.sys_uptime, 50, 300);
+
             // every IPv4 address of this host is one row of the agent's ipAddrTable
             var local = NetworkInterface.GetAllNetworkInterfaces()
                 .SelectMany(n => n.GetIPProperties().UnicastAddresses)

@@ -100,7 +100,7 @@ namespace JALNERO.Network.Netflow.Int
              {
                  using (JALNERO.Network.SNMP.DFSNMPMgr SNMPDev = new JALNERO.Network.SNMP.DFSNMPMgr())
                  {
-                     Ret.sys_uptime = Convert.ToInt64(SNMPDev.snmpGet(inAddr, inComm, "1.3.6.1.2.1.2.2.1.9." + InterfaceNum));
+                     Ret.sys_uptime = Convert.ToInt64(SNMPDev.snmpGet(inAddr, inComm, "1.3.6.1.2.1.1.3.0"));
                      Ret.InOctets = Convert.ToInt64(SNMPDev.snmpGet(inAddr, inComm, "1.3.6.1.2.1.2.2.1.10." + InterfaceNum));
                      Ret.OutOctets = Convert.ToInt64(SNMPDev.snmpGet(inAddr, inComm, "1.3.6.1.2.1.2.2.1.16." + InterfaceNum));
                      return Ret;
