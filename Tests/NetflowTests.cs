@@ -99,8 +99,21 @@ namespace NFC.Tests
                     Assert.Equal(5000ul, last.InBytes);
                     Assert.Equal(1ul, last.snmpIN);
                     Assert.Equal(4ul, last.snmpOUT);
+
+                    // a new exporter's first packet waits on its SNMP walk while the next one, from a
+                    // known exporter, is taken: each packet is decoded by its own device
+                    byte[] first = V9(1, true, 0, 6);
+                    first[19] = 9;
+                    tx.Send(first, first.Length, to);
+                    byte[] next = V5(7);
+                    tx.Send(next, next.Length, to);
+                    DFNFPacket p1, p2;
+                    Assert.True(got.TryTake(out p1, 30000));
+                    Assert.True(got.TryTake(out p2, 30000));
+                    Assert.Equal("00-05", rcv.Devices["127.0.0.1::00-00-00-07"].LastPacketVersion);
+                    Assert.Equal("00-09", rcv.Devices["127.0.0.1::00-00-00-09"].LastPacketVersion);
                 }
-                Assert.Equal(2, rcv.Devices.Count);
+                Assert.Equal(3, rcv.Devices.Count);
             }
             finally
             {

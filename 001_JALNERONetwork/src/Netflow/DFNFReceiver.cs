@@ -176,15 +176,19 @@ namespace JALNERO.Network.Netflow
          if (receiveBytes.Length <= 0)
             return;
 
-         vl_packet = null;
-         vl_packet = DispatchNFpacket(e.Address, receiveBytes);
-
-         /* raise event for client log */
-         if (vl_packet != null && OnLogRecord != null)
+         // the next receive may complete meanwhile: one packet at a time on the shared fields
+         lock (Devices)
          {
-            this.LastPacketTime = DateTime.Now;
-            ea.dfNFPacket = vl_packet;
-            OnLogRecord(this, ea);
+            vl_packet = null;
+            vl_packet = DispatchNFpacket(e.Address, receiveBytes);
+
+            /* raise event for client log */
+            if (vl_packet != null && OnLogRecord != null)
+            {
+               this.LastPacketTime = DateTime.Now;
+               ea.dfNFPacket = vl_packet;
+               OnLogRecord(this, ea);
+            }
          }
       }
    }
