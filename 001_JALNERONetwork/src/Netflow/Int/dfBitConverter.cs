@@ -277,7 +277,7 @@ namespace JALNERO.Network.Netflow.Int
 
 				//Check if the IP is within the range
 				//or if it's the network address or the broadcast
-				if (numericalIP >= range.iStartIP && numericalIP <= range.iEndIP 
+				if (range.UsableIPCount > 0 && numericalIP >= range.iStartIP && numericalIP <= range.iEndIP 
 					|| range.iBroadcastAddr == numericalIP 
 					|| range.iNetworkAddr == numericalIP) 
 					return(true);
