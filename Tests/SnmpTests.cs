@@ -70,6 +70,19 @@ namespace NFC.Tests
         }
 
         [Fact]
+        public void ManagerReadsLongRepliesAndArcsAbove127()
+        {
+            const string descr = "NFC test agent: a system description long enough that every reply carrying it takes the long form of its BER lengths in the message, the PDU and the varbind";
+            var m = new DFSNMPMgr();
+            Assert.Equal(descr, m.snmpGet("127.0.0.1", "public", "1.3.6.1.2.1.1.1.0"));
+            string oid;
+            Assert.Equal(descr, m.snmpGetNext("127.0.0.1", "public", "1.3.6.1.2.1.1.1", out oid));
+            Assert.Equal("1.3.6.1.2.1.1.1.0", oid);
+            // sysObjectID: net-snmp's enterprise number 8072 is an arc above 127
+            Assert.Equal("1.3.6.1.4.1.8072.3.2.10", m.snmpGet("127.0.0.1", "public", "1.3.6.1.2.1.1.2.0"));
+        }
+
+        [Fact]
         public void WrongCommunityTurnsSnmpOff()
         {
             var dev = new DFNFDevice("127.0.0.1", "00-00-00-02");

@@ -87,9 +87,11 @@ namespace Gallalin.PRT.Net
                 HUGE_RESPONSE = 2;
             }
 
-            // header is 30 82?
+            // header is 30 82 or 30 81?
             if (response[respHDRcnt + 1] == 0x82)
                 respHDRcnt = respHDRcnt + 1 + HUGE_RESPONSE;
+            else if (response[respHDRcnt + 1] == 0x81)
+                respHDRcnt = respHDRcnt + 1 + 1;
             else
                 respHDRcnt = respHDRcnt + 1;
 
@@ -107,6 +109,8 @@ namespace Gallalin.PRT.Net
             if (!HasBytes(response, respHDRcnt + 1, 1)) return ret;
             if (response[respHDRcnt + 1] == 0x82)
                 respHDRcnt = respHDRcnt + 1 + HUGE_RESPONSE;
+            else if (response[respHDRcnt + 1] == 0x81)
+                respHDRcnt = respHDRcnt + 1 + 1;
             else
                 respHDRcnt = respHDRcnt + 1;
 
@@ -131,6 +135,8 @@ namespace Gallalin.PRT.Net
             if (!HasBytes(response, respHDRcnt + 1, 1)) return ret;
             if (response[respHDRcnt + 1] == 0x82)
                 respHDRcnt = respHDRcnt + 1 + HUGE_RESPONSE;
+            else if (response[respHDRcnt + 1] == 0x81)
+                respHDRcnt = respHDRcnt + 1 + 1;
             else
                 respHDRcnt = respHDRcnt + 1;
 
@@ -154,10 +160,12 @@ namespace Gallalin.PRT.Net
             int MibLim = respHDRcnt + (int)mibLen;
             if (!HasBytes(response, 0, MibLim + 1)) return ret;
 
-            // calculate MIB from the rest of the bytes
+            // calculate MIB from the rest of the bytes: base-128 arcs, the high bit on all but an arc's last byte
+            long arc = 0;
             for (k = respHDRcnt + 3; k <= MibLim; k++)
             {
-                outMib = outMib + System.Convert.ToString(response[k]) + ".";
+                arc = arc * 128 + (response[k] & 0x7F);
+                if (response[k] < 0x80) { outMib = outMib + System.Convert.ToString(arc) + "."; arc = 0; }
             }
 
             // remove the last "." if present
@@ -208,15 +216,18 @@ namespace Gallalin.PRT.Net
                     {
                         sum = sum + (response[i]) * (Math.Pow(256, (k + len - i - 1)));
                     }
+                    if (type == 0x02 && len > 0 && response[k] > 0x7F) sum -= Math.Pow(256, len); // two's complement
                     ret = System.Convert.ToString(sum);
                     break;
 
                 case 0x06:	// OID
 
                     s = "1.3.6.";
+                    long vArc = 0;
                     for (ii = k + 2; ii < (k + len); ii++)
                     {
-                        s = s + response[ii] + '.';
+                        vArc = vArc * 128 + (response[ii] & 0x7F);
+                        if (response[ii] < 0x80) { s = s + vArc + '.'; vArc = 0; }
                     }
 
                     if (s.Length > 0)
@@ -276,6 +287,7 @@ namespace Gallalin.PRT.Net
             respHDRcnt = 0; // count of header bytes after 0x30
 
             respHDRcnt++;
+            if (HasBytes(response, respHDRcnt, 1) && response[respHDRcnt] > 0x80) respHDRcnt += response[respHDRcnt] - 0x80; // long-form length
             respHDRcnt++;
             respHDRcnt++;
 
@@ -291,6 +303,7 @@ namespace Gallalin.PRT.Net
 
             respHDRcnt++; // tag A0 in 30 22 02 01 00 04 06 70 75 62 6C 69 63 A0 1B 02 01 00 02 01 00 02 01 00 30 10 30 0E 06 08 2B 06 01 02 01 01 01 00 05 00
             respHDRcnt++; // length
+            if (HasBytes(response, respHDRcnt, 1) && response[respHDRcnt] > 0x80) respHDRcnt += response[respHDRcnt] - 0x80;
 
             respHDRcnt++; // request ID tag
             respHDRcnt++; // request ID length
@@ -312,8 +325,10 @@ namespace Gallalin.PRT.Net
 
             respHDRcnt++; // variable binding list tag 0x30
             respHDRcnt++; // variable binding list length
+            if (HasBytes(response, respHDRcnt, 1) && response[respHDRcnt] > 0x80) respHDRcnt += response[respHDRcnt] - 0x80;
             respHDRcnt++;// variable binding tag 0x30
             respHDRcnt++; // variable binding length
+            if (HasBytes(response, respHDRcnt, 1) && response[respHDRcnt] > 0x80) respHDRcnt += response[respHDRcnt] - 0x80;
             respHDRcnt++;// 0x06 object identifier type
 
             respHDRcnt++; // object identifier length
@@ -329,9 +344,10 @@ namespace Gallalin.PRT.Net
             {
                 if (response[i] > 0x7F)
                 {
-                    int i1 = (response[i] - 0x80) * 128 + response[i + 1];
-                    outMib = outMib + (i1) + ".";
-                    i++;
+                    int i1 = 0;
+                    while (response[i] > 0x7F)
+                        i1 = i1 * 128 + response[i++] - 0x80;
+                    outMib = outMib + (i1 * 128 + response[i]) + ".";
                     i++;
                 }
                 else
@@ -355,6 +371,13 @@ namespace Gallalin.PRT.Net
             i++;
 
             len = (int)response[i];
+            if (len > 0x80) // long-form length: its bytes follow
+            {
+                int lenBytes = len - 0x80;
+                len = 0;
+                while (lenBytes-- > 0 && HasBytes(response, i + 1, 1))
+                    len = len * 256 + response[++i];
+            }
 
             i++;
             k = i;
@@ -378,15 +401,18 @@ namespace Gallalin.PRT.Net
                     {
                         sum = sum + (response[ii]) * (Math.Pow(256, (k + len - ii - 1)));
                     }
+                    if (type == 0x02 && len > 0 && response[k] > 0x7F) sum -= Math.Pow(256, len); // two's complement
                     sret = System.Convert.ToString(sum);
                     break;
 
                 case 0x06:	// OID
 
                     s = "1.3.6.";
+                    long vArc = 0;
                     for (ii = k + 2; ii < (k + len); ii++)
                     {
-                        s = s + response[ii] + '.';
+                        vArc = vArc * 128 + (response[ii] & 0x7F);
+                        if (response[ii] < 0x80) { s = s + vArc + '.'; vArc = 0; }
                     }
 
                     if (s.Length > 0)
