@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
@@ -6,6 +7,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using JALNERO.Network.Netflow.Int;
 using JALNERO.Network.SNMP;
+using Gallalin.Net;
+using Gallalin.PRT.Net.SNMP;
 using Xunit;
 
 namespace NFC.Tests
@@ -80,6 +83,47 @@ namespace NFC.Tests
             Assert.Equal("1.3.6.1.2.1.1.1.0", oid);
             // sysObjectID: net-snmp's enterprise number 8072 is an arc above 127
             Assert.Equal("1.3.6.1.4.1.8072.3.2.10", m.snmpGet("127.0.0.1", "public", "1.3.6.1.2.1.1.2.0"));
+        }
+
+        static List<SNMPv3varBind> VB(SNMPv3dataType type, string value, params string[] oids)
+        {
+            return oids.Select(o => new SNMPv3varBind(o, type, value)).ToList();
+        }
+
+        [Fact]
+        public void V2cAndV3RequestsOfManyLongOrIntegerVarbindsAreAnswered()
+        {
+            var c = new dfSNMPv3c();
+            var v2 = new SNMPv3agent("127.0.0.1") { version = 1, community = "private" };
+            // twelve varbinds make a list of more than 127 bytes
+            List<SNMPv3varBind> names = VB(SNMPv3dataType.Null, "", Enumerable.Repeat("1.3.6.1.2.1.1.5.0", 12).ToArray());
+            snmpSendResult r = c.snmpSend(v2, SNMPv3pduType.SNMP_MSG_GET, names);
+            Assert.Equal("", r.transportError);
+            Assert.Equal(12, r.VarBindList.Count(v => v.Value == "nfc-test-host"));
+            // a varbind of more than 127 bytes: the agent answers that there is no such object
+            string longOid = "1.3.6.1.2.1.1.5.0" + string.Concat(Enumerable.Repeat(".200", 60));
+            r = c.snmpSend(v2, SNMPv3pduType.SNMP_MSG_GET, VB(SNMPv3dataType.Null, "", longOid));
+            Assert.Equal("", r.transportError);
+            Assert.Equal(longOid, r.VarBindList.Single().OID);
+
+            // an INTEGER of 128..254 keeps its sign: nsCacheDefaultTimeout set to 200 reads back as 200
+            const string timeout = "1.3.6.1.4.1.8072.1.5.1.0";
+            string was = c.snmpSend(v2, SNMPv3pduType.SNMP_MSG_GET, VB(SNMPv3dataType.Null, "", timeout)).VarBindList.Single().Value;
+            try
+            {
+                Assert.Equal("", c.snmpSend(v2, SNMPv3pduType.SNMP_MSG_SET, VB(SNMPv3dataType.Integer, "200", timeout)).transportError);
+                Assert.Equal("200", c.snmpSend(v2, SNMPv3pduType.SNMP_MSG_GET, VB(SNMPv3dataType.Null, "", timeout)).VarBindList.Single().Value);
+            }
+            finally
+            {
+                c.snmpSend(v2, SNMPv3pduType.SNMP_MSG_SET, VB(SNMPv3dataType.Integer, was, timeout));
+            }
+
+            // SNMPv3 authPriv, user in Tests/snmpd.conf: the scoped PDU of twelve varbinds is more than 127 bytes
+            var v3 = new SNMPv3agent("127.0.0.1") { version = 3, secLevel = SNMPv3secLevel.authPriv, userName = "nfcv3", pwdAuth = "nfc-auth-pass", pwdPriv = "nfc-priv-pass" };
+            r = c.snmpSend(v3, SNMPv3pduType.SNMP_MSG_GET, names);
+            Assert.Equal("", r.transportError);
+            Assert.Equal(12, r.VarBindList.Count(v => v.Value == "nfc-test-host"));
         }
 
         [Fact]

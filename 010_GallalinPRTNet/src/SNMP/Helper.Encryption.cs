@@ -538,9 +538,7 @@ namespace Gallalin.PRT.Net.SNMP
             {
             List<byte> lvb = new List<byte>();
             lvb.Add(0x30);
-            // The list length is written as one byte (short form), so it is only correct while the
-            // content stays below 128 bytes.
-            lvb.Add((byte)GetVBbytes().Length);
+            lvb.AddRange(SNMPv3helper.GetBERsizeBytes(GetVBbytes().Length));
             lvb.AddRange(GetVBbytes());
             return lvb.ToArray();
             }
@@ -563,9 +561,9 @@ namespace Gallalin.PRT.Net.SNMP
                     case SNMPv3dataType.x45:
                     case SNMPv3dataType.x46:
                     case SNMPv3dataType.x47:
-                        // For integer-like types, Value must parse as Int32. Only the Value bytes
-                        // are added, so no tag or length is written here for them.
-                        byte[] valB = (new SNMPv3int(Convert.ToInt32(varb.Value),varb.VarType)).Value;
+                        // For integer-like types, Value must parse as Int32; it is written with its
+                        // tag and length.
+                        byte[] valB = (new SNMPv3int(Convert.ToInt32(varb.Value),varb.VarType)).GetBytes();
                         tlvb.AddRange(valB);
                         break;
                     case SNMPv3dataType.OctetString:
@@ -584,9 +582,7 @@ namespace Gallalin.PRT.Net.SNMP
                         break;
                     }
                 prb.Add(0x30);              //VB type marker (always sequence)
-                // Each varbind gets a one-byte length, with the same short-form limit as the list
-                // length.
-                prb.Add((byte)(tlvb.ToArray().Length));
+                prb.AddRange(SNMPv3helper.GetBERsizeBytes(tlvb.ToArray().Length));
                 prb.AddRange(tlvb.ToArray());
                 }
 
@@ -664,10 +660,9 @@ namespace Gallalin.PRT.Net.SNMP
             List<byte> lvb = new List<byte>();
             lvb.AddRange((new SNMPv3octetString(contextEngineID.ToList())).GetBytes());
             lvb.AddRange((new SNMPv3octetString(Encoding.UTF8.GetBytes(contextName).ToList())).GetBytes());
-            // The PDU type is used directly as the tag byte. The length is one byte, so it only
-            // covers bodies below 128 bytes.
+            // The PDU type is used directly as the tag byte.
             lvb.Add((byte)Type);
-            lvb.Add((byte)GetPDUbytes().Length);
+            lvb.AddRange(SNMPv3helper.GetBERsizeBytes(GetPDUbytes().Length));
             lvb.AddRange(GetPDUbytes());
 
             return lvb.ToArray();

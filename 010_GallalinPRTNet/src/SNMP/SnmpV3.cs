@@ -153,6 +153,8 @@ namespace Gallalin.PRT.Net.SNMP
                 iret = iret + (Int64)Value[i] * Convert.ToInt64(Math.Pow(256, factor));
                 factor++;
             }
+            if (IntType == SNMPv3dataType.Integer && Value.Length > 0 && Value[0] > 0x7F)
+                iret -= Convert.ToInt64(Math.Pow(256, factor)); // two's complement
              return iret;
         }
         public UInt64 AsUInt64()
@@ -183,7 +185,8 @@ namespace Gallalin.PRT.Net.SNMP
         {
             IntType = inType;
 
-            byte len = (byte)(inValue < 255 ? 1 : (inValue < 65535 ? 2 : (inValue < 16777215 ? 3 : 4)));
+            // two's complement: the first byte's high bit is the sign
+            byte len = (byte)(inValue >= -128 && inValue < 128 ? 1 : (inValue >= -32768 && inValue < 32768 ? 2 : (inValue >= -8388608 && inValue < 8388608 ? 3 : 4)));
 
             Value = BitConverter.GetBytes((int)inValue).Take<byte>(len).Reverse<byte>().ToArray();
         }
