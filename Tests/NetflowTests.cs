@@ -102,7 +102,9 @@ namespace NFC.Tests
 
                     // a new exporter's first packet waits on its SNMP walk while the next one, from a
                     // known exporter, is taken: each packet is decoded by its own device
-                    byte[] first = V9(1, true, 0, 6);
+                    int missing = 0;
+                    rcv.OnMissingPacketRcvr += (s, e) => missing++;
+                    byte[] first = V9(1000, true, 0, 6);
                     first[19] = 9;
                     tx.Send(first, first.Length, to);
                     byte[] next = V5(7);
@@ -112,6 +114,7 @@ namespace NFC.Tests
                     Assert.True(got.TryTake(out p2, 30000));
                     Assert.Equal("00-05", rcv.Devices["127.0.0.1::00-00-00-07"].LastPacketVersion);
                     Assert.Equal("00-09", rcv.Devices["127.0.0.1::00-00-00-09"].LastPacketVersion);
+                    Assert.Equal(0, missing);
                 }
                 Assert.Equal(3, rcv.Devices.Count);
             }

@@ -305,7 +305,8 @@ namespace JALNERO.Network.Netflow.Int
          inPacket.Header.SenderAddr = DeviceAddr;
          inPacket.Header.GMTime = new DateTime(1970, 1, 1);
          inPacket.Header.GMTime = inPacket.Header.GMTime.Add(TimeSpan.FromSeconds(inPacket.Header.unix_secs));
-         if (inPacket.Header.pck_seq > (m_LastHeaderSeqNum + 1) && OnMissingPacket != null)
+         // a device's first packet has nothing before it to miss
+         if (m_LastHeaderSeqNum != 0 && inPacket.Header.pck_seq > (m_LastHeaderSeqNum + 1) && OnMissingPacket != null)
             OnMissingPacket(this, new EventArgs());
          m_LastHeaderSeqNum = inPacket.Header.pck_seq;
          // processing
