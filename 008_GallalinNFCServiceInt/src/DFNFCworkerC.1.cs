@@ -56,7 +56,7 @@ namespace Gallalin.NFC.Service.Int
         private BackgroundWorker backgroundWorkerSNMP = new BackgroundWorker();
         private EventLog eventLog1 = new EventLog();
 
-        private ManualResetEvent m_MRE_LockCahedRecords = new ManualResetEvent(true);
+        private AutoResetEvent m_MRE_LockCahedRecords = new AutoResetEvent(true);
         private RecordPrototypes CachedRecords = new RecordPrototypes();
         private RecordPrototypes CachedRecords2 = new RecordPrototypes();
         private bool m_HardLoadedMode = false;
