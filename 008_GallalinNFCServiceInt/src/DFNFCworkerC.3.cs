@@ -192,7 +192,8 @@ namespace Gallalin.NFC.Service.Int
                     case dc_GallalinNFCmsgs.msg_get_dvcs:
                         if (objs.Count() > 1 && (dc_GallalinNFCmsgs)objs[1] == dc_GallalinNFCmsgs.msg_update_snmp_info)
                         {
-                            backgroundWorkerSNMP.RunWorkerAsync();
+                            if (!backgroundWorkerSNMP.IsBusy)
+                                backgroundWorkerSNMP.RunWorkerAsync();
                             while (backgroundWorkerSNMP.IsBusy)
                                 Thread.Sleep(100);
                         }
@@ -227,7 +228,8 @@ namespace Gallalin.NFC.Service.Int
                     case dc_GallalinNFCmsgs.msg_get_device:
                         if (objs.Count() > 1 && (dc_GallalinNFCmsgs)objs[1] == dc_GallalinNFCmsgs.msg_update_snmp_info)
                         {
-                            backgroundWorkerSNMP.RunWorkerAsync();
+                            if (!backgroundWorkerSNMP.IsBusy)
+                                backgroundWorkerSNMP.RunWorkerAsync();
                             while (backgroundWorkerSNMP.IsBusy)
                                 Thread.Sleep(100);
                         }
