@@ -41,22 +41,25 @@ namespace NFC.Tests
         }
 
         [Fact]
-        public void MainDatabaseIsSetStartedStoppedAndKeptInTheSettings()
+        public void MainAndFailoverDatabasesAreSetStartedStoppedAndKeptInTheSettings()
         {
             using (ServiceHost h = new ServiceHost())
             {
                 WPCommC c = h.Client();
                 Assert.Equal(NFC_DBState.state_ok, ((NFC_DBconn)Dc(c, D.msg_update_db, new NFC_DBconn { id = "MDB", ConnectionString = MainDB })).State);
+                Assert.Equal(NFC_DBState.state_ok, ((NFC_DBconn)Srlz(c, M.msg_update_db, new NFC_DBconn { id = "FDB", ConnectionString = MainDB })).State);
                 Assert.DoesNotContain("127.0.0.1,1433", File.ReadAllText(h.SetFilePath));
                 Assert.All(ServiceHost.Ask(c, D.msg_stop_db, M.msg_stop_db, "MDB"), o => Assert.Equal(NFC_DBState.state_off_admin, ((NFC_DBconn)o).State));
                 Assert.Equal(NFC_DBState.state_off_admin, ((NFC_DBconn)Dc(c, D.msg_get_dbc_info, "MDB")).State);
                 c.Disconnect();
+                h.SupportFDB = true;
                 c = h.Restart().Client();
                 Assert.Equal(NFC_DBState.state_off_admin, h.Worker.m_MainDBstate.State);
+                Assert.Equal(NFC_DBState.state_ok, h.Worker.m_FOverDBstate.State);
                 Assert.All(ServiceHost.Ask(c, D.msg_start_db, M.msg_start_db, "MDB"), o => Assert.Equal(NFC_DBState.state_ok, ((NFC_DBconn)o).State));
                 c.Disconnect();
                 c = h.Restart().Client();
-                Assert.All(ServiceHost.Ask(c, D.msg_get_dbc_info, M.msg_get_dbc_info, "MDB"), o => Assert.Equal(new object[] { NFC_DBState.state_ok, true }, new object[] { ((NFC_DBconn)o).State, ((NFC_DBconn)o).ConnectionString.StartsWith("Data Source=127.0.0.1,1433;") }));
+                Assert.All(ServiceHost.Ask(c, D.msg_get_dbc_info, M.msg_get_dbc_info, "MDB"), o => Assert.Equal(new object[] { NFC_DBState.state_ok, MainDB }, new object[] { ((NFC_DBconn)o).State, ((NFC_DBconn)o).ConnectionString }));
             }
         }
 

@@ -25,6 +25,7 @@ namespace NFC.Tests
         public int CtrlPort = FreePort(SocketType.Stream, ProtocolType.Tcp);
         public int NflPort = FreePort(SocketType.Dgram, ProtocolType.Udp);
         public string SetFileName = "settings-" + Guid.NewGuid().ToString("N") + ".xml";
+        public bool SupportFDB;
         public string SetFilePath { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, SetFileName); } }
 
         public ServiceHost(string inExtraXml = "", string inMainDB = null)
@@ -54,6 +55,7 @@ namespace NFC.Tests
             inWorker.m_Config.SetFileName = SetFileName;
             inWorker.m_Config.SupportChannels = true;
             inWorker.m_Config.SupportMDB = true;
+            inWorker.m_Config.SupportFDB = SupportFDB;
         }
 
         public string User(string inName, string inPassword, int inLevel)

@@ -97,7 +97,7 @@ namespace Gallalin.NFC.Service.Int
                 if (m_Config.SupportFDB == true)
                 {
                     xmlNodeList = root.SelectNodes("db_failover");
-					string connectionString = "data source=" + AppDomain.CurrentDomain.BaseDirectory + "\\gallalinNFC.sdf";
+					string connectionString = xmlNodeList.Count == 0 || xmlNodeList[0].Attributes["connection_string"] == null ? "" : dfHelper.UnpString(xmlNodeList[0].Attributes["connection_string"].Value, typeof(dfWPlace).ToString(), this);
 
                     m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("failover DB connection starting", new object[] { }));
                     m_FOverDB.Close();
@@ -106,7 +106,7 @@ namespace Gallalin.NFC.Service.Int
                         m_FOverDBstate.ReadOnly = true;
                         m_FOverDBstate.id = "FDB";
 						m_FOverDBstate.State = NFC_DBState.state_off_failed;
-						m_FOverDB.ConnectionString = connectionString;
+						m_FOverDB.ConnectionString = m_FOverDBstate.ConnectionString = connectionString;
                         m_FOverDB.Open();
                     
 						m_SqlCeDA = new SqlDataAdapter("Select * From NFRecords Where ID=0",m_FOverDB);	
@@ -114,7 +114,7 @@ namespace Gallalin.NFC.Service.Int
 						m_SqlCeDA.InsertCommand = m_SqlCeCB.GetInsertCommand();
 
 						m_FOverDBstate.State = NFC_DBState.state_ok;
-						m_FOverDBstate.ConnectionString = m_FOverDB.ConnectionString;
+						m_FOverDBstate.ConnectionString = connectionString;
 						m_FOverDBstate.ReadOnly = true;
 						m_FOverDBstate.id = "FDB";
 						m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("failover DB started: {0} ", m_FOverDB.State == System.Data.ConnectionState.Open ));
@@ -398,13 +398,13 @@ namespace Gallalin.NFC.Service.Int
 				//db_failover
 				XmlElement db_failover = xmldoc.CreateElement("db_failover");
 				XmlAttribute db_failover_connection_string = xmldoc.CreateAttribute("connection_string");
-				db_failover_connection_string.Value = "data source=" + AppDomain.CurrentDomain.BaseDirectory + "gallalinNFC.sdf";
+				db_failover_connection_string.Value = dfHelper.PckString(m_FOverDBstate.ConnectionString, typeof(dfWPlace).ToString(), this);
 				db_failover.Attributes.Append(db_failover_connection_string);
 
 				//db_main
 				XmlElement db_main = xmldoc.CreateElement("db_main");
 				XmlAttribute db_main_connection_string = xmldoc.CreateAttribute("connection_string");
-				db_main_connection_string.Value = dfHelper.PckString(m_MainDB.ConnectionString, typeof(dfWPlace).ToString(), this);
+				db_main_connection_string.Value = dfHelper.PckString(m_MainDBstate.ConnectionString, typeof(dfWPlace).ToString(), this);
 				db_main.Attributes.Append(db_main_connection_string);
 				XmlAttribute db_main_enabled = xmldoc.CreateAttribute("enabled");
 				if (m_MainDBstate.State == NFC_DBState.state_off_admin)
