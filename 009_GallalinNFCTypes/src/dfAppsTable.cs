@@ -128,6 +128,7 @@ namespace Gallalin.NFC.Types
 
             StreamReader sr = File.OpenText(fileName);
             contents = sr.ReadToEnd();
+            sr.Close();
 
 
             string name, id;

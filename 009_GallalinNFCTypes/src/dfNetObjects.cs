@@ -31,6 +31,8 @@ namespace Gallalin.NFC.Types
             {
                 foreach (dfNetObject aNetObject in inList)
                 {
+                    if (aNetObject.id == "1") UnknownExtByIP = aNetObject.LogByIP;
+                    if (aNetObject.id == "2") UnknownPrvByIP = aNetObject.LogByIP;
                     switch (aNetObject.ntype)
                     {
                         case dfNetObjectType.ipaddr:
@@ -204,12 +206,14 @@ namespace Gallalin.NFC.Types
 
         /// <summary>
         /// Ids "1" and "2" only update LogByIP and never change address data. If those entries are
-        /// absent, FirstOrDefault returns null and the assignment throws.
+        /// absent, a message says so.
         /// </summary>
         public string AddNetObject(dfNetObject inNetObject)
         {
             if (inNetObject.id == null || inNetObject.id == "")
                 return "No ID specified";
+            if ((inNetObject.id == "1" || inNetObject.id == "2") && m_NetObjectList.FirstOrDefault(a => a.id == inNetObject.id) == null)
+                return "No system object " + inNetObject.id;
 
             if (inNetObject.id == "1")
             {
