@@ -55,6 +55,8 @@ namespace NFC.Tests
                         login = "ops", password = "s3cret", AuthNeeded = true, SendEmail = true, MakeCall = true, Enabled = true,
                         dialup_connection = "alerts-line", dialup_number = "555", dialup_user = "u", dialup_password = "p", dialup_domain = "" } }));
                     Assert.Equal(M.msg_ok, c.Send(null, Header_DataFormat.Serialize, new object[] { M.msg_channel_add, new NFCS_AlertChannel { id = "off", email = "off@localhost", server = "127.0.0.1", SendEmail = true } }));
+                    Assert.Equal(M.msg_ok, c.Send(null, Header_DataFormat.Serialize, new object[] { M.msg_channel_add, new NFCS_AlertChannel { id = "lost", email = "lost@localhost", server = "127.0.0.1",
+                        login = "ops", password = "s3cret", AuthNeeded = true, SendEmail = true, MakeCall = true, Enabled = true, dialup_connection = "lost-line", dialup_number = "", dialup_user = "", dialup_password = "", dialup_domain = "" } }));
 
                     Thread sender = new Thread(() => h.Send(22, 1, new Flow { Src = "127.0.0.9", DstPort = 21 }, new Flow { Src = "127.0.0.9", DstPort = 22 }));
                     sender.Start();
@@ -63,7 +65,7 @@ namespace NFC.Tests
                         dialled = new DFWinRASi().IsConnected();
                     sender.Join();
                     Assert.True(dialled);
-                    for (int i = 0; i < 100 && h.Worker.m_Channels[0].LastRun == DateTime.MinValue; i++)
+                    for (int i = 0; i < 100 && h.Worker.m_Channels[2].LastRun == DateTime.MinValue; i++)
                         Thread.Sleep(100);
                     Thread.Sleep(200);
                     Assert.Single(h.Worker.m_ServiceLog.ToArray(), l => l.Contains("Port scanner"));
@@ -73,6 +75,8 @@ namespace NFC.Tests
                     Assert.Contains("To: noc@localhost", got);
                     Assert.Contains("Port scanner(s) detected: 127.0.0.9 on 127.0.0.1::00-00-00-16 (2);", got);
                     Assert.DoesNotContain("off@localhost", got);
+                    Assert.Contains("To: lost@localhost", got);
+                    Assert.Contains(h.Worker.m_ServiceLog.ToArray(), l => l.EndsWith("alert channel lost failed: The phone book entry for this connection could not be found."));
                     Assert.True(h.Worker.m_Channels[0].LastRun > DateTime.Now.AddMinutes(-1));
                 }
             }

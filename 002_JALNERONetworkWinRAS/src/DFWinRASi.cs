@@ -124,7 +124,7 @@ namespace JALNERO.Network.WinRAS
             public string szPassword;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = DNLEN + 1)]
             public string szDomain;
-            public ushort dwSubEntry;
+            public uint dwSubEntry;
             public IntPtr dwCallbackId;
             public uint dwIfIndex;
         }
@@ -181,16 +181,15 @@ namespace JALNERO.Network.WinRAS
             rasEntryNames[0].dwSize = Marshal.SizeOf(typeof(RASENTRYNAME));
             var lpcb = rasEntryNames[0].dwSize * rasEntryNames.Length;
 
-            // If the call fails before writing a count, the -1 stays and the check below returns
-            // the empty list.
+            // The call writes the count of entries; a failing call throws below.
             int lpcEntries = -1;
             ret = RasEnumEntries(null, null, rasEntryNames, ref lpcb, ref lpcEntries);
             if (ret != 0)
             {
                 StringBuilder sbError = new StringBuilder(256);
-                // The error text is fetched but not returned or thrown, so the method goes on and
-                // uses lpcEntries as it stands.
+                // The error text goes to the caller with the error code.
                 RasGetErrorString(ret, sbError, 256);
+                throw new System.ComponentModel.Win32Exception(ret, sbError.ToString());
             }
 
             if (lpcEntries < 1) return entries;
@@ -272,11 +271,21 @@ namespace JALNERO.Network.WinRAS
                 rasDialParams.dwSize =
                     Convert.ToUInt32(Marshal.SizeOf(typeof(RASDIALPARAMS)));
 
-                // No notifier is passed, so the call blocks until dialling finishes. Its return
-                // code is ignored, and any exception is swallowed below.
-                RasDial(IntPtr.Zero, IntPtr.Zero, ref rasDialParams, 0, IntPtr.Zero, ref HRASCONN);
+                // No notifier is passed, so the call blocks until dialling finishes. A failure
+                // hangs up the handle it may have left and goes to the caller with its error text.
+                int ret = RasDial(IntPtr.Zero, IntPtr.Zero, ref rasDialParams, 0, IntPtr.Zero, ref HRASCONN);
+                if (ret != 0)
+                {
+                    StringBuilder sbError = new StringBuilder(256);
+                    RasGetErrorString(ret, sbError, 256);
+                    throw new System.ComponentModel.Win32Exception(ret, sbError.ToString());
+                }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                if (HRASCONN != IntPtr.Zero) Disconnect();
+                throw;
+            }
         }
 
 

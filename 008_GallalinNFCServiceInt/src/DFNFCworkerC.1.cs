@@ -423,8 +423,10 @@ namespace Gallalin.NFC.Service.Int
                 DFWinRASi ras = new DFWinRASi();
                 try
                 {
+                    // a failed call is logged and the e-mail still goes
                     if (ch.MakeCall)
-                        ras.Connect(ch.dialup_connection, ch.dialup_number, ch.dialup_user, ch.dialup_password, ch.dialup_domain);
+                        try { ras.Connect(ch.dialup_connection, ch.dialup_number, ch.dialup_user, ch.dialup_password, ch.dialup_domain); }
+                        catch (Exception ex) { m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("alert channel {0} failed: {1}", ch.id, ex.Message)); }
                     if (ch.SendEmail)
                     {
                         SmtpClient smtp = new SmtpClient(ch.server);
