@@ -33,7 +33,7 @@ typedef struct {
 typedef struct {
     uint32_t dwSize; char szEntryName[RAS_MaxEntryName + 1];
     char szPhoneNumber[129], szCallbackNumber[129], szUserName[257], szPassword[257], szDomain[16];
-    uint16_t dwSubEntry; /* DFWinRASi.cs declares it ushort */
+    uint32_t dwSubEntry;
     void *dwCallbackId; uint32_t dwIfIndex;
 } RASDIALPARAMS;
 _Static_assert(sizeof(RASENTRYNAME) == 264 && sizeof(RASCONN) == 688 && sizeof(RASCONNSTATUS) == 288
