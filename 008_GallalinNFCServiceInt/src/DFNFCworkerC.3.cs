@@ -406,6 +406,7 @@ namespace Gallalin.NFC.Service.Int
                     // Subscribe complete... Here responce not object but status
 
                     case dc_GallalinNFCmsgs.msg_subscribe_for_nf:
+                        lock (m_WPComm.RemoteConnections)
                         if (m_SUBs.Where(r => r.auth == ao).Count() <= 0)
                             m_SUBs.Add(m_WPComm.RemoteConnections.FirstOrDefault<WPCommRemoteConnection>(r => r.auth == ao));
                         return GallalinNFCmsgs.msg_ok;

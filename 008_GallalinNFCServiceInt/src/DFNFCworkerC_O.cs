@@ -390,7 +390,7 @@ namespace Gallalin.NFC.Service.Int
                         // Common. Subs add and remove
                         ////////////////////////////////////////
                     case GallalinNFCmsgs.msg_subscribe_for_nf: //SUBS 4
-                        if (m_SUBs.Where(r => r.auth == ao).Count() <= 0) m_SUBs.Add(m_WPComm.RemoteConnections.FirstOrDefault(r => r.auth == ao));
+                        lock (m_WPComm.RemoteConnections) if (m_SUBs.Where(r => r.auth == ao).Count() <= 0) m_SUBs.Add(m_WPComm.RemoteConnections.FirstOrDefault(r => r.auth == ao));
                         return GallalinNFCmsgs.msg_ok;
 
                     case GallalinNFCmsgs.msg_unsubscribe_for_nf: //SUBS 5
