@@ -124,6 +124,12 @@ namespace NFC.Tests
             r = c.snmpSend(v3, SNMPv3pduType.SNMP_MSG_GET, names);
             Assert.Equal("", r.transportError);
             Assert.Equal(12, r.VarBindList.Count(v => v.Value == "nfc-test-host"));
+
+            // SNMPv3 authNoPriv, no privacy password: its keys come from the auth password alone
+            var v3auth = new SNMPv3agent("127.0.0.1") { version = 3, secLevel = SNMPv3secLevel.authNoPriv, userName = "nfcauth", pwdAuth = "nfc-auth-pass" };
+            r = c.snmpSend(v3auth, SNMPv3pduType.SNMP_MSG_GET, VB(SNMPv3dataType.Null, "", "1.3.6.1.2.1.1.5.0"));
+            Assert.Equal("", r.transportError);
+            Assert.Equal("nfc-test-host", r.VarBindList.Single().Value);
         }
 
         [Fact]
