@@ -61,7 +61,7 @@ namespace Gallalin.NFC.WebRpt
 
         public void updateUP1(string inCmd, string inIPAddress, Dictionary<string, string> inPrms)
         {
-            if (Session["Updating"] != null && Session["Updating"] == "1")
+            if (Session["Updating"] != null && (string)Session["Updating"] == "1")
                 return;
 
             Session["Updating"] = "1";
@@ -128,7 +128,7 @@ namespace Gallalin.NFC.WebRpt
                 inDeviceID = DropDownList1.SelectedValue.ToString();
             }
 
-            if (Session["Updating2"] != null && Session["Updating2"] == "1")
+            if (Session["Updating2"] != null && (string)Session["Updating2"] == "1")
                 return;
 
             Session["Updating2"] = "1";
@@ -166,7 +166,7 @@ namespace Gallalin.NFC.WebRpt
                 inDeviceID = DropDownList2.SelectedValue.ToString();
             }
 
-            if (Session["Updating4"] != null && Session["Updating4"] == "1")
+            if (Session["Updating4"] != null && (string)Session["Updating4"] == "1")
                 return;
 
             Session["Updating4"] = "1";

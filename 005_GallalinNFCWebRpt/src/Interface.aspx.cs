@@ -63,7 +63,7 @@ namespace Gallalin.NFC.WebRpt
         #region updateUP1
         public void updateUP1(string inCmd, string inInterface, Dictionary<string, string> inPrms)
         {
-            if (Session["Updating"] != null && Session["Updating"] == "1") { return; };
+            if (Session["Updating"] != null && (string)Session["Updating"] == "1") { return; };
             Session["Updating"] = "1";
             try
             {
@@ -128,7 +128,7 @@ namespace Gallalin.NFC.WebRpt
         #region updateUP2
         public void updateUP2(string inPrm)
         {
-            if (Session["Updating2"] != null && Session["Updating2"] == "1") { return; };
+            if (Session["Updating2"] != null && (string)Session["Updating2"] == "1") { return; };
             Session["Updating2"] = "1";
             try
             {
@@ -155,7 +155,7 @@ namespace Gallalin.NFC.WebRpt
         #region updateUP4
         public void updateUP4(string inPrm)
         {
-            if (Session["Updating4"] != null && Session["Updating4"] == "1") { return; };
+            if (Session["Updating4"] != null && (string)Session["Updating4"] == "1") { return; };
             Session["Updating4"] = "1";
             try
             {

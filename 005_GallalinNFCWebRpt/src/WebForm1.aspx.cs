@@ -103,7 +103,7 @@ namespace Gallalin.NFC.WebRpt
         public void updateUP1(string inInterface, string inApp)
         {
 
-            if (Session["Updating"] != null && Session["Updating"] == "1")
+            if (Session["Updating"] != null && (string)Session["Updating"] == "1")
                 return;
 
             Session["Updating"] = "1";
@@ -146,7 +146,7 @@ namespace Gallalin.NFC.WebRpt
             if (inPrm == "")
                 inPrm = DropDownList1.SelectedValue.ToString();
 
-            if (Session["Updating2"] != null && Session["Updating2"] == "1")
+            if (Session["Updating2"] != null && (string)Session["Updating2"] == "1")
                 return;
 
             Session["Updating2"] = "1";
@@ -189,7 +189,7 @@ namespace Gallalin.NFC.WebRpt
         public void updateUP3(int inPrm)
         {
 
-            if (Session["Updating3"] != null && Session["Updating3"] == "1")
+            if (Session["Updating3"] != null && (string)Session["Updating3"] == "1")
                 return;
 
             Session["Updating3"] = "1";

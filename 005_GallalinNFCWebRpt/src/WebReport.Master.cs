@@ -35,7 +35,7 @@ namespace Gallalin.NFC.WebRpt
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (Session["ConnectionString"] == null || Session["ConnectionString"] == "")
+            if (Session["ConnectionString"] == null || (string)Session["ConnectionString"] == "")
             {
                 Session["ConnectionString"] = " ";
                 Response.Redirect("~/Settings.aspx", true);
