@@ -21,7 +21,7 @@ namespace NFC.Tests
         public WebSite()
         {
             string repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../.."));
-            string site = Path.Combine(repo, "005_GallalinNFCWebRpt");
+            string site = Path.Combine(repo, "Gallalin.NFC.WebRpt");
             Directory.CreateDirectory(Path.Combine(Root, "bin"));
             foreach (string f in Directory.GetFiles(site, "*.aspx").Concat(new[] { site + "/WebReport.Master", site + "/web.config" }))
                 File.Copy(f, Path.Combine(Root, Path.GetFileName(f)));

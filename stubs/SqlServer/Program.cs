@@ -4,7 +4,7 @@
 // SqlCommandBuilder and SqlBulkCopy, "insert bulk" with its BulkLoadBCP packet, result sets, row
 // counts and errors. Every statement is rewritten where SQLite lacks the T-SQL the project sends and
 // run on one SQLite file through Mono.Data.Sqlite; FOR XML AUTO is answered from the stored rows.
-// On start it runs the schema script 008_GallalinNFCServiceInt/GallalinNFC.sql (same rewriting) when
+// On start it runs the schema script Gallalin.NFC.Service.Int/GallalinNFC.sql (same rewriting) when
 // the file has no NFRecords table.
 //
 // Run (after `dotnet build NetflowCollector.slnx`, from the repository root):
@@ -36,7 +36,7 @@ namespace SqlServerStandIn
             int port = int.Parse(Setting(args, "port", "1433"));
             string db = Path.GetFullPath(Setting(args, "db", "GallalinNFC.db"));
             string schema = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-                "..", "..", "..", "..", "008_GallalinNFCServiceInt", "GallalinNFC.sql"));
+                "..", "..", "..", "..", "Gallalin.NFC.Service.Int", "GallalinNFC.sql"));
 
             Engine.RegisterFunctions();
             var conn = new SqliteConnection("Data Source=" + db + ";Version=3;");

@@ -1,5 +1,5 @@
 /* Stand-in for Windows rasapi32 (Remote Access Service) for this project, so that
- * 002_JALNERONetworkWinRAS (DFWinRASi.cs) runs under Mono on Linux x64 without a RAS device.
+ * JALNERO.Network.WinRAS (DFWinRASi.cs) runs under Mono on Linux x64 without a RAS device.
  * It exports the six entry points DFWinRASi.cs imports, with the struct layouts Mono marshals
  * there (CharSet.Auto = 1-byte chars). Nothing is dialled: the phonebook is the file named by
  * the environment variable NFC_RAS_PHONEBOOK (one entry name per line), RasDial of a listed
