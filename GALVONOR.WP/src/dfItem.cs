@@ -156,7 +156,7 @@ namespace GALVONOR.WP
 		
 		public virtual void FormShow(dfNamedClass inNamedClass){
 			if(inNamedClass==null & ItemFormTypes.Count>0){
-				inNamedClass = (dfNamedClass)ItemFormTypes[0];
+				inNamedClass = ItemFormTypes[0];
 			}
 			dfItemForm win = null;
 			foreach(dfItemForm itfrm in ItemForms){
