@@ -21,8 +21,7 @@ namespace GALVONOR.WP
 
         public virtual List<string> dfGetTemplateNames()
         {
-            List<string> xNames = new List<string>();
-            return xNames;
+            return new List<string>();
         }
         public virtual dfReport dfGetDfReportByTemplateName(string inName)
         {

@@ -183,8 +183,7 @@ namespace GALVONOR.WP
             Assembly reportAssembly = Assembly.LoadFrom(inDfReport.AssemblyName + ".dll");
             //Get the type to use
             //Get an instance of the type
-            object obj1 = reportAssembly.CreateInstance(inDfReport.AssemblyName + ".ReportFactory");
-            dfReportFactory reportFactory = (dfReportFactory)obj1;
+            dfReportFactory reportFactory = (dfReportFactory)reportAssembly.CreateInstance(inDfReport.AssemblyName + ".ReportFactory");
 
             LocalReport r = reportFactory.dfGetLocalReport(inDfReport);
 
@@ -203,8 +202,7 @@ namespace GALVONOR.WP
             Assembly reportAssembly = Assembly.LoadFrom(inDfReport.AssemblyName + ".dll");
             //Get the type to use
             //Get an instance of the type
-            object obj1 = reportAssembly.CreateInstance(inDfReport.AssemblyName + ".ReportFactory");
-            dfReportFactory reportFactory = (dfReportFactory)obj1;
+            dfReportFactory reportFactory = (dfReportFactory)reportAssembly.CreateInstance(inDfReport.AssemblyName + ".ReportFactory");
 
             reportFactory.dfPrepareLocalReport(inLocalReport, inDfReport);
         }
@@ -215,8 +213,7 @@ namespace GALVONOR.WP
             Assembly reportAssembly = Assembly.LoadFrom(inAssembly + ".dll");
             //Get the type to use
             //Get an instance of the type
-            object obj1 = reportAssembly.CreateInstance(inAssembly + ".ReportFactory");
-            dfReportFactory reportFactory = (dfReportFactory)obj1;
+            dfReportFactory reportFactory = (dfReportFactory)reportAssembly.CreateInstance(inAssembly + ".ReportFactory");
             return reportFactory.dfGetTemplateNames();
         }
         public dfReport dfGetDfReportByTemplateName(string inAssembly, string inName)
@@ -225,8 +222,7 @@ namespace GALVONOR.WP
             Assembly reportAssembly = Assembly.LoadFrom(inAssembly + ".dll");
             //Get the type to use
             //Get an instance of the type
-            object obj1 = reportAssembly.CreateInstance(inAssembly + ".ReportFactory");
-            dfReportFactory reportFactory = (dfReportFactory)obj1;
+            dfReportFactory reportFactory = (dfReportFactory)reportAssembly.CreateInstance(inAssembly + ".ReportFactory");
             return reportFactory.dfGetDfReportByTemplateName(inName);
         }
 
