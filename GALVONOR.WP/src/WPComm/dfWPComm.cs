@@ -198,7 +198,6 @@ namespace GALVONOR.WP.WPComm
                 BinaryFormatter bf = new BinaryFormatter();
 
                 dfWPcommTransportObj data = new dfWPcommTransportObj();
-                System.Guid cGuid = data.ConvID;
                 data.DataType = dfWPcommTransportObjType.ask;
                 data.DataObjects = inData;
                 bf.Serialize(stream, data);
