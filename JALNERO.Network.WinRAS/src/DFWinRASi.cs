@@ -194,17 +194,17 @@ namespace JALNERO.Network.WinRAS
 
             if (lpcEntries < 1) return entries;
 
-            // num counts entries taken so far, plus one, so the loop stops after exactly
-            // lpcEntries names. For example, with 3 entries it breaks once num reaches 4.
-            int num = 1;
+            // nextEntry counts entries taken so far, plus one, so the loop stops after exactly
+            // lpcEntries names. For example, with 3 entries it breaks once nextEntry reaches 4.
+            int nextEntry = 1;
             foreach (var es in rasEntryNames)
             {
                 var entry = new RasEntry();
                 entry.EntryName = es.szEntryName;
                 entries.Add(entry);
 
-                ++num;
-                if (num > lpcEntries) break;
+                ++nextEntry;
+                if (nextEntry > lpcEntries) break;
             }
 
 
