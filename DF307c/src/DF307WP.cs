@@ -117,7 +117,7 @@ namespace DF307c
             }
             else
             {
-                return ((wGALVONOR)MainForm).Invoke(method, args) as object;
+                return ((wGALVONOR)MainForm).Invoke(method, args);
             }
         }
 
