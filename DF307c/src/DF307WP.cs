@@ -231,7 +231,7 @@ namespace DF307c
 
         public virtual void Select(object sender, EventArgs e)
         {
-            (WPlace).WPPrintDialog.PrinterSettings.PrinterName = m_text;
+            WPlace.WPPrintDialog.PrinterSettings.PrinterName = m_text;
             // The parent rebuilds every printer node, so each one updates its icon against the
             // newly chosen printer.
             Parent.OnRefresh();
@@ -240,7 +240,7 @@ namespace DF307c
         public override void UpdateView()
         {
             base.UpdateView();
-            if (m_text == (WPlace).WPPrintDialog.PrinterSettings.PrinterName)
+            if (m_text == WPlace.WPPrintDialog.PrinterSettings.PrinterName)
             {
                 // Icon 20 marks the printer currently chosen in the workspace print dialog; 19
                 // marks all others.
