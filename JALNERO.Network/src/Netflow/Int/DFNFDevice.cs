@@ -6,6 +6,7 @@ using Gallalin.PRT.Net;
 using JALNERO.Network;
 using JALNERO.Network.SNMP;
 using JALNERO.Network.Netflow;
+using JALNERO.Network.Netflow.Int.Old;
 
 namespace JALNERO.Network.Netflow.Int
 {
@@ -255,10 +256,10 @@ namespace JALNERO.Network.Netflow.Int
          inPacket.Header.GMTime = new DateTime(1970, 1, 1);
          inPacket.Header.GMTime = inPacket.Header.GMTime.Add(TimeSpan.FromSeconds(inPacket.Header.unix_secs));
          m_LastHeaderSeqNum = inPacket.Header.pck_seq;
-         if (inBytes.Length < 24 + inPacket.Header.count * 48)
+         if (inBytes.Length < DFNF5Sizes.DFNF5HeaderSize + inPacket.Header.count * DFNF5Sizes.DFNF5RecordSize)
             return false;
          /* Load Records */
-         int vl_sP = 24;
+         int vl_sP = DFNF5Sizes.DFNF5HeaderSize;
          for (int i = 0; i <= inPacket.Header.count - 1; i++)
          {
             DFNFRecord vl_r = new DFNFRecord();
@@ -286,7 +287,7 @@ namespace JALNERO.Network.Netflow.Int
             vl_r.dst_as = dfBitConverter.ToUInt16(inBytes, vl_sP + 42);
             vl_r.v4srcMskBits = inBytes[vl_sP + 44];
             vl_r.v4dstMskBits = inBytes[vl_sP + 45];
-            vl_sP += 48;
+            vl_sP += DFNF5Sizes.DFNF5RecordSize;
             inPacket.Records.Add(vl_r);
          }
          return true;
