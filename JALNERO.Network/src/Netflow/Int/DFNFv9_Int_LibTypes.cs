@@ -205,16 +205,16 @@ namespace JALNERO.Network.Netflow.Int
                         Ret.OutPackets = dfBitConverter.ToUInt64bySize(inBytes, inCursor, Fld.FLength);
                         break;
                     case (DFNFFieldType.IN_SRC_MAC):
-                        Ret.macInSrc = BitConverter.ToString(inBytes, (int)inCursor , (int) Fld.FLength);
+                        Ret.macInSrc = BitConverter.ToString(inBytes, inCursor, Fld.FLength);
                         break;
                     case (DFNFFieldType.IN_DST_MAC):
-                        Ret.macInDst = BitConverter.ToString(inBytes, (int)inCursor, (int)Fld.FLength);
+                        Ret.macInDst = BitConverter.ToString(inBytes, inCursor, Fld.FLength);
                         break;
                     case (DFNFFieldType.OUT_SRC_MAC):
-                        Ret.macOutSrc = BitConverter.ToString(inBytes, (int)inCursor, (int)Fld.FLength);
+                        Ret.macOutSrc = BitConverter.ToString(inBytes, inCursor, Fld.FLength);
                         break;
                     case (DFNFFieldType.OUT_DST_MAC):
-                        Ret.macOutDst = BitConverter.ToString(inBytes, (int)inCursor, (int)Fld.FLength);
+                        Ret.macOutDst = BitConverter.ToString(inBytes, inCursor, Fld.FLength);
                         break;
                     case (DFNFFieldType.FIRST_SWITCHED):
                         Ret.first_switched = dfBitConverter.ToUInt32(inBytes, inCursor);
@@ -308,7 +308,7 @@ namespace JALNERO.Network.Netflow.Int
                 DFNFTemplate vl_newTmpl = this.FirstOrDefault(i => i.TemplateID == vl_tmpl_id);
                 if (vl_newTmpl == null)
                 {
-                    vl_newTmpl = new DFNFTemplate((ushort)vl_tmpl_id);
+                    vl_newTmpl = new DFNFTemplate(vl_tmpl_id);
                     Add(vl_newTmpl);
                 }
                 else
@@ -373,7 +373,7 @@ namespace JALNERO.Network.Netflow.Int
             DFNFOptTemplate vl_newTmpl = this.FirstOrDefault(i => i.OptTemplateID == vl_tmpl_id);
             if (vl_newTmpl == null)
             {
-                vl_newTmpl = new DFNFOptTemplate((ushort)vl_tmpl_id);
+                vl_newTmpl = new DFNFOptTemplate(vl_tmpl_id);
                 Add(vl_newTmpl);
             }
             else
