@@ -141,7 +141,7 @@ namespace JALNERO.Network.SNMP
 
         // IPAddress.Parse takes only a literal address here.
         IPEndPoint ep    = new IPEndPoint(IPAddress.Parse(host), 161);
-        EndPoint   epRaw = (EndPoint)ep;
+        EndPoint   epRaw = ep;
 
         // Only the first ilen bytes of the 1024-byte buffer are sent.
         s.SendTo(sndbuff, ilen, SocketFlags.None, ep);
@@ -263,7 +263,7 @@ namespace JALNERO.Network.SNMP
       IPHostEntry hostInfo = System.Net.Dns.Resolve(host);
 
       IPEndPoint hep = new IPEndPoint(hostInfo.AddressList[0], 161);
-      EndPoint ep = (EndPoint)hep;
+      EndPoint ep = hep;
 
       s.SendTo(sndbuff, ilen, SocketFlags.None, hep);
 
