@@ -362,8 +362,7 @@ namespace JALNERO.Network.Netflow.Int
       {
          get 
          {
-            DFNFDevice vl_d = this.FirstOrDefault(i => i.DeviceID == inDeviceID);
-            return vl_d;
+            return this.FirstOrDefault(i => i.DeviceID == inDeviceID);
          }
       }
 

@@ -277,7 +277,7 @@ namespace JALNERO.Network.Netflow.Int
     {
         public DFNFTemplate this[ushort inTemplateID]
         {
-            get { var Ret = this.FirstOrDefault(i => i.TemplateID == inTemplateID); return Ret; }
+            get { return this.FirstOrDefault(i => i.TemplateID == inTemplateID); }
         }
 
         public virtual void UpdateFromBytes(byte[] inBytes, int inStart)
@@ -349,7 +349,7 @@ namespace JALNERO.Network.Netflow.Int
     {
         public DFNFOptTemplate this[ushort inOptTemplateID]
         {
-            get { var Ret = this.FirstOrDefault(i => i.OptTemplateID == inOptTemplateID); return Ret; }
+            get { return this.FirstOrDefault(i => i.OptTemplateID == inOptTemplateID); }
         }
 
         public virtual void UpdateFromBytes(byte[] inBytes, int inStart)
