@@ -1,7 +1,7 @@
 -- Schema of the database GallalinNFC (run it in that database). The service writes flow records
 -- into NFRecords; the report site reads them through the two views.
 --
--- NFRecords: one row per flow record the service kept (RecordPrototype in src/DFNFCworkerC.4.cs,
+-- NFRecords: one row per flow record the service kept (RecordPrototype in src/DFNFCworkerC.CachedRecords.cs,
 -- less LocalDT, Header_GMTime, Served, SrcNetwork, DstNetwork, which stay in memory). The service
 -- bulk-copies them with its columns mapped by name.
 CREATE TABLE dbo.NFRecords (

@@ -15,7 +15,7 @@ namespace NFC.Tests
 {
     public class WPCommTests
     {
-        // the DataContract types the service registers (DFNFCworkerC.cs), on both ends
+        // the DataContract types the service registers (DFNFCworkerC.Settings.cs), on both ends
         static void Register(WPCommZ z)
         {
             z.KnownTypes.Add(typeof(dc_GallalinNFCmsgs));
