@@ -18,19 +18,19 @@ namespace Gallalin.NFC.Service.Int
     {
         public Object OnGetAnswerSrlz(Object obj, AuthObject ao)
         {
-            var lna = (object[])obj;
-            if (lna.Count() <= 0) return null;
+            var objs = (object[])obj;
+            if (objs.Count() <= 0) return null;
             if (ao == null)
             {
                 return null;
             }
-            var lnaa = ao.Authenticated;
+            var auth = ao.Authenticated;
             try
             {
-                if (lnaa <= 0) return GallalinNFCmsgs.msg_access_denied;
+                if (auth <= 0) return GallalinNFCmsgs.msg_access_denied;
 
-                var lnb = (GallalinNFCmsgs)lna[0];
-                switch (lnb)
+                var msg = (GallalinNFCmsgs)objs[0];
+                switch (msg)
                 {
                     case GallalinNFCmsgs.msg_ok: //0
                         return GallalinNFCmsgs.msg_ok;
@@ -39,51 +39,51 @@ namespace Gallalin.NFC.Service.Int
                         // NODES
                         ///////////////////////////           
                     case GallalinNFCmsgs.msg_net_obj_get_all: //50
-                        var lne = new dfNetObjectList();
-                        foreach (var lnf in
+                        var netobjs = new dfNetObjectList();
+                        foreach (var netobj in
                             m_NetObjects.m_NetObjectList.OrderBy(a => a.name))
                         {
-                            lne.Add(lnf);
+                            netobjs.Add(netobj);
                         }
-                        return lne;
+                        return netobjs;
 
                     case GallalinNFCmsgs.msg_net_obj_add:
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var lnh = (dfNetObject)lna[1];
-                        if (m_NetObjects.AddNetObject(lnh) == "") return GallalinNFCmsgs.msg_ok; 
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var addnetobj = (dfNetObject)objs[1];
+                        if (m_NetObjects.AddNetObject(addnetobj) == "") return GallalinNFCmsgs.msg_ok; 
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_net_obj_del:
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var lni = (dfNetObject)lna[1];
-                        if (m_NetObjects.DelNetObject(lni.id) == "") return GallalinNFCmsgs.msg_ok;
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var delnetobj = (dfNetObject)objs[1];
+                        if (m_NetObjects.DelNetObject(delnetobj.id) == "") return GallalinNFCmsgs.msg_ok;
                         return GallalinNFCmsgs.msg_err;
 
                         ///////////////////////////
                         // APPS
                         ///////////////////////////  
                     case GallalinNFCmsgs.msg_app_dfn_get_all: //42
-                        var lnj = new dfAppDfnList();
-                        var lnk = m_AppsTable.m_DataTable.Select("1=1");
-                        foreach (var lnl in lnk.OrderBy(a => a["name"]))
+                        var apps = new dfAppDfnList();
+                        var dtArr = m_AppsTable.m_DataTable.Select("1=1");
+                        foreach (var dr in dtArr.OrderBy(a => a["name"]))
                         {
-                            lnj.Add(new dfAppDfn(lnl["id"].ToString(),
-                                                          lnl["name"].ToString(), Convert.ToByte(lnl["type"]),
-                                                          Convert.ToInt32(lnl["portl"]),
-                                                          Convert.ToInt32(lnl["porth"])));
+                            apps.Add(new dfAppDfn(dr["id"].ToString(),
+                                                          dr["name"].ToString(), Convert.ToByte(dr["type"]),
+                                                          Convert.ToInt32(dr["portl"]),
+                                                          Convert.ToInt32(dr["porth"])));
                         }
-                        return lnj;
+                        return apps;
 
                     case GallalinNFCmsgs.msg_app_dfn_add:
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var lnm = (dfAppDfn)lna[1];
-                        if (m_AppsTable.AddAppDfn(lnm.id, lnm.name, lnm.L4proto, lnm.portl, lnm.porth)) return GallalinNFCmsgs.msg_ok;
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var dfnadd = (dfAppDfn)objs[1];
+                        if (m_AppsTable.AddAppDfn(dfnadd.id, dfnadd.name, dfnadd.L4proto, dfnadd.portl, dfnadd.porth)) return GallalinNFCmsgs.msg_ok;
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_app_dfn_del:
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var lnn = (dfAppDfn)lna[1];
-                        if (m_AppsTable.DelAppDfn(lnn.id)) return GallalinNFCmsgs.msg_ok;
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var dfndel = (dfAppDfn)objs[1];
+                        if (m_AppsTable.DelAppDfn(dfndel.id)) return GallalinNFCmsgs.msg_ok;
                         return GallalinNFCmsgs.msg_err;
 
                         ///////////////////////////
@@ -94,13 +94,13 @@ namespace Gallalin.NFC.Service.Int
                         return m_AppsTable.m_IncludePortInfo;
 
                     case GallalinNFCmsgs.msg_app_dfn_include_port_info: //54
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_AppsTable.m_IncludePortInfo = true;
                         SaveSettings();
                         return GallalinNFCmsgs.msg_ok;
 
                     case GallalinNFCmsgs.msg_app_dfn_remove_port_info:
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_AppsTable.m_IncludePortInfo = false;
                         SaveSettings();
                         return GallalinNFCmsgs.msg_ok;
@@ -116,68 +116,68 @@ namespace Gallalin.NFC.Service.Int
                         // LICENSE
                         ///////////////////////////  
                     case GallalinNFCmsgs.msg_get_trial_lic:
-                        if (lnaa == 2) return new NFCGetLicenseResult { Message = "Access denied", Success = false };
+                        if (auth == 2) return new NFCGetLicenseResult { Message = "Access denied", Success = false };
 
-                        var vla_DeviceID = (string)lna[1];
+                        var vla_DeviceID = (string)objs[1];
                         return GetTrialLic(vla_DeviceID);
 
                     case GallalinNFCmsgs.msg_activate_lic:
-                        if (lnaa == 2) return new NFCGetLicenseResult { Message = "Access denied", Success = false };
+                        if (auth == 2) return new NFCGetLicenseResult { Message = "Access denied", Success = false };
 
-                        var vla_SN = (string)lna[1];
-                        var vla_DI = (string)lna[2];
-                        var vla_CT = (string)lna[3];
+                        var vla_SN = (string)objs[1];
+                        var vla_DI = (string)objs[2];
+                        var vla_CT = (string)objs[3];
                         return GetComLic(vla_SN, vla_DI, vla_CT);
 
                         ///////////////////////////
                         // COMMON STATE INFO 
                         /////////////////////////// 
                     case GallalinNFCmsgs.msg_get_all_service_objects: //9
-                        var lnl2 = new DF_id_classnames();
-                        if (m_Config.SupportFDB) lnl2.Add(new DF_id_classname("FDB", "DFNFCconfig_DB"));
-                        if (m_Config.SupportMDB) lnl2.Add(new DF_id_classname("MDB", "DFNFCconfig_DB"));
-                        foreach (var lnn2 in m_NFRs)
+                        var dev_nameclass = new DF_id_classnames();
+                        if (m_Config.SupportFDB) dev_nameclass.Add(new DF_id_classname("FDB", "DFNFCconfig_DB"));
+                        if (m_Config.SupportMDB) dev_nameclass.Add(new DF_id_classname("MDB", "DFNFCconfig_DB"));
+                        foreach (var nfr in m_NFRs)
                         {
-                            lnl2.Add(new DF_id_classname(lnn2.id, typeof(DFNetflowReceiver).ToString()));
+                            dev_nameclass.Add(new DF_id_classname(nfr.id, typeof(DFNetflowReceiver).ToString()));
                         }
                         if (m_Config.SupportChannels)
                         {
-                            foreach (var lnn2 in m_Channels)
+                            foreach (var channel in m_Channels)
                             {
-                                lnl2.Add(new DF_id_classname(lnn2.id, typeof(NFCS_AlertChannel).ToString()));
+                                dev_nameclass.Add(new DF_id_classname(channel.id, typeof(NFCS_AlertChannel).ToString()));
                             }
-                            foreach (var lnn2 in m_Sensors)
+                            foreach (var sensor in m_Sensors)
                             {
-                                lnl2.Add(new DF_id_classname(lnn2.id, typeof(NFCS_Sensor).ToString()));
+                                dev_nameclass.Add(new DF_id_classname(sensor.id, typeof(NFCS_Sensor).ToString()));
                             }
                         }
                         if (m_Config.SupportAccessControl)
                         {
-                            foreach (var lnn2 in m_users)
+                            foreach (var u in m_users)
                             {
-                                lnl2.Add(new DF_id_classname(lnn2.name, typeof(NFCuser).ToString()));
+                                dev_nameclass.Add(new DF_id_classname(u.name, typeof(NFCuser).ToString()));
                             }
                         }
                         if (m_Config.SupportMDB)
                         {
-                            lnl2.Add(new DF_id_classname(m_Aggregator.ToString(), typeof(NFCAggregator).ToString()));
-                            lnl2.Add(new DF_id_classname(m_ShortMode.ToString(), typeof(NFCShortMode).ToString()));
-                            lnl2.Add(new DF_id_classname(m_dbCleanup.ToString(), typeof(NFCdbCleanup).ToString()));
+                            dev_nameclass.Add(new DF_id_classname(m_Aggregator.ToString(), typeof(NFCAggregator).ToString()));
+                            dev_nameclass.Add(new DF_id_classname(m_ShortMode.ToString(), typeof(NFCShortMode).ToString()));
+                            dev_nameclass.Add(new DF_id_classname(m_dbCleanup.ToString(), typeof(NFCdbCleanup).ToString()));
                         }
-                        return lnl2;
+                        return dev_nameclass;
 
                     case GallalinNFCmsgs.msg_get_service_log: //20
-                        var listt = new List<string>();
-                        listt.Add("Subscribers list:");
+                        var logs = new List<string>();
+                        logs.Add("Subscribers list:");
                         foreach (var subs in m_SUBs)
-                            listt.Add("\t" + ((IPEndPoint)subs.socket.RemoteEndPoint).Address.ToString() + ":" + ((IPEndPoint)subs.socket.RemoteEndPoint).Port.ToString());
+                            logs.Add("\t" + ((IPEndPoint)subs.socket.RemoteEndPoint).Address.ToString() + ":" + ((IPEndPoint)subs.socket.RemoteEndPoint).Port.ToString());
 
-                        for (var asdf = 0; asdf <= 63; asdf++)
+                        for (var r = 0; r <= 63; r++)
                         {
-                            if (m_ServiceLog.Count <= asdf) break;
-                            listt.Add(m_ServiceLog[asdf].ToString());
+                            if (m_ServiceLog.Count <= r) break;
+                            logs.Add(m_ServiceLog[r].ToString());
                         }
-                        return listt;
+                        return logs;
 
                     case GallalinNFCmsgs.msg_update_snmp_info: //3
                         if (!this.backgroundWorkerSNMP.IsBusy)
@@ -187,10 +187,10 @@ namespace Gallalin.NFC.Service.Int
                         return GallalinNFCmsgs.msg_ok;
 
                     case GallalinNFCmsgs.msg_get_dvcs: //19
-                        var lnl3 = new NFC_NFdevices();
-                        foreach (var lnn2 in m_NFRs)
+                        var devs = new NFC_NFdevices();
+                        foreach (var nfr in m_NFRs)
                         {
-                            foreach (var device in lnn2.Devices)
+                            foreach (var device in nfr.Devices)
                             {
                                 var tDevice = new NFC_NFdevice
                                                   {
@@ -205,13 +205,13 @@ namespace Gallalin.NFC.Service.Int
                                                   };
                                 tDevice.InterfaceAD = device.dfNFInterfaces.Where(a => a.SNMPAdminStatus == "2").Count().ToString();
                                 tDevice.InterfaceOD = device.dfNFInterfaces.Where(a => a.SNMPOperStatus == "2").Count().ToString();
-                                lnl3.Add(tDevice);
+                                devs.Add(tDevice);
                             }
                         }
-                        return lnl3;
+                        return devs;
 
                     case GallalinNFCmsgs.msg_channel_get_device_community:  // 56
-                        var vl_devId_0 = (string)lna[1];
+                        var vl_devId_0 = (string)objs[1];
                         var snmpComm = new SNMPcommInfo
                                            {
                                                SNMPVersion = "2",
@@ -220,17 +220,17 @@ namespace Gallalin.NFC.Service.Int
                         return snmpComm;
 
                     case GallalinNFCmsgs.msg_channel_set_device_community:  // 57
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_devId = (string)lna[1];
-                        var vl_SNMPcomm = (string)lna[2];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_devId = (string)objs[1];
+                        var vl_SNMPcomm = (string)objs[2];
                         if (GALVONOR.WP.dfHelper.SetIniValue(m_Config.SettingsFileName, "snmp_communities", vl_devId, vl_SNMPcomm, "")) return GallalinNFCmsgs.msg_ok;
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_get_device:  // 21
-                        var vl_devId2 = (string)lna[1];
-                        foreach (var lnn2 in m_NFRs)
+                        var vl_devId2 = (string)objs[1];
+                        foreach (var nfr in m_NFRs)
                         {
-                            foreach (var device in lnn2.Devices)
+                            foreach (var device in nfr.Devices)
                             {
                                 if (device.DeviceID == vl_devId2)
                                 {
@@ -247,21 +247,21 @@ namespace Gallalin.NFC.Service.Int
                                                         };
                                     foreach (var ife in device.dfNFInterfaces)
                                     {
-                                        var lnl = new DFNFdeviceIf(ife.InterfaceNum, ife.SNMPname, ife.SNMPAdminStatus,
+                                        var i = new DFNFdeviceIf(ife.InterfaceNum, ife.SNMPname, ife.SNMPAdminStatus,
                                                                    ife.SNMPOperStatus, ife.SNMPDescription, ife.SNMPLinkSpeed);
-                                        lnl.name = ife.SNMPname;
-                                        lnl.LinkSpeed = ife.SNMPLinkSpeed;
-                                        lnl.num = ife.InterfaceNum;
-                                        lnl.Desc = ife.SNMPDescription;
-                                        lnl.AdminState = ife.SNMPAdminStatus;
-                                        lnl.OperState = ife.SNMPOperStatus;
+                                        i.name = ife.SNMPname;
+                                        i.LinkSpeed = ife.SNMPLinkSpeed;
+                                        i.num = ife.InterfaceNum;
+                                        i.Desc = ife.SNMPDescription;
+                                        i.AdminState = ife.SNMPAdminStatus;
+                                        i.OperState = ife.SNMPOperStatus;
 
                                         foreach (var ipa in ife.IPs)
                                         {
-                                            lnl.IPs.Add(new DFIPAddress(ipa.ip, ipa.msk));
+                                            i.IPs.Add(new DFIPAddress(ipa.ip, ipa.msk));
                                         }
 
-                                        retDevice.IfTable.Add(lnl);
+                                        retDevice.IfTable.Add(i);
                                     }
                                     return retDevice;
                                 }
@@ -270,10 +270,10 @@ namespace Gallalin.NFC.Service.Int
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_get_interface_checkpoint:  // 23
-                        var vl_IntId = (string)lna[1];
-                        foreach (var lnn2 in m_NFRs)
+                        var vl_IntId = (string)objs[1];
+                        foreach (var nfr in m_NFRs)
                         {
-                            foreach (var device in lnn2.Devices)
+                            foreach (var device in nfr.Devices)
                             {
                                 foreach (var ife in device.dfNFInterfaces)
                                 {
@@ -290,10 +290,10 @@ namespace Gallalin.NFC.Service.Int
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_get_interface: // 22
-                        var vl_IntId2 = (string)lna[1];
-                        foreach (var lnn2 in m_NFRs)
+                        var vl_IntId2 = (string)objs[1];
+                        foreach (var nfr in m_NFRs)
                         {
-                            foreach (var device in lnn2.Devices)
+                            foreach (var device in nfr.Devices)
                             {
                                 foreach (var ife in device.dfNFInterfaces)
                                 {
@@ -326,20 +326,20 @@ namespace Gallalin.NFC.Service.Int
                         // Common. DB GET STATE
                         ////////////////////////////////////////
                     case GallalinNFCmsgs.msg_get_dbc_info: //15
-                        if ((string)lna[1] == "FDB") return m_FOverDBstate;
-                        if ((string)lna[1] == "MDB") return m_MainDBstate;
+                        if ((string)objs[1] == "FDB") return m_FOverDBstate;
+                        if ((string)objs[1] == "MDB") return m_MainDBstate;
 
                         return null;
 
                     case GallalinNFCmsgs.msg_start_db: //16
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        if ((string)lna[1] == "FDB")
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        if ((string)objs[1] == "FDB")
                         {
                             StartDB("FDB");
                             SaveSettings();
                             return m_FOverDBstate;
                         }
-                        if ((string)lna[1] == "MDB")
+                        if ((string)objs[1] == "MDB")
                         {
                             StartDB("MDB");
                             SaveSettings();
@@ -348,15 +348,15 @@ namespace Gallalin.NFC.Service.Int
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_stop_db: //17
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         FlushCachedRecords(0);
-                        if ((string)lna[1] == "FDB")
+                        if ((string)objs[1] == "FDB")
                         {
                             StopDB("FDB");
                             SaveSettings();
                             return m_FOverDBstate;
                         }
-                        if ((string)lna[1] == "MDB")
+                        if ((string)objs[1] == "MDB")
                         {
                             StopDB("MDB");
                             SaveSettings();
@@ -365,20 +365,20 @@ namespace Gallalin.NFC.Service.Int
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_update_db: //18
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        if (((NFC_DBconn)lna[1]).id == "FDB")
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        if (((NFC_DBconn)objs[1]).id == "FDB")
                         {
                             if (m_FOverDB.State == ConnectionState.Open) m_FOverDB.Close();
-                            m_FOverDB.ConnectionString = ((NFC_DBconn)lna[1]).ConnectionString;
+                            m_FOverDB.ConnectionString = ((NFC_DBconn)objs[1]).ConnectionString;
                             m_FOverDBstate.ConnectionString = m_FOverDB.ConnectionString;
                             SaveSettings();
                             if (m_FOverDBstate.State != NFC_DBState.state_ok) StartDB("FDB");
                             return m_FOverDBstate;
                         }
-                        if (((NFC_DBconn)lna[1]).id == "MDB")
+                        if (((NFC_DBconn)objs[1]).id == "MDB")
                         {
                             if (m_MainDB.State == ConnectionState.Open) m_MainDB.Close();
-                            m_MainDB.ConnectionString = ((NFC_DBconn)lna[1]).ConnectionString;
+                            m_MainDB.ConnectionString = ((NFC_DBconn)objs[1]).ConnectionString;
                             m_MainDBstate.ConnectionString = m_MainDB.ConnectionString;
                             SaveSettings();
                             if (m_MainDBstate.State != NFC_DBState.state_ok)StartDB("MDB");
@@ -401,7 +401,7 @@ namespace Gallalin.NFC.Service.Int
                         // Netflows
                         ////////////////////////////////////////
                     case GallalinNFCmsgs.msg_get_nfr_info: //10
-                        var curNFR = m_NFRs.FirstOrDefault(nfr => nfr.id == (string)lna[1]);
+                        var curNFR = m_NFRs.FirstOrDefault(nfr => nfr.id == (string)objs[1]);
                         if (curNFR != null)
                             return new NFC_NFlistener
                                        {
@@ -414,8 +414,8 @@ namespace Gallalin.NFC.Service.Int
                         return null;
 
                     case GallalinNFCmsgs.msg_add_listener: //13
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var nflr = (NFC_NFlistener)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var nflr = (NFC_NFlistener)objs[1];
                         var nfrcv = new DFNetflowReceiver();
                         nfrcv.id = nflr.id;
                         nfrcv.port = nflr.Port;
@@ -427,16 +427,16 @@ namespace Gallalin.NFC.Service.Int
                         return GallalinNFCmsgs.msg_ok;
 
                     case GallalinNFCmsgs.msg_delete_listener: //14
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_del_listener = (string)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_del_listener = (string)objs[1];
                         foreach (var nfr in m_NFRs.Where(nfr => nfr.id == vl_del_listener)) nfr.StopClient();
                         m_NFRs.RemoveAll(nfr => nfr.id == vl_del_listener);
                         SaveSettings();
                         return GallalinNFCmsgs.msg_ok;
 
                     case GallalinNFCmsgs.msg_start_listener: //11
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_start_listener = (string)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_start_listener = (string)objs[1];
                         foreach (var nfr in m_NFRs.Where(nfr => nfr.id == vl_start_listener))
                         {
                             nfr.StartClient();
@@ -445,8 +445,8 @@ namespace Gallalin.NFC.Service.Int
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_stop_listener: //12
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_stop_listener = (string)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_stop_listener = (string)objs[1];
                         foreach (var nfr in m_NFRs.Where(nfr => nfr.id == vl_stop_listener))
                         {
                             nfr.StopClient();
@@ -458,23 +458,23 @@ namespace Gallalin.NFC.Service.Int
                         // CHANNELS
                         //////////////////////////////////////// 
                     case GallalinNFCmsgs.msg_channel_add: //24
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_ntf = (NFCS_AlertChannel)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_ntf = (NFCS_AlertChannel)objs[1];
                         m_Channels.Add(vl_ntf);
                         SaveSettings();
                         return GallalinNFCmsgs.msg_ok;
 
                     case GallalinNFCmsgs.msg_channel_remove: //25
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_ch_id = (string)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_ch_id = (string)objs[1];
                         m_Channels.RemoveAll(ch => ch.id == vl_ch_id);
                         SaveSettings();
                         return GallalinNFCmsgs.msg_ok;
 
 
                     case GallalinNFCmsgs.msg_channel_get_info: //29
-                        var ch_dbg = m_Channels.FirstOrDefault(nfr => nfr.id == (string)lna[1]);
-                        if (lnaa == 2)
+                        var ch_dbg = m_Channels.FirstOrDefault(nfr => nfr.id == (string)objs[1]);
+                        if (auth == 2)
                             return new NFCS_AlertChannel
                             {
                                 AuthNeeded = ch_dbg.AuthNeeded,
@@ -501,8 +501,8 @@ namespace Gallalin.NFC.Service.Int
                         return rass.GetRasEntries();
 
                     case GallalinNFCmsgs.msg_channel_start: //27
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_ch_id2 = (string)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_ch_id2 = (string)objs[1];
                         foreach (var nfr in m_Channels.Where(nfr => nfr.id == vl_ch_id2))
                         {
                             nfr.Enabled = true;
@@ -512,8 +512,8 @@ namespace Gallalin.NFC.Service.Int
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_channel_stop: //28
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_ch_id3 = (string)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_ch_id3 = (string)objs[1];
                         foreach (var nfr in m_Channels.Where(nfr => nfr.id == vl_ch_id3))
                         {
                             nfr.Enabled = false;
@@ -523,8 +523,8 @@ namespace Gallalin.NFC.Service.Int
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_channel_update: //26
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_ch_id4 = (NFCS_AlertChannel)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_ch_id4 = (NFCS_AlertChannel)objs[1];
                         foreach (var nfr in m_Channels.Where(nfr => nfr.id == vl_ch_id4.id))
                         {
                             nfr.dialup_connection = vl_ch_id4.dialup_connection;
@@ -550,7 +550,7 @@ namespace Gallalin.NFC.Service.Int
                         ////////////////////////////////////////
 
                     case GallalinNFCmsgs.msg_sensor_get_info: //34
-                        var s_dbg = m_Sensors.FirstOrDefault(nfr => nfr.id == (string)lna[1]);
+                        var s_dbg = m_Sensors.FirstOrDefault(nfr => nfr.id == (string)objs[1]);
                         if (s_dbg != null)
                         {
                             return new NFCS_Sensor
@@ -565,8 +565,8 @@ namespace Gallalin.NFC.Service.Int
                         return null;
 
                     case GallalinNFCmsgs.msg_sensor_start: //32
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_sens_id2 = (string)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_sens_id2 = (string)objs[1];
                         foreach (var nfr in m_Sensors.Where(nfr => nfr.id == vl_sens_id2))
                         {
                             nfr.Enabled = true;
@@ -576,8 +576,8 @@ namespace Gallalin.NFC.Service.Int
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_sensor_stop: //33
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_sens_id3 = (string)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_sens_id3 = (string)objs[1];
                         foreach (var nfr in m_Sensors.Where(nfr => nfr.id == vl_sens_id3))
                         {
                             nfr.Enabled = false;
@@ -587,8 +587,8 @@ namespace Gallalin.NFC.Service.Int
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_sensor_enable_channel: //35
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_sens_id4 = (string)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_sens_id4 = (string)objs[1];
                         foreach (var nfr in m_Sensors.Where(nfr => nfr.id == vl_sens_id4))
                         {
                             nfr.UseChannels = true;
@@ -598,8 +598,8 @@ namespace Gallalin.NFC.Service.Int
                         return GallalinNFCmsgs.msg_err;
 
                     case GallalinNFCmsgs.msg_sensor_disable_channel: //36
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_sens_id5 = (string)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_sens_id5 = (string)objs[1];
                         foreach (var nfr in m_Sensors.Where(nfr => nfr.id == vl_sens_id5))
                         {
                             nfr.UseChannels = false;
@@ -613,8 +613,8 @@ namespace Gallalin.NFC.Service.Int
                         //////////////////////////////////////// 
 
                     case GallalinNFCmsgs.msg_user_get_info: //46
-                        var ch_dbg2 = m_users.FirstOrDefault(u => u.name.ToLower() == lna[1].ToString().ToLower());
-                        if (lnaa == 2)
+                        var ch_dbg2 = m_users.FirstOrDefault(u => u.name.ToLower() == objs[1].ToString().ToLower());
+                        if (auth == 2)
                             return new NFCuser
                             {
                                 name = ch_dbg2.name,
@@ -624,11 +624,11 @@ namespace Gallalin.NFC.Service.Int
                         return ch_dbg2;
 
                     case GallalinNFCmsgs.msg_user_update: //49
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        foreach (var vl_usr in m_users.Where(u => u.name.ToLower() == lna[1].ToString().ToLower()))
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        foreach (var vl_usr in m_users.Where(u => u.name.ToLower() == objs[1].ToString().ToLower()))
                         {
-                            vl_usr.password = lna[2].ToString();
-                            vl_usr.level = (int)lna[3];
+                            vl_usr.password = objs[2].ToString();
+                            vl_usr.level = (int)objs[3];
                         }
                         SaveSettings();
                         return GallalinNFCmsgs.msg_ok;
@@ -641,13 +641,13 @@ namespace Gallalin.NFC.Service.Int
                         return m_Aggregator;
 
                     case GallalinNFCmsgs.msg_aggregator_start: //38
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_Aggregator.Enabled = true;
                         SaveSettings();
                         return GallalinNFCmsgs.msg_ok;
 
                     case GallalinNFCmsgs.msg_aggregator_stop: //39
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_Aggregator.Enabled = false;
                         SaveSettings();
                         return GallalinNFCmsgs.msg_ok;
@@ -656,13 +656,13 @@ namespace Gallalin.NFC.Service.Int
                         return m_ShortMode;
 
                     case GallalinNFCmsgs.msg_shortmode_start: //59
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_ShortMode.Enabled = true;
                         SaveSettings();
                         return GallalinNFCmsgs.msg_ok;
 
                     case GallalinNFCmsgs.msg_shortmode_stop: //60
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         m_ShortMode.Enabled = false;
                         SaveSettings();
                         return GallalinNFCmsgs.msg_ok;
@@ -671,8 +671,8 @@ namespace Gallalin.NFC.Service.Int
                         return m_dbCleanup;
 
                     case GallalinNFCmsgs.msg_set_db_cleanup: //62
-                        if (lnaa == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_Cln = (NFCdbCleanup)lna[1];
+                        if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
+                        var vl_Cln = (NFCdbCleanup)objs[1];
                         m_dbCleanup.Enabled = vl_Cln.Enabled;
                         m_dbCleanup.Length = vl_Cln.Length;
                         timerCleanup.Enabled = vl_Cln.Enabled;
