@@ -499,7 +499,7 @@ namespace Gallalin.NFC.Service.Int
                         return dc_GallalinNFCmsgs.msg_ok;
 
                     case dc_GallalinNFCmsgs.msg_channel_get_info:
-                        NFCS_AlertChannel ret_ch = m_Channels.FirstOrDefault<NFCS_AlertChannel>(nfr => nfr.id == (string)objs[1]);
+                        NFCS_AlertChannel ret_ch = m_Channels.FirstOrDefault<NFCS_AlertChannel>(c => c.id == (string)objs[1]);
                         if (auth == 2)
                         {   // Don't send out passwords to not fully authorized apps
                             return new NFCS_AlertChannel()
@@ -531,7 +531,7 @@ namespace Gallalin.NFC.Service.Int
                         if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string ch_id = (string)objs[1];
-                        foreach (NFCS_AlertChannel ch in m_Channels.Where(nfr => nfr.id == ch_id))
+                        foreach (NFCS_AlertChannel ch in m_Channels.Where(c => c.id == ch_id))
                         {
                             ch.Enabled = true;
                             SaveSettings();
@@ -544,7 +544,7 @@ namespace Gallalin.NFC.Service.Int
                         if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string dch_id = (string)objs[1];
-                        foreach (NFCS_AlertChannel ch in m_Channels.Where(nfr => nfr.id == dch_id))
+                        foreach (NFCS_AlertChannel ch in m_Channels.Where(c => c.id == dch_id))
                         {
                             ch.Enabled = false;
                             SaveSettings();
@@ -557,7 +557,7 @@ namespace Gallalin.NFC.Service.Int
                         if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         NFCS_AlertChannel new_ch = (NFCS_AlertChannel)objs[1];
-                        foreach (NFCS_AlertChannel ch in m_Channels.Where(nfr => nfr.id == new_ch.id))
+                        foreach (NFCS_AlertChannel ch in m_Channels.Where(c => c.id == new_ch.id))
                         {
                             ch.dialup_connection    = new_ch.dialup_connection;
                             ch.dialup_user          = new_ch.dialup_user;
@@ -580,7 +580,7 @@ namespace Gallalin.NFC.Service.Int
                         return dc_GallalinNFCmsgs.msg_err;
 
                     case dc_GallalinNFCmsgs.msg_sensor_get_info:
-                        NFCS_Sensor ret_sensor = m_Sensors.FirstOrDefault<NFCS_Sensor>(nfr => nfr.id == (string)objs[1]);
+                        NFCS_Sensor ret_sensor = m_Sensors.FirstOrDefault<NFCS_Sensor>(s => s.id == (string)objs[1]);
                         if(ret_sensor != null)
                             return new NFCS_Sensor
                             {
@@ -596,7 +596,7 @@ namespace Gallalin.NFC.Service.Int
                         if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string sens_id = (string)objs[1];
-                        foreach (NFCS_Sensor sens in m_Sensors.Where(nfr => nfr.id == sens_id))
+                        foreach (NFCS_Sensor sens in m_Sensors.Where(s => s.id == sens_id))
                         {
                             sens.Enabled = true;
                             SaveSettings();
@@ -609,7 +609,7 @@ namespace Gallalin.NFC.Service.Int
                         if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string dsens_id = (string)objs[1];
-                        foreach (NFCS_Sensor dsens in m_Sensors.Where(nfr => nfr.id == dsens_id))
+                        foreach (NFCS_Sensor dsens in m_Sensors.Where(s => s.id == dsens_id))
                         {
                             dsens.Enabled = false;
                             SaveSettings();
@@ -622,7 +622,7 @@ namespace Gallalin.NFC.Service.Int
                         if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string esens_id = (string)objs[1];
-                        foreach (NFCS_Sensor sens in m_Sensors.Where(nfr => nfr.id == esens_id))
+                        foreach (NFCS_Sensor sens in m_Sensors.Where(s => s.id == esens_id))
                         {
                             sens.UseChannels = true;
                             SaveSettings();
@@ -634,7 +634,7 @@ namespace Gallalin.NFC.Service.Int
                         if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;
 
                         string dsens_id2 = (string)objs[1];
-                        foreach (NFCS_Sensor sens in m_Sensors.Where(nfr => nfr.id == dsens_id2))
+                        foreach (NFCS_Sensor sens in m_Sensors.Where(s => s.id == dsens_id2))
                         {
                             sens.UseChannels = false;
                             SaveSettings();

@@ -473,28 +473,28 @@ namespace Gallalin.NFC.Service.Int
 
 
                     case GallalinNFCmsgs.msg_channel_get_info: //29
-                        var ch_dbg = m_Channels.FirstOrDefault(nfr => nfr.id == (string)objs[1]);
+                        var ret_ch = m_Channels.FirstOrDefault(c => c.id == (string)objs[1]);
                         if (auth == 2)
                             return new NFCS_AlertChannel
                             {
-                                AuthNeeded = ch_dbg.AuthNeeded,
-                                dialup_connection = ch_dbg.dialup_connection,
-                                dialup_domain = ch_dbg.dialup_domain,
-                                dialup_number = ch_dbg.dialup_number,
+                                AuthNeeded = ret_ch.AuthNeeded,
+                                dialup_connection = ret_ch.dialup_connection,
+                                dialup_domain = ret_ch.dialup_domain,
+                                dialup_number = ret_ch.dialup_number,
                                 dialup_password = "",
-                                dialup_user = ch_dbg.dialup_user,
-                                email = ch_dbg.email,
-                                Enabled = ch_dbg.Enabled,
-                                id = ch_dbg.id,
-                                login = ch_dbg.login,
-                                MakeCall = ch_dbg.MakeCall,
+                                dialup_user = ret_ch.dialup_user,
+                                email = ret_ch.email,
+                                Enabled = ret_ch.Enabled,
+                                id = ret_ch.id,
+                                login = ret_ch.login,
+                                MakeCall = ret_ch.MakeCall,
                                 password = "",
-                                SendEmail = ch_dbg.SendEmail,
-                                server = ch_dbg.server,
-                                useSSL = ch_dbg.useSSL
+                                SendEmail = ret_ch.SendEmail,
+                                server = ret_ch.server,
+                                useSSL = ret_ch.useSSL
                             };
 
-                        return ch_dbg;
+                        return ret_ch;
 
                     case GallalinNFCmsgs.msg_channel_get_ras_list: //30
                         var rass = new DFWinRASi();
@@ -503,9 +503,9 @@ namespace Gallalin.NFC.Service.Int
                     case GallalinNFCmsgs.msg_channel_start: //27
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_ch_id2 = (string)objs[1];
-                        foreach (var nfr in m_Channels.Where(nfr => nfr.id == vl_ch_id2))
+                        foreach (var ch in m_Channels.Where(c => c.id == vl_ch_id2))
                         {
-                            nfr.Enabled = true;
+                            ch.Enabled = true;
                             SaveSettings();
                             return GallalinNFCmsgs.msg_ok;
                         }
@@ -514,9 +514,9 @@ namespace Gallalin.NFC.Service.Int
                     case GallalinNFCmsgs.msg_channel_stop: //28
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_ch_id3 = (string)objs[1];
-                        foreach (var nfr in m_Channels.Where(nfr => nfr.id == vl_ch_id3))
+                        foreach (var ch in m_Channels.Where(c => c.id == vl_ch_id3))
                         {
-                            nfr.Enabled = false;
+                            ch.Enabled = false;
                             SaveSettings();
                             return GallalinNFCmsgs.msg_ok;
                         }
@@ -524,22 +524,22 @@ namespace Gallalin.NFC.Service.Int
 
                     case GallalinNFCmsgs.msg_channel_update: //26
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_ch_id4 = (NFCS_AlertChannel)objs[1];
-                        foreach (var nfr in m_Channels.Where(nfr => nfr.id == vl_ch_id4.id))
+                        var vl_new_ch = (NFCS_AlertChannel)objs[1];
+                        foreach (var ch in m_Channels.Where(c => c.id == vl_new_ch.id))
                         {
-                            nfr.dialup_connection = vl_ch_id4.dialup_connection;
-                            nfr.dialup_user = vl_ch_id4.dialup_user;
-                            nfr.dialup_domain = vl_ch_id4.dialup_domain;
-                            nfr.dialup_password = vl_ch_id4.dialup_password;
-                            nfr.dialup_number = vl_ch_id4.dialup_number;
-                            nfr.email = vl_ch_id4.email;
-                            nfr.server = vl_ch_id4.server;
-                            nfr.login = vl_ch_id4.login;
-                            nfr.password = vl_ch_id4.password;
-                            nfr.useSSL = vl_ch_id4.useSSL;
-                            nfr.AuthNeeded = vl_ch_id4.AuthNeeded;
-                            nfr.SendEmail = vl_ch_id4.SendEmail;
-                            nfr.MakeCall = vl_ch_id4.MakeCall;
+                            ch.dialup_connection = vl_new_ch.dialup_connection;
+                            ch.dialup_user = vl_new_ch.dialup_user;
+                            ch.dialup_domain = vl_new_ch.dialup_domain;
+                            ch.dialup_password = vl_new_ch.dialup_password;
+                            ch.dialup_number = vl_new_ch.dialup_number;
+                            ch.email = vl_new_ch.email;
+                            ch.server = vl_new_ch.server;
+                            ch.login = vl_new_ch.login;
+                            ch.password = vl_new_ch.password;
+                            ch.useSSL = vl_new_ch.useSSL;
+                            ch.AuthNeeded = vl_new_ch.AuthNeeded;
+                            ch.SendEmail = vl_new_ch.SendEmail;
+                            ch.MakeCall = vl_new_ch.MakeCall;
                             SaveSettings();
                             return GallalinNFCmsgs.msg_ok;
                         }
@@ -550,16 +550,16 @@ namespace Gallalin.NFC.Service.Int
                         ////////////////////////////////////////
 
                     case GallalinNFCmsgs.msg_sensor_get_info: //34
-                        var s_dbg = m_Sensors.FirstOrDefault(nfr => nfr.id == (string)objs[1]);
-                        if (s_dbg != null)
+                        var ret_sensor = m_Sensors.FirstOrDefault(s => s.id == (string)objs[1]);
+                        if (ret_sensor != null)
                         {
                             return new NFCS_Sensor
                                        {
-                                           id = s_dbg.id,
-                                           Enabled = s_dbg.Enabled,
-                                           UseChannels = s_dbg.UseChannels,
-                                           Type = s_dbg.Type,
-                                           LastRun = s_dbg.LastRun
+                                           id = ret_sensor.id,
+                                           Enabled = ret_sensor.Enabled,
+                                           UseChannels = ret_sensor.UseChannels,
+                                           Type = ret_sensor.Type,
+                                           LastRun = ret_sensor.LastRun
                                        };
                         }
                         return null;
@@ -567,9 +567,9 @@ namespace Gallalin.NFC.Service.Int
                     case GallalinNFCmsgs.msg_sensor_start: //32
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_sens_id2 = (string)objs[1];
-                        foreach (var nfr in m_Sensors.Where(nfr => nfr.id == vl_sens_id2))
+                        foreach (var sens in m_Sensors.Where(s => s.id == vl_sens_id2))
                         {
-                            nfr.Enabled = true;
+                            sens.Enabled = true;
                             SaveSettings();
                             return GallalinNFCmsgs.msg_ok;
                         }
@@ -578,9 +578,9 @@ namespace Gallalin.NFC.Service.Int
                     case GallalinNFCmsgs.msg_sensor_stop: //33
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_sens_id3 = (string)objs[1];
-                        foreach (var nfr in m_Sensors.Where(nfr => nfr.id == vl_sens_id3))
+                        foreach (var sens in m_Sensors.Where(s => s.id == vl_sens_id3))
                         {
-                            nfr.Enabled = false;
+                            sens.Enabled = false;
                             SaveSettings();
                             return GallalinNFCmsgs.msg_ok;
                         }
@@ -589,9 +589,9 @@ namespace Gallalin.NFC.Service.Int
                     case GallalinNFCmsgs.msg_sensor_enable_channel: //35
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_sens_id4 = (string)objs[1];
-                        foreach (var nfr in m_Sensors.Where(nfr => nfr.id == vl_sens_id4))
+                        foreach (var sens in m_Sensors.Where(s => s.id == vl_sens_id4))
                         {
-                            nfr.UseChannels = true;
+                            sens.UseChannels = true;
                             SaveSettings();
                             return GallalinNFCmsgs.msg_ok;
                         }
@@ -600,9 +600,9 @@ namespace Gallalin.NFC.Service.Int
                     case GallalinNFCmsgs.msg_sensor_disable_channel: //36
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
                         var vl_sens_id5 = (string)objs[1];
-                        foreach (var nfr in m_Sensors.Where(nfr => nfr.id == vl_sens_id5))
+                        foreach (var sens in m_Sensors.Where(s => s.id == vl_sens_id5))
                         {
-                            nfr.UseChannels = false;
+                            sens.UseChannels = false;
                             SaveSettings();
                             return GallalinNFCmsgs.msg_ok;
                         }
@@ -613,15 +613,15 @@ namespace Gallalin.NFC.Service.Int
                         //////////////////////////////////////// 
 
                     case GallalinNFCmsgs.msg_user_get_info: //46
-                        var ch_dbg2 = m_users.FirstOrDefault(u => u.name.ToLower() == objs[1].ToString().ToLower());
+                        var getU = m_users.FirstOrDefault(u => u.name.ToLower() == objs[1].ToString().ToLower());
                         if (auth == 2)
                             return new NFCuser
                             {
-                                name = ch_dbg2.name,
-                                level = ch_dbg2.level
+                                name = getU.name,
+                                level = getU.level
                             };
 
-                        return ch_dbg2;
+                        return getU;
 
                     case GallalinNFCmsgs.msg_user_update: //49
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
