@@ -212,12 +212,11 @@ namespace Gallalin.NFC.Service.Int
 
                     case GallalinNFCmsgs.msg_channel_get_device_community:  // 56
                         var vl_devId_0 = (string)objs[1];
-                        var snmpComm = new SNMPcommInfo
+                        return new SNMPcommInfo
                                            {
                                                SNMPVersion = "2",
                                                SNMPCommString = GALVONOR.WP.dfHelper.GetIniValue(m_Config.SettingsFileName, "snmp_communities", vl_devId_0, "public", "")
                                            };
-                        return snmpComm;
 
                     case GallalinNFCmsgs.msg_channel_set_device_community:  // 57
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
