@@ -117,14 +117,14 @@ namespace Gallalin.Net
 
                         BinaryFormatter formatterBF = new BinaryFormatter();
                         memoryStream.Seek(0, SeekOrigin.Begin);
-                        packet.Data = (Object)formatterBF.Deserialize(memoryStream);
+                        packet.Data = formatterBF.Deserialize(memoryStream);
 
                         break;
                     case Header_DataFormat.DataContract:
 
                         DataContractSerializer formatterDCS = new DataContractSerializer(typeof(object), KnownTypes);
                         memoryStream.Seek(0, SeekOrigin.Begin);
-                        packet.Data = (Object)formatterDCS.ReadObject(memoryStream);
+                        packet.Data = formatterDCS.ReadObject(memoryStream);
 
                         break;
                     default:
