@@ -231,8 +231,7 @@ namespace Gallalin.Net
                     if (OnGetAnswer != null && dp.Format == Header_DataFormat.DataContract)
                     {
 
-                        object rslt = null;
-                        rslt = OnGetAnswer(dp.Data, rc.auth);
+                        object rslt = OnGetAnswer(dp.Data, rc.auth);
                         state.buffer = BuildDataPacket(Header_Type.Answer, dp.Format, dp.id, rslt);
                         state.Size = state.buffer.Length;
                     }
@@ -240,8 +239,7 @@ namespace Gallalin.Net
                     if (OnGetAnswerSrlz != null && dp.Format == Header_DataFormat.Serialize)
                     {
 
-                        object rslt = null;
-                        rslt = OnGetAnswerSrlz(dp.Data, rc.auth);
+                        object rslt = OnGetAnswerSrlz(dp.Data, rc.auth);
 
                         state.buffer = BuildDataPacket(Header_Type.Answer, dp.Format, dp.id, rslt);
                         state.Size = state.buffer.Length;

@@ -222,8 +222,7 @@ namespace Gallalin.Net
             hashData.AddRange(compkey);
             hashData.AddRange(EngineID);
             hashData.AddRange(compkey);
-            compkey = MD5.ComputeHash(hashData.ToArray());
-            return compkey;
+            return MD5.ComputeHash(hashData.ToArray());
         }
         private byte[] GetMD5digest(byte[] authKey, byte[] WholeMsg)
         {
@@ -294,8 +293,7 @@ namespace Gallalin.Net
             decrypt.BlockSize = 64;
             decrypt.Padding = PaddingMode.Zeros;
             decrypt.Mode = CipherMode.CBC;
-            byte[] ret= decrypt.CreateDecryptor(key1, key2).TransformFinalBlock(dataToDencrypt, 0, dataToDencrypt.Length);
-            return ret;
+            return decrypt.CreateDecryptor(key1, key2).TransformFinalBlock(dataToDencrypt, 0, dataToDencrypt.Length);
         }
 
 
