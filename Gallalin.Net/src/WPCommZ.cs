@@ -108,8 +108,8 @@ namespace Gallalin.Net
                     throw new Exception("Wrong data block size");
                 }
 
-                byte[] dataBlock1 = Data.Skip(24).ToArray();
-                MemoryStream memoryStream = new MemoryStream(dataBlock1);
+                byte[] dataBlock = Data.Skip(24).ToArray();
+                MemoryStream memoryStream = new MemoryStream(dataBlock);
 
                 switch (packet.Format)
                 {
@@ -161,10 +161,10 @@ namespace Gallalin.Net
                     break; 
                 case Header_DataFormat.DataContract:
                     
-                    Type gt = inData.GetType();
-                    Type t1 = KnownTypes.FirstOrDefault(a => a == gt);
+                    Type dataType = inData.GetType();
+                    Type knownType = KnownTypes.FirstOrDefault(a => a == dataType);
 
-                    if (t1 == null) { KnownTypes.Add(gt); }
+                    if (knownType == null) { KnownTypes.Add(dataType); }
                     DataContractSerializer formatterDCS = new DataContractSerializer(typeof(object), KnownTypes);
                     formatterDCS.WriteObject(memoryStream, inData);
                     memoryStream.Seek(0, SeekOrigin.Begin);
