@@ -234,25 +234,25 @@ namespace Gallalin.Net
                 pufferKey.Add(0);
             }
 
-            List<byte> Opad = new List<byte>();
-            for (int i = 0; i < 64; i++)
-            {
-                Opad.Add(0x36);
-            }
             List<byte> Ipad = new List<byte>();
             for (int i = 0; i < 64; i++)
             {
-                Ipad.Add(0x5C);
+                Ipad.Add(0x36);
+            }
+            List<byte> Opad = new List<byte>();
+            for (int i = 0; i < 64; i++)
+            {
+                Opad.Add(0x5C);
             }
             List<byte> authKey_xor_ipad = new List<byte>();
             for (int i = 0; i < 64; i++)
             {
-                authKey_xor_ipad.Add((byte)(pufferKey[i] ^ Opad[i]));
+                authKey_xor_ipad.Add((byte)(pufferKey[i] ^ Ipad[i]));
             }
             List<byte> authKey_xor_opad = new List<byte>();
             for (int i = 0; i < 64; i++)
             {
-                authKey_xor_opad.Add((byte)(pufferKey[i] ^ Ipad[i]));
+                authKey_xor_opad.Add((byte)(pufferKey[i] ^ Opad[i]));
             }
 
             List<byte> HashPlain = new List<byte>();
