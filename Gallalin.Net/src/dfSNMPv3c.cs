@@ -307,7 +307,7 @@ namespace Gallalin.Net
                 IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(dst.host), dst.port);
                 EndPoint RemoteEP = endPoint;
                 udpClient.SendTo(inBytes, inBytes.Length, SocketFlags.None, endPoint);
-                byte[] Data = new byte[65535];
+                byte[] Data = new byte[this.maxMsgSize];
                 byte[] outData;
 
                 int ByteReceived = udpClient.ReceiveFrom(Data, ref RemoteEP);
