@@ -164,15 +164,15 @@ namespace Gallalin.NFC.Types
             // Errors in the custom file are swallowed. Custom rows added before the failure stay
             // in the table, and the predefined rows are unaffected.
             fileName = m_FileName;
-            XmlDocument predefinedAppsDoc = new XmlDocument();
-            predefinedAppsDoc.XmlResolver = null;
-            XmlNodeList predefinedAppsNodes;
+            XmlDocument customAppsDoc = new XmlDocument();
+            customAppsDoc.XmlResolver = null;
+            XmlNodeList customAppsNodes;
             try
             {
-                predefinedAppsDoc.Load(fileName);
+                customAppsDoc.Load(fileName);
 
-                predefinedAppsNodes = predefinedAppsDoc.DocumentElement.SelectNodes("apps/app");
-                foreach (XmlElement anode in predefinedAppsNodes)
+                customAppsNodes = customAppsDoc.DocumentElement.SelectNodes("apps/app");
+                foreach (XmlElement anode in customAppsNodes)
                 {
                     id = (anode.Attributes["id"] == null ? "" : anode.Attributes["id"].Value);
                     name = (anode.Attributes["name"] == null ? "" : anode.Attributes["name"].Value);
