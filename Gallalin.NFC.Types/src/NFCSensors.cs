@@ -146,31 +146,31 @@ namespace Gallalin.NFC.Types
                 {
                     // Interface key is sender::source ID::SNMP index; the same index from another
                     // exporter counts as a separate interface.
-                    If If1 = this.Ifs.Find((ifc) => ifc.IfName == inPacket.Header.SenderAddr + "::" + inPacket.Header.SrcID + "::" + vl_r.snmpIN);
-                    if (If1 == null)
+                    If IfIn = this.Ifs.Find((ifc) => ifc.IfName == inPacket.Header.SenderAddr + "::" + inPacket.Header.SrcID + "::" + vl_r.snmpIN);
+                    if (IfIn == null)
                     {
                         this.Ifs.Add(new If( inPacket.Header.SenderAddr + "::" + inPacket.Header.SrcID + "::" + vl_r.snmpIN, DateTime.Now )); 
                     }
                     else
                     {
-                        If1.LastPacket = DateTime.Now;
+                        IfIn.LastPacket = DateTime.Now;
                         // Only an interface already warned about gets the back-online message, and
                         // the flag is then reset.
-                        if (If1.Alerted) this.Alert("Silent interface back online " + If1.IfName, NFCS_ServiceMessageIcon.Information);
-                        If1.Alerted = false;
+                        if (IfIn.Alerted) this.Alert("Silent interface back online " + IfIn.IfName, NFCS_ServiceMessageIcon.Information);
+                        IfIn.Alerted = false;
 
                     }
 
-                    If If2 = this.Ifs.Find((ifc) => ifc.IfName == inPacket.Header.SenderAddr + "::" + inPacket.Header.SrcID + "::" + vl_r.snmpOUT);
-                    if (If2 == null)
+                    If IfOut = this.Ifs.Find((ifc) => ifc.IfName == inPacket.Header.SenderAddr + "::" + inPacket.Header.SrcID + "::" + vl_r.snmpOUT);
+                    if (IfOut == null)
                     {
                         this.Ifs.Add(new If(inPacket.Header.SenderAddr + "::" + inPacket.Header.SrcID + "::" + vl_r.snmpOUT, DateTime.Now)); 
                     }
                     else
                     {
-                        If2.LastPacket = DateTime.Now;
-                        if (If2.Alerted) this.Alert("Silent interface back online " + If2.IfName, NFCS_ServiceMessageIcon.Information);
-                        If2.Alerted = false;
+                        IfOut.LastPacket = DateTime.Now;
+                        if (IfOut.Alerted) this.Alert("Silent interface back online " + IfOut.IfName, NFCS_ServiceMessageIcon.Information);
+                        IfOut.Alerted = false;
 
                     }
 
@@ -252,17 +252,17 @@ namespace Gallalin.NFC.Types
 
             // Port counted is the lower of source and destination, e.g. 50123->22 counts 22; only
             // records with mask bits 0 count.
-            IEnumerable<j<string, int>> TopTalkers = from r in Rs
+            IEnumerable<KeyValue<string, int>> TopTalkers = from r in Rs
                                                      group r by r.v4srcIP into grouping
-                                                     select new j<string, int>(grouping.Key, (from a in Rs where (a.v4srcIP == grouping.Key && a.v4srcMskBits == 0) select (a.v4srcPort <= a.v4dstPort ? a.v4srcPort : a.v4dstPort )).Distinct().Count());
+                                                     select new KeyValue<string, int>(grouping.Key, (from a in Rs where (a.v4srcIP == grouping.Key && a.v4srcMskBits == 0) select (a.v4srcPort <= a.v4dstPort ? a.v4srcPort : a.v4dstPort )).Distinct().Count());
 
 
-            IEnumerable<j<string, int>> A = TopTalkers.Where((a) => { return (a.T1 >= Convert.ToInt32(this.prm)); });
+            IEnumerable<KeyValue<string, int>> Scanners = TopTalkers.Where((a) => { return (a.Value >= Convert.ToInt32(this.prm)); });
 
-            if (A.Count() > 0)
+            if (Scanners.Count() > 0)
             {
                 string vl_m = "Port scanner(s) detected: ";
-                foreach (j<string, int> b in A) vl_m = vl_m + b.Key + " (" + b.T1.ToString() + "); ";
+                foreach (KeyValue<string, int> b in Scanners) vl_m = vl_m + b.Key + " (" + b.Value.ToString() + "); ";
                 this.Alert(vl_m, NFCS_ServiceMessageIcon.Warning );
                 // State is cleared after an alert, so the same sources must build up the count
                 // again before the next warning.
@@ -353,15 +353,15 @@ namespace Gallalin.NFC.Types
 
 
 
-    public class j<TKey, TVal>
+    public class KeyValue<TKey, TVal>
     {
         public TKey Key;
-        public TVal T1;
+        public TVal Value;
 
-        public j(TKey inKey, TVal inT1)
+        public KeyValue(TKey inKey, TVal inValue)
         {
             Key = inKey;
-            T1 = inT1;
+            Value = inValue;
         }
     }
 }
