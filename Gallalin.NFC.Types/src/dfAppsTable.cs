@@ -56,7 +56,7 @@ namespace Gallalin.NFC.Types
             r.name = "";
             r.served = 0;
 
-            int port = (int)inSrcP;
+            int port = inSrcP;
 
             DataRow[] foundRows;
 
@@ -74,7 +74,7 @@ namespace Gallalin.NFC.Types
 
             if (r.name == "")
             {
-                port = (int)inDstP;
+                port = inDstP;
 
                 foundRows = m_DataTable.Select(String.Format("type={0} and {1}>=portl and {1}<=porth", inL4type, port));
 

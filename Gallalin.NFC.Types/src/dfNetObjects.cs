@@ -83,7 +83,7 @@ namespace Gallalin.NFC.Types
 
             bool LogByIP = true;
 
-            dfNetObjectType ntype = new dfNetObjectType();
+            dfNetObjectType ntype = dfNetObjectType.ipaddr;
             string ipv4 = "";
             string ipv4end = "";
             int mskbits = 0;
