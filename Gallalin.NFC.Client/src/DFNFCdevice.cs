@@ -17,7 +17,7 @@ namespace Gallalin.NFC.Client
             this.ItemType = dfItemType.itItem;
             this.CanOpen = true;
             this.DefaultAction = dfItemDefaultAction.DefActOpen;
-            (this.ItemFormTypes).Add(new dfNamedClass("Device Monitor", "Gallalin.NFC.Client.DFNFCdeviceOpen", "Gallalin.NFC.Client"));
+            this.ItemFormTypes.Add(new dfNamedClass("Device Monitor", "Gallalin.NFC.Client.DFNFCdeviceOpen", "Gallalin.NFC.Client"));
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Gallalin.NFC.Client
             this.ItemType = dfItemType.itItem;
             this.CanOpen = true;
             this.DefaultAction = dfItemDefaultAction.DefActOpen;
-            (this.ItemFormTypes).Add(new dfNamedClass("Netflow Monitor", "Gallalin.NFC.Client.DFNFCmonitorOpen", "Gallalin.NFC.Client"));
+            this.ItemFormTypes.Add(new dfNamedClass("Netflow Monitor", "Gallalin.NFC.Client.DFNFCmonitorOpen", "Gallalin.NFC.Client"));
         }
     }
 }
