@@ -101,13 +101,13 @@ namespace Gallalin.NFC.Client
             // before processing.
             foreach (string vls_IntID in inPacket.Records.Select(rr => this.DeviceInfo.DeviceID + "::" + rr.snmpIN.ToString()).Distinct())
             {
-                if (!this.Interfaces.Exists(ii => ii.InterfaceInfo.InterfaceID == vls_IntID.ToString()))
+                if (!this.Interfaces.Exists(ii => ii.InterfaceInfo.InterfaceID == vls_IntID))
                 {
                     DFNFCM_Interface vol_Interface = new DFNFCM_Interface(this);
-                    vol_Interface.InterfaceInfo.InterfaceID = vls_IntID.ToString();
+                    vol_Interface.InterfaceInfo.InterfaceID = vls_IntID;
                     // Record description is only a fallback; a server lookup below overwrites it
                     // when a client is attached.
-                    vol_Interface.InterfaceInfo.InterfaceDesc = inPacket.Records.FirstOrDefault(rr => this.DeviceInfo.DeviceID + "::" + rr.snmpIN.ToString() == vls_IntID.ToString()).if_desc;
+                    vol_Interface.InterfaceInfo.InterfaceDesc = inPacket.Records.FirstOrDefault(rr => this.DeviceInfo.DeviceID + "::" + rr.snmpIN.ToString() == vls_IntID).if_desc;
 
                     if (this.Parent.ParentDFNFCclient != null)
                     {
@@ -132,11 +132,11 @@ namespace Gallalin.NFC.Client
             // is created only once.
             foreach (string vls_IntID in inPacket.Records.Select(rr => this.DeviceInfo.DeviceID + "::" + rr.snmpOUT.ToString()).Distinct())
             {
-                if (!this.Interfaces.Exists(ii => ii.InterfaceInfo.InterfaceID == vls_IntID.ToString()))
+                if (!this.Interfaces.Exists(ii => ii.InterfaceInfo.InterfaceID == vls_IntID))
                 {
                     DFNFCM_Interface vol_Interface = new DFNFCM_Interface(this);
-                    vol_Interface.InterfaceInfo.InterfaceID = vls_IntID.ToString();
-                    vol_Interface.InterfaceInfo.InterfaceDesc = inPacket.Records.FirstOrDefault(rr => this.DeviceInfo.DeviceID + "::" + rr.snmpOUT.ToString() == vls_IntID.ToString()).if_desc;
+                    vol_Interface.InterfaceInfo.InterfaceID = vls_IntID;
+                    vol_Interface.InterfaceInfo.InterfaceDesc = inPacket.Records.FirstOrDefault(rr => this.DeviceInfo.DeviceID + "::" + rr.snmpOUT.ToString() == vls_IntID).if_desc;
 
                     if (this.Parent.ParentDFNFCclient != null)
                     {
