@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Sockets;
 using GALVONOR.WP;
 using Gallalin.Net;
 using Gallalin.NFC.Types;
@@ -79,7 +78,7 @@ namespace Gallalin.NFC.Client
 
         private object Send(params object[] inRequest)
         {
-            return m_WPComm.Send((Socket)null, Header_DataFormat.Serialize, inRequest);
+            return m_WPComm.Send(null, Header_DataFormat.Serialize, inRequest);
         }
 
         /// <summary>

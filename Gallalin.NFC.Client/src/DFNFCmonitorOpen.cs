@@ -6,7 +6,6 @@ using Microsoft.VisualBasic.PowerPacks;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Data;
-using System.Net.Sockets;
 using JALNERO.Network.Netflow;
 using System.Linq;
 using JALNERO.Network;
@@ -145,7 +144,7 @@ namespace Gallalin.NFC.Client
 					  select new
 					  {
 						  InterfaceID = iface.InterfaceInfo.InterfaceID,
-						  Total = Convert.ToInt64((from a in iface.Records where a.Record.direction == 0 select (long)a.Record.InBytes).Sum())
+						  Total = (from a in iface.Records where a.Record.direction == 0 select (long)a.Record.InBytes).Sum()
 					  };
 			// The grand total is taken before ordering and Take(5), so the last row can hold the
 			// remainder. For example, totals of 50, 30, 10, 5, 3, 2 give top5Sum 98 and an "all
@@ -574,7 +573,7 @@ namespace Gallalin.NFC.Client
 			m_NFCclient.ReloadNetObjects();
 			// The client reloads its local definitions before asking the service to reload
 			// devices.
-			m_NFCclient.m_WPComm.Send((Socket)null, Header_DataFormat.Serialize, (object)new object[]{ GallalinNFCmsgs.msg_update_snmp_info });
+			m_NFCclient.m_WPComm.Send(null, Header_DataFormat.Serialize, new object[]{ GallalinNFCmsgs.msg_update_snmp_info });
 		}
 
 		private void mi_Open_Click(object sender, EventArgs e)
