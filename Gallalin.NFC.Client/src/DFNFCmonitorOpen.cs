@@ -174,9 +174,9 @@ namespace Gallalin.NFC.Client
 		{
 			foreach (DFNFCM_Device device in m_Devices)
 			{
-				var a = dfExpGrid1.Items.Add(null, new object[] { device.DeviceInfo.DeviceID, device.DeviceInfo.SNMPname, device.DeviceInfo.SNMPlocation }, device, "device", device.DeviceInfo.DeviceID);
-				a.HeaderRow.DefaultCellStyle = dfExpGrid1._CellStyle_Group;
-				a.ImageIndex = 0;
+				var deviceItem = dfExpGrid1.Items.Add(null, new object[] { device.DeviceInfo.DeviceID, device.DeviceInfo.SNMPname, device.DeviceInfo.SNMPlocation }, device, "device", device.DeviceInfo.DeviceID);
+				deviceItem.HeaderRow.DefaultCellStyle = dfExpGrid1._CellStyle_Group;
+				deviceItem.ImageIndex = 0;
 				foreach (DFNFCM_Interface iface in device.Interfaces)
 				{
 					// When nothing is selected yet, the first interface met during the build
@@ -196,40 +196,40 @@ namespace Gallalin.NFC.Client
 					}
 					catch (Exception) {}
 					
-					var b = dfExpGrid1.Items.Add(a, new object[] { iface.InterfaceInfo.InterfaceID, iface.InterfaceInfo.SNMPname, iface.InterfaceInfo.InterfaceDesc, ipAddr, adminOper, linkSpeed }, iface, "interface", iface.InterfaceInfo.InterfaceID);
-					b.HeaderRow.DefaultCellStyle = dfExpGrid1._CellStyle_Group2;
-					b.ImageIndex = iface.SuspendRecalc ? 11 : 1;
+					var ifaceItem = dfExpGrid1.Items.Add(deviceItem, new object[] { iface.InterfaceInfo.InterfaceID, iface.InterfaceInfo.SNMPname, iface.InterfaceInfo.InterfaceDesc, ipAddr, adminOper, linkSpeed }, iface, "interface", iface.InterfaceInfo.InterfaceID);
+					ifaceItem.HeaderRow.DefaultCellStyle = dfExpGrid1._CellStyle_Group2;
+					ifaceItem.ImageIndex = iface.SuspendRecalc ? 11 : 1;
 					// A Down admin or oper status (code "2") overrides the paused or normal icon.
-					b.ImageIndex = (iface.InterfaceInfo.SNMPAdminStatus == "2" || iface.InterfaceInfo.SNMPOperStatus == "2") ? 10 : b.ImageIndex;
+					ifaceItem.ImageIndex = (iface.InterfaceInfo.SNMPAdminStatus == "2" || iface.InterfaceInfo.SNMPOperStatus == "2") ? 10 : ifaceItem.ImageIndex;
 					// Paused interfaces are listed without their data tables.
 					if (!iface.SuspendRecalc)
 					{
 						foreach (DataTable table in iface.InterfaceInfo.DataTables)
 						{
 							{
-								var d = dfExpGrid1.Items.Add(b, new object[] { table.TableName }, table, "table", table.TableName);
+								var tableItem = dfExpGrid1.Items.Add(ifaceItem, new object[] { table.TableName }, table, "table", table.TableName);
 								// A first column captioned "no header" suppresses the caption row.
 								if (table.Columns.Count > 0 && table.Columns[0].Caption != "no header")
 								{
-									var h = new List<string>();
-									for (int j = 0; j < table.Columns.Count; j++) h.Add(table.Columns[j].Caption);
-									var g = dfExpGrid1.Items.Add(d, h.ToArray(), table, "table", table.TableName);
-									g.HeaderRow.Cells[1].Style.ApplyStyle(dfExpGrid1._CellStyle_Name);
-									for (int j = 1; j <= table.Columns.Count; j++) g.HeaderRow.Cells[j].Style.ApplyStyle(dfExpGrid1._CellStyle_Column);
+									var captions = new List<string>();
+									for (int j = 0; j < table.Columns.Count; j++) captions.Add(table.Columns[j].Caption);
+									var captionItem = dfExpGrid1.Items.Add(tableItem, captions.ToArray(), table, "table", table.TableName);
+									captionItem.HeaderRow.Cells[1].Style.ApplyStyle(dfExpGrid1._CellStyle_Name);
+									for (int j = 1; j <= table.Columns.Count; j++) captionItem.HeaderRow.Cells[j].Style.ApplyStyle(dfExpGrid1._CellStyle_Column);
 								}
 								foreach (DataRow row in table.Rows)
 								{
 									// Grid cells are offset by one from the row's columns, and
 									// cell 1 holds the name. For a hidden column, the value is
 									// shown as a tooltip on the cell before it.
-									var c = dfExpGrid1.Items.Add(d, row.ItemArray, row, table.Columns[0].Caption, row[0].ToString());
-									c.HeaderRow.Cells[1].Style.ApplyStyle(dfExpGrid1._CellStyle_Name);
+									var rowItem = dfExpGrid1.Items.Add(tableItem, row.ItemArray, row, table.Columns[0].Caption, row[0].ToString());
+									rowItem.HeaderRow.Cells[1].Style.ApplyStyle(dfExpGrid1._CellStyle_Name);
 									for (int j = 2; j <= table.Columns.Count; j++)
 									{
-										c.HeaderRow.Cells[j].Style.ApplyStyle(dfExpGrid1._CellStyle_Value);
+										rowItem.HeaderRow.Cells[j].Style.ApplyStyle(dfExpGrid1._CellStyle_Value);
 										if (!dfExpGrid1._Columns[j].Visible)
-											if (c.HeaderRow.Cells[j].Value.ToString() != "")
-												c.HeaderRow.Cells[j - 1].ToolTipText = c.HeaderRow.Cells[j].Value.ToString();
+											if (rowItem.HeaderRow.Cells[j].Value.ToString() != "")
+												rowItem.HeaderRow.Cells[j - 1].ToolTipText = rowItem.HeaderRow.Cells[j].Value.ToString();
 									}
 								}
 							}
@@ -377,8 +377,8 @@ namespace Gallalin.NFC.Client
 							var tags = new List<string>();
 							// Tags are collected from the clicked row up through its parents, so
 							// the leaf comes first and the device last.
-							for(var a = dfExpGrid1._SelectedObject; a != null; a = a.Parent)
-								tags.Add(a.RefObjectType + "=" + a.RefObjectValue);
+							for(var item = dfExpGrid1._SelectedObject; item != null; item = item.Parent)
+								tags.Add(item.RefObjectType + "=" + item.RefObjectValue);
 							mi_Open.Tag = tags;
 							mi_Open.Enabled = true;
 						}
@@ -435,35 +435,35 @@ namespace Gallalin.NFC.Client
 					foreach (DFNFCM_Interface iface in device.Interfaces)
 					{
 						mi_Interface.Enabled = true;
-						var a = (ToolStripMenuItem)mi_Interface.DropDownItems.Add(iface.InterfaceInfo.InterfaceID, null, mi_Interface_Click);
-						a.Tag = iface;
+						var item = (ToolStripMenuItem)mi_Interface.DropDownItems.Add(iface.InterfaceInfo.InterfaceID, null, mi_Interface_Click);
+						item.Tag = iface;
 						if (m_SelectedIf == iface)
-							a.Checked = true;
+							item.Checked = true;
 					}
 			}
 
 			if (sender == mi_TimeWindow)
 			{
-				foreach (ToolStripMenuItem a in mi_TimeWindow.DropDownItems)
+				foreach (ToolStripMenuItem item in mi_TimeWindow.DropDownItems)
 				{
-					a.Checked = (string)a.Tag == m_Devices.m_TTL.ToString();
-					a.Click -= new EventHandler(mi_TimeWindowClick);
-					a.Click += new EventHandler(mi_TimeWindowClick);
+					item.Checked = (string)item.Tag == m_Devices.m_TTL.ToString();
+					item.Click -= new EventHandler(mi_TimeWindowClick);
+					item.Click += new EventHandler(mi_TimeWindowClick);
 				}
 			}
 			if (sender == mi_Bandwidth)
 			{
-				foreach (ToolStripMenuItem a in mi_Bandwidth.DropDownItems)
+				foreach (ToolStripMenuItem item in mi_Bandwidth.DropDownItems)
 				{
-					a.Checked = (string)a.Tag == m_Devices.m_Bandwidth.ToString();
-					a.Click -= new EventHandler(mi_BandwidthClick);
-					a.Click += new EventHandler(mi_BandwidthClick);
+					item.Checked = (string)item.Tag == m_Devices.m_Bandwidth.ToString();
+					item.Click -= new EventHandler(mi_BandwidthClick);
+					item.Click += new EventHandler(mi_BandwidthClick);
 				}
 			}
 			if (sender == mi_Tables)
 			{
-				foreach (ToolStripMenuItem a in mi_Tables.DropDownItems)
-					a.Checked = m_TableList.Contains(a.Tag.ToString());
+				foreach (ToolStripMenuItem item in mi_Tables.DropDownItems)
+					item.Checked = m_TableList.Contains(item.Tag.ToString());
 
 			}
 		}
@@ -558,9 +558,9 @@ namespace Gallalin.NFC.Client
 			// The table list is the concatenation of the one-letter tags of the checked items, for
 			// example "RPCA". Membership is tested with Contains.
 			m_TableList = "";
-			foreach (ToolStripMenuItem a in mi_Tables.DropDownItems)
-				if (a.Checked)
-					m_TableList += a.Tag.ToString();
+			foreach (ToolStripMenuItem item in mi_Tables.DropDownItems)
+				if (item.Checked)
+					m_TableList += item.Tag.ToString();
 			foreach (DFNFCM_Device device in m_Devices)
 				foreach (DFNFCM_Interface iface in device.Interfaces)
 					iface.BuildTableList(m_TableList);
