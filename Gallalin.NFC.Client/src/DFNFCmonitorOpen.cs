@@ -470,15 +470,13 @@ namespace Gallalin.NFC.Client
 
 		private void mi_TimeWindowClick(object sender, EventArgs e)
 		{
-			string a = ((ToolStripMenuItem)sender).Tag.ToString();
-			m_Devices.m_TTL = Convert.ToInt32(a);
+			m_Devices.m_TTL = Convert.ToInt32(((ToolStripMenuItem)sender).Tag.ToString());
 			m_NFCclient.SetSettings("nf_monitor", "tw",m_Devices.m_TTL.ToString());
 		}
 
 		private void mi_BandwidthClick(object sender, EventArgs e)
 		{
-			string a = ((ToolStripMenuItem)sender).Tag.ToString();
-			m_Devices.m_Bandwidth = Convert.ToInt32(a);
+			m_Devices.m_Bandwidth = Convert.ToInt32(((ToolStripMenuItem)sender).Tag.ToString());
 			m_NFCclient.SetSettings("nf_monitor", "bw",m_Devices.m_Bandwidth.ToString());
 		}
 		private void contextMenuStrip2__OnBuild(object sender, EventArgs e)
