@@ -305,18 +305,18 @@ namespace Gallalin.NFC.Client
 			// adds its average rate in bit/s, InBytes * 8 / duration in seconds. The +1 ms keeps
 			// the duration from being zero. For example, 1000 bytes with first_switched 0 and
 			// last_switched 999 gives 8000 / 1.0 = 8000 bit/s.
-			var prods =
-				from prod in records
-				group prod by (long)(prod.Record.last_switched / 1000)
+			var rates =
+				from rec in records
+				group rec by (long)(rec.Record.last_switched / 1000)
 					into grouping
 					select new
 					{
 						Key = grouping.Key,
 						value = (from a in grouping where a.Record.first_switched < (grouping.Key + 1) * 1000 & a.Record.last_switched >= grouping.Key * 1000 select a.Record.InBytes * 8.0 / ((a.Record.last_switched + 1.0 - a.Record.first_switched) / 1000.0)).Sum()
 					};
-			if (prods.Count() > 0)
-				foreach (var prod in prods)
-					dfGraph1[prod.Key] = prod.value;
+			if (rates.Count() > 0)
+				foreach (var rate in rates)
+					dfGraph1[rate.Key] = rate.value;
 		}
 
 		public void SelectInterface(DFNFCM_Interface inIf)
