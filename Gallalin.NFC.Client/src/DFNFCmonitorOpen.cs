@@ -251,12 +251,12 @@ namespace Gallalin.NFC.Client
 				try
 				{
 					var total = (long)dt.Compute("Sum(Total)", "");
-					var txTotal = (long)dt.Compute("Sum(Inbound)", "");
+					var inboundTotal = (long)dt.Compute("Sum(Inbound)", "");
 					// The inbound bar is scaled against the full-width bar. For example, shape1
 					// width 212 with 30 inbound of 100 total gives 212 * 30 / 100 = 63. The check
 					// skips zero totals, and the catch absorbs null sums on empty tables.
 					if (total != 0)
-						shape2.Width = Convert.ToInt32(shape1.Width * txTotal / total);
+						shape2.Width = Convert.ToInt32(shape1.Width * inboundTotal / total);
 				}
 				catch (Exception) {}
 			}
