@@ -98,11 +98,11 @@ namespace Gallalin.PRT.Net
             respHDRcnt = respHDRcnt + 2; // skip 02 01
 
             if (!HasBytes(response, respHDRcnt, 1)) return ret;
-            respHDRcnt += (int)response[respHDRcnt];//version
+            respHDRcnt += response[respHDRcnt];//version
             respHDRcnt++;
             respHDRcnt++; // absolute
             if (!HasBytes(response, respHDRcnt, 1)) return ret;
-            respHDRcnt += (int)response[respHDRcnt];//community
+            respHDRcnt += response[respHDRcnt];//community
             respHDRcnt++;
 
             // might be A2 please?
@@ -119,15 +119,15 @@ namespace Gallalin.PRT.Net
 
             // IF HUGE packet, skip total size
             if (!HasBytes(response, respHDRcnt, 1)) return ret;
-            respHDRcnt += (int)response[respHDRcnt];
+            respHDRcnt += response[respHDRcnt];
             respHDRcnt++;
             respHDRcnt++;// error
             if (!HasBytes(response, respHDRcnt, 1)) return ret;
-            respHDRcnt += (int)response[respHDRcnt];
+            respHDRcnt += response[respHDRcnt];
             respHDRcnt++;
             respHDRcnt++;// index
             if (!HasBytes(response, respHDRcnt, 1)) return ret;
-            respHDRcnt += (int)response[respHDRcnt];
+            respHDRcnt += response[respHDRcnt];
             respHDRcnt++;
 
 
@@ -155,7 +155,7 @@ namespace Gallalin.PRT.Net
             respHDRcnt++;		// skip length
 
             if (!HasBytes(response, respHDRcnt, 1)) return ret;
-            long mibLen = (long)response[respHDRcnt];
+            long mibLen = response[respHDRcnt];
 
             int MibLim = respHDRcnt + (int)mibLen;
             if (!HasBytes(response, 0, MibLim + 1)) return ret;
@@ -177,12 +177,12 @@ namespace Gallalin.PRT.Net
             outMib = "1.3.6." + outMib;
 
             // move to last data element
-            respHDRcnt += (int)response[respHDRcnt];
+            respHDRcnt += response[respHDRcnt];
             respHDRcnt++;
 
             // the data element is either the string 04 00 or the integer 02 01 or the timeticks 43 01
             if (!HasBytes(response, respHDRcnt, 2)) return ret;
-            type = (int)response[respHDRcnt];
+            type = response[respHDRcnt];
 
             // 02 81 for example....
             if (response[respHDRcnt + 1] == 0x81)
@@ -193,7 +193,7 @@ namespace Gallalin.PRT.Net
                 respHDRcnt++;
 
             if (!HasBytes(response, respHDRcnt, 1)) return ret;
-            len = (int)response[respHDRcnt];
+            len = response[respHDRcnt];
 
             respHDRcnt++;
             k = respHDRcnt;
@@ -308,20 +308,20 @@ namespace Gallalin.PRT.Net
             respHDRcnt++; // request ID tag
             respHDRcnt++; // request ID length
             if (!HasBytes(response, respHDRcnt, 2)) return ret1;
-            ret1.RequestID = (int)response[respHDRcnt+1];
-            respHDRcnt += (int)response[respHDRcnt];
+            ret1.RequestID = response[respHDRcnt+1];
+            respHDRcnt += response[respHDRcnt];
 
             respHDRcnt++; // error tag
             respHDRcnt++; // error length
             if (!HasBytes(response, respHDRcnt, 2)) return ret1;
-            ret1.Error = (int)response[respHDRcnt+1];
-            respHDRcnt += (int)response[respHDRcnt];
+            ret1.Error = response[respHDRcnt+1];
+            respHDRcnt += response[respHDRcnt];
 
             respHDRcnt++; // error index tag
             respHDRcnt++; // error index length
             if (!HasBytes(response, respHDRcnt, 2)) return ret1;
-            ret1.ErrorIndex = (int)response[respHDRcnt+1];
-            respHDRcnt += (int)response[respHDRcnt];
+            ret1.ErrorIndex = response[respHDRcnt+1];
+            respHDRcnt += response[respHDRcnt];
 
             respHDRcnt++; // variable binding list tag 0x30
             respHDRcnt++; // variable binding list length
@@ -334,7 +334,7 @@ namespace Gallalin.PRT.Net
             respHDRcnt++; // object identifier length
 
             if (!HasBytes(response, respHDRcnt, 1)) return ret1;
-            int MibLim = (int)response[respHDRcnt]; // get MIB   object identifier length
+            int MibLim = response[respHDRcnt]; // get MIB   object identifier length
             respHDRcnt++;
             if (!HasBytes(response, respHDRcnt, MibLim + 2)) return ret1;
 
@@ -367,10 +367,10 @@ namespace Gallalin.PRT.Net
             i = respHDRcnt + MibLim;
 
             // the data element is either the string 04 00 or the integer 02 01 or the timeticks 43 01
-            type = (int)response[i];
+            type = response[i];
             i++;
 
-            len = (int)response[i];
+            len = response[i];
             if (len > 0x80) // long-form length: its bytes follow
             {
                 int lenBytes = len - 0x80;

@@ -89,7 +89,7 @@ namespace Gallalin.PRT.Net
                 int cidr = Convert.ToInt32(splitted[1]); // CIDR
 
                 // Following calculates the subnet ranges.
-                mask = (cidr >= 32) ? uint.MaxValue : ~(uint.MaxValue >> (int)cidr);   // subnet mask (255.255.255.128)
+                mask = (cidr >= 32) ? uint.MaxValue : ~(uint.MaxValue >> cidr);   // subnet mask (255.255.255.128)
                 wildcard = ~mask;                                   // wildcard mask
                 netAddress = ipAddress & mask;                      // network address
                 broadcastAddress = netAddress + ~mask;              // broadcast ip address
@@ -202,17 +202,17 @@ namespace Gallalin.PRT.Net
             {
                 if (inBytes > 1024)
                 {
-                     ulong kb = (ulong) inBytes / (ulong) 1024;
+                     ulong kb = inBytes / 1024;
                     ret = kb.ToString() + "KB";
                 }
                 if (inBytes > 1024 * 1024)
                 {
-                     ulong mb = (ulong) inBytes / (ulong) (1024*1024);
+                     ulong mb = inBytes / (1024*1024);
                     ret = mb.ToString() + "MB";
                 }
                 if (inBytes > 1024 * 1024 * 1024)
                 {
-                    ret = (inBytes / (ulong) (1024 * 1024 * 1024)).ToString() + "GB";
+                    ret = (inBytes / (1024 * 1024 * 1024)).ToString() + "GB";
                 }
                 return ret;
             }

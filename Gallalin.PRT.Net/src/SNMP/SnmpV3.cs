@@ -77,7 +77,7 @@ namespace Gallalin.PRT.Net.SNMP
         {
             if (inLength >= 0x80)
             {
-                byte[] bytes1 = BitConverter.GetBytes((int)inLength).Reverse<byte>().ToArray();
+                byte[] bytes1 = BitConverter.GetBytes(inLength).Reverse<byte>().ToArray();
                 int zeroCount = 4;
                 for (int i = 0; i < bytes1.Length; i++)
                     if (bytes1[i] != 0) break; else zeroCount--;
@@ -103,8 +103,8 @@ namespace Gallalin.PRT.Net.SNMP
             List<byte> salt = new List<byte>();
 
             // add msb salt = engineBootsx x4 + localtime x4
-            salt.AddRange(BitConverter.GetBytes((Int32)EngineBoots).Reverse<byte>());
-            salt.AddRange(BitConverter.GetBytes((Int32)local32++).Reverse<byte>());
+            salt.AddRange(BitConverter.GetBytes(EngineBoots).Reverse<byte>());
+            salt.AddRange(BitConverter.GetBytes(local32++).Reverse<byte>());
 
             return salt.ToArray();
 
@@ -150,7 +150,7 @@ namespace Gallalin.PRT.Net.SNMP
             iret = 0;
             for (int i = Value.Length - 1; i >= 0; i--)
             {
-                iret = iret + (Int64)Value[i] * Convert.ToInt64(Math.Pow(256, factor));
+                iret = iret + Value[i] * Convert.ToInt64(Math.Pow(256, factor));
                 factor++;
             }
             if (IntType == SNMPv3dataType.Integer && Value.Length > 0 && Value[0] > 0x7F)
@@ -164,7 +164,7 @@ namespace Gallalin.PRT.Net.SNMP
             iret = 0;
             for (int i = Value.Length - 1; i >= 0; i--)
             {
-                iret = iret + (UInt64)Value[i] * Convert.ToUInt64(Math.Pow(256, factor));
+                iret = iret + Value[i] * Convert.ToUInt64(Math.Pow(256, factor));
                 factor++;
             }
             return iret;
@@ -188,7 +188,7 @@ namespace Gallalin.PRT.Net.SNMP
             // two's complement: the first byte's high bit is the sign
             byte len = (byte)(inValue >= -128 && inValue < 128 ? 1 : (inValue >= -32768 && inValue < 32768 ? 2 : (inValue >= -8388608 && inValue < 8388608 ? 3 : 4)));
 
-            Value = BitConverter.GetBytes((int)inValue).Take<byte>(len).Reverse<byte>().ToArray();
+            Value = BitConverter.GetBytes(inValue).Take<byte>(len).Reverse<byte>().ToArray();
         }
 
         public SNMPv3int(byte[] inBytes, out int processed_bytes)
@@ -341,7 +341,7 @@ namespace Gallalin.PRT.Net.SNMP
 
             Value = ibs.Skip(opOffset).Take(opLen).ToArray();
             _Value = "";
-            if (opLen > 0 && ibs[opOffset] == (byte)0x2B)
+            if (opLen > 0 && ibs[opOffset] == 0x2B)
             {
                 _Value = "1.3";
             }
@@ -355,12 +355,12 @@ namespace Gallalin.PRT.Net.SNMP
                 }
                 else
                 {
-                    ls.Add((byte)(ibs[i]));
+                    ls.Add(ibs[i]);
 
                     int ival = 0;
                     for (int j = 0; j < ls.Count(); j++)
                     {
-                        ival = ival + (int)(ls[j] * (int)Math.Pow(0x80, (double)(ls.Count()-1-j)));
+                        ival = ival + ls[j] * (int)Math.Pow(0x80, ls.Count()-1-j);
                     }
                     _Value += "." + Convert.ToString(ival);
                     ls.Clear();
