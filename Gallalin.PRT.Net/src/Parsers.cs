@@ -277,10 +277,10 @@ namespace Gallalin.PRT.Net
         /// <returns>see dfSNMPResponse structure description</returns>
         public static dfSNMPResponse ParseResponseEx(byte[] response)
         {
-            dfSNMPResponse ret1 = new dfSNMPResponse();
+            dfSNMPResponse result = new dfSNMPResponse();
 
-            if (response.Length == 0) return ret1;
-            if (response[0] == 0xFF) return ret1; // if was error response.
+            if (response.Length == 0) return result;
+            if (response[0] == 0xFF) return result; // if was error response.
 
             int type, len, k, respHDRcnt;
 
@@ -291,13 +291,13 @@ namespace Gallalin.PRT.Net
             respHDRcnt++;
             respHDRcnt++;
 
-            if (!HasBytes(response, respHDRcnt, 1)) return ret1;
+            if (!HasBytes(response, respHDRcnt, 1)) return result;
             int versionLength = response[respHDRcnt];
             respHDRcnt++;
             respHDRcnt += versionLength;//version
             respHDRcnt++; // community tag
 
-            if (!HasBytes(response, respHDRcnt, 1)) return ret1;
+            if (!HasBytes(response, respHDRcnt, 1)) return result;
             int communityStringLength = response[respHDRcnt];
             respHDRcnt += communityStringLength;//community
 
@@ -307,20 +307,20 @@ namespace Gallalin.PRT.Net
 
             respHDRcnt++; // request ID tag
             respHDRcnt++; // request ID length
-            if (!HasBytes(response, respHDRcnt, 2)) return ret1;
-            ret1.RequestID = response[respHDRcnt+1];
+            if (!HasBytes(response, respHDRcnt, 2)) return result;
+            result.RequestID = response[respHDRcnt+1];
             respHDRcnt += response[respHDRcnt];
 
             respHDRcnt++; // error tag
             respHDRcnt++; // error length
-            if (!HasBytes(response, respHDRcnt, 2)) return ret1;
-            ret1.Error = response[respHDRcnt+1];
+            if (!HasBytes(response, respHDRcnt, 2)) return result;
+            result.Error = response[respHDRcnt+1];
             respHDRcnt += response[respHDRcnt];
 
             respHDRcnt++; // error index tag
             respHDRcnt++; // error index length
-            if (!HasBytes(response, respHDRcnt, 2)) return ret1;
-            ret1.ErrorIndex = response[respHDRcnt+1];
+            if (!HasBytes(response, respHDRcnt, 2)) return result;
+            result.ErrorIndex = response[respHDRcnt+1];
             respHDRcnt += response[respHDRcnt];
 
             respHDRcnt++; // variable binding list tag 0x30
@@ -333,10 +333,10 @@ namespace Gallalin.PRT.Net
 
             respHDRcnt++; // object identifier length
 
-            if (!HasBytes(response, respHDRcnt, 1)) return ret1;
+            if (!HasBytes(response, respHDRcnt, 1)) return result;
             int MibLim = response[respHDRcnt]; // get MIB   object identifier length
             respHDRcnt++;
-            if (!HasBytes(response, respHDRcnt, MibLim + 2)) return ret1;
+            if (!HasBytes(response, respHDRcnt, MibLim + 2)) return result;
 
             int i = respHDRcnt;
             string outMib = "";
@@ -344,10 +344,10 @@ namespace Gallalin.PRT.Net
             {
                 if (response[i] > 0x7F)
                 {
-                    int i1 = 0;
+                    int arc = 0;
                     while (response[i] > 0x7F)
-                        i1 = i1 * 128 + response[i++] - 0x80;
-                    outMib = outMib + (i1 * 128 + response[i]) + ".";
+                        arc = arc * 128 + response[i++] - 0x80;
+                    outMib = outMib + (arc * 128 + response[i]) + ".";
                     i++;
                 }
                 else
@@ -381,7 +381,7 @@ namespace Gallalin.PRT.Net
 
             i++;
             k = i;
-            if (!HasBytes(response, k, len)) return ret1;
+            if (!HasBytes(response, k, len)) return result;
 
             double sum;
             string s;
@@ -453,9 +453,9 @@ namespace Gallalin.PRT.Net
                     sret = System.Text.Encoding.UTF8.GetString(response, k, len);
                     break;
             }
-            ret1.Value = sret;
-            ret1.OID = outMib;
-            return ret1;
+            result.Value = sret;
+            result.OID = outMib;
+            return result;
         }
         /// <summary>
         /// convert snmp agent return error code to text

@@ -468,7 +468,7 @@ namespace Gallalin.PRT.Net.SNMP
                 // The value type is the tag byte that directly follows the OID.
                 SNMPv3dataType type = (SNMPv3dataType)vb[0];
                 string value = "";
-                byte[] varBinds = { };
+                byte[] innerBytes = { };
 
                 vbpts = 0;
                 // Tags that are not listed keep an empty value and empty InnerBytes but are still
@@ -483,48 +483,48 @@ namespace Gallalin.PRT.Net.SNMP
                     case SNMPv3dataType.x45:
                     case SNMPv3dataType.x46:
                     case SNMPv3dataType.x47:
-                        varBinds = new SNMPv3int(vb, out vbpts).Value;
+                        innerBytes = new SNMPv3int(vb, out vbpts).Value;
                         // The value is parsed twice from the same bytes; both calls set vbpts to
                         // the same length.
                         value = (new SNMPv3int(vb, out vbpts)).AsString();
                         break;
 
                     case SNMPv3dataType.OctetString:
-                        varBinds = (new SNMPv3octetString(vb, out vbpts)).Value;
-                        value = Encoding.UTF8.GetString(varBinds, 0, varBinds.Length);
+                        innerBytes = (new SNMPv3octetString(vb, out vbpts)).Value;
+                        value = Encoding.UTF8.GetString(innerBytes, 0, innerBytes.Length);
                         break;
 
 
                     case SNMPv3dataType.Null:
                         value = "null";
-                        varBinds = new byte[] { };
+                        innerBytes = new byte[] { };
                         break;
                     case SNMPv3dataType.Oid:
                         value = (new SNMPv3oid(vb, out vbpts)).AsString();
-                        varBinds = (new SNMPv3oid(vb, out vbpts)).Value;
+                        innerBytes = (new SNMPv3oid(vb, out vbpts)).Value;
                         break;
                     case SNMPv3dataType.Sequence:
                         // This stores the array's type name, not its contents. The raw bytes are
                         // kept in InnerBytes.
                         value = (new SNMPv3seq(vb, out vbpts)).Value.ToString();
-                        varBinds = (new SNMPv3seq(vb, out vbpts)).Value;
+                        innerBytes = (new SNMPv3seq(vb, out vbpts)).Value;
                         break;
                     case SNMPv3dataType.ipAddress:
                         value = (new SNMPv3ipAddress(vb, out vbpts)).AsString();
-                        varBinds = (new SNMPv3ipAddress(vb, out vbpts)).Value;
+                        innerBytes = (new SNMPv3ipAddress(vb, out vbpts)).Value;
                         break;
                     case SNMPv3dataType.x81:
                         value = "prms required";
-                        varBinds = new byte[] { };
+                        innerBytes = new byte[] { };
                         break;
                     case SNMPv3dataType.x80:
                         value = "no access";
-                        varBinds = new byte[] { };
+                        innerBytes = new byte[] { };
                         break;
                     }
 
                 SNMPv3varBind tmpVB = new SNMPv3varBind(thisOID, type, value);
-                tmpVB.InnerBytes = varBinds;
+                tmpVB.InnerBytes = innerBytes;
 
                 VarBindList.Add(tmpVB);
                 // Advances by the full varbind sequence length taken at the top of the loop, not

@@ -77,18 +77,18 @@ namespace Gallalin.PRT.Net.SNMP
         {
             if (inLength >= 0x80)
             {
-                byte[] bytes1 = BitConverter.GetBytes(inLength).Reverse<byte>().ToArray();
-                int zeroCount = 4;
-                for (int i = 0; i < bytes1.Length; i++)
-                    if (bytes1[i] != 0) break; else zeroCount--;
+                byte[] lengthBytes = BitConverter.GetBytes(inLength).Reverse<byte>().ToArray();
+                int byteCount = 4;
+                for (int i = 0; i < lengthBytes.Length; i++)
+                    if (lengthBytes[i] != 0) break; else byteCount--;
 
                 List<byte> ls = new List<byte>();
 
-                ls.Add(Convert.ToByte(0x80 + zeroCount));
+                ls.Add(Convert.ToByte(0x80 + byteCount));
 
-                for (int i = 4 - zeroCount; i < 4; i++)
+                for (int i = 4 - byteCount; i < 4; i++)
                 {
-                    ls.Add(bytes1[i]);
+                    ls.Add(lengthBytes[i]);
                 }
 
                 return ls.ToArray();
