@@ -71,7 +71,6 @@ namespace Gallalin.PRT.Net
             dfSubnetInfo subnetInfo = new dfSubnetInfo();
             try
             {
-                string subnet = inNetwork;
                 //                           Address: 192.168.22.0/28
                 //                              Netmask: 255.255.255.240 = 28
                 //                       Wildcard Bits: 00000000.00000000.00000000.00001111
@@ -84,7 +83,7 @@ namespace Gallalin.PRT.Net
                 uint ipAddress, mask, wildcard, netAddress, broadcastAddress;
                 uint NoOfActiveHosts, startIPrange, endIPrange;
 
-                string[] splitted = subnet.Split(new char[] { '/' });  // split at "CIDR"
+                string[] splitted = inNetwork.Split(new char[] { '/' });  // split at "CIDR"
                 ipAddress = IP2Int(splitted[0]); // original ip
                 int cidr = Convert.ToInt32(splitted[1]); // CIDR
 
@@ -165,8 +164,7 @@ namespace Gallalin.PRT.Net
         /// <returns>Text representation of inIP type (private/multicast/external)</returns>
         public static string GetNetObjectName(string inIP)
         {
-            uint ipI = IP2Int(inIP);
-            return GetNetType(ipI);
+            return GetNetType(IP2Int(inIP));
         }
         /// <summary>
         /// Get ip type with text representation

@@ -81,13 +81,11 @@ namespace Gallalin.PRT.Net.SNMP
             // The security parameters sequence is wrapped in an octet string, which matches the
             // octet-string-then-sequence unwrapping in the parsing constructor of
             // SNMPv3SecurityParametersSeq.
-            SNMPv3octetString tmpSS = new SNMPv3octetString((msgSecurityParametersSeq.GetBytes()).ToList());
-            lvb.AddRange(tmpSS.GetBytes());
+            lvb.AddRange((new SNMPv3octetString((msgSecurityParametersSeq.GetBytes()).ToList())).GetBytes());
             // Only authPriv sends encryptedPDU; every other level sends the plaintext scoped PDU.
             lvb.AddRange(msgData.GetBytes(msgGlobalData.msgFlags == SNMPv3secLevel.authPriv));
 
-            SNMPv3seq tmp = new SNMPv3seq(lvb.ToList());
-            return tmp.GetBytes();
+            return (new SNMPv3seq(lvb.ToList())).GetBytes();
             }
 
         /// <summary>
@@ -563,8 +561,7 @@ namespace Gallalin.PRT.Net.SNMP
                     case SNMPv3dataType.x47:
                         // For integer-like types, Value must parse as Int32; it is written with its
                         // tag and length.
-                        byte[] valB = (new SNMPv3int(Convert.ToInt32(varb.Value),varb.VarType)).GetBytes();
-                        tlvb.AddRange(valB);
+                        tlvb.AddRange((new SNMPv3int(Convert.ToInt32(varb.Value),varb.VarType)).GetBytes());
                         break;
                     case SNMPv3dataType.OctetString:
                         tlvb.AddRange((new SNMPv3octetString(Encoding.UTF8.GetBytes(varb.Value).ToList())).GetBytes());
@@ -777,8 +774,7 @@ REPORT_PDU  gives back RESPONSE to spec
             // credential.
             lvb.AddRange(msgPDU.GetBytes());
 
-            SNMPv3seq tmp = new SNMPv3seq(lvb.ToList());
-            return tmp.GetBytes();
+            return (new SNMPv3seq(lvb.ToList())).GetBytes();
 
             }
 
@@ -848,8 +844,7 @@ REPORT_PDU  gives back RESPONSE to spec
 
             lvb.AddRange(GetVBListBytes());
 
-            SNMPv3seq tmp = new SNMPv3seq(lvb.ToList());
-            byte[] ret = tmp.GetBytes();
+            byte[] ret = (new SNMPv3seq(lvb.ToList())).GetBytes();
             // The sequence tag 0x30 is overwritten with the PDU type, and the length bytes stay
             // unchanged.
             ret[0] = ((byte)Type);
