@@ -40,12 +40,12 @@ namespace Gallalin.PRT.Net.SNMP
             else return 1;
 
         }
-        public static byte[] GetBER_OID_Element_Bytes(int inLength)
+        public static byte[] GetBER_OID_Element_Bytes(int inArc)
         {
-            if (inLength >= 0x80)
+            if (inArc >= 0x80)
             {
                 List<byte> ls = new List<byte>();
-                byte bs1 = (byte)(inLength / (128 * 128 * 128));
+                byte bs1 = (byte)(inArc / (128 * 128 * 128));
                 bool hasPrev = false;
                 if (bs1 != 0)
                 {
@@ -53,24 +53,24 @@ namespace Gallalin.PRT.Net.SNMP
                     hasPrev = true;
                 }
 
-                byte bs2 = (byte)((inLength / (128 * 128)) % 128);
+                byte bs2 = (byte)((inArc / (128 * 128)) % 128);
                 if ((bs2 != 0) || hasPrev)
                 {
                     ls.Add((byte)(bs2 + 128));
                     hasPrev = true;
                 }
-                byte bs3 = (byte)((inLength / (128)) % 128);
+                byte bs3 = (byte)((inArc / (128)) % 128);
                 if ((bs3 != 0) || hasPrev)
                 {
                     ls.Add((byte)(bs3 + 128));
                     hasPrev = true;
                 }
-                ls.Add((byte)(inLength-(bs1*128*128*128 + bs2 * 128 * 128 + bs3*128)));
+                ls.Add((byte)(inArc-(bs1*128*128*128 + bs2 * 128 * 128 + bs3*128)));
                 return ls.ToArray();
             }
             else
             {
-                return new byte[] { System.Convert.ToByte(inLength) };
+                return new byte[] { System.Convert.ToByte(inArc) };
             }
         }
         public static byte[] GetBERsizeBytes(int inLength)
