@@ -85,13 +85,13 @@ namespace Gallalin.NFC.Client
         /// Packets and service messages go to every monitor form of this client; a filtered form
         /// gets only its own records.
         /// </summary>
-        private void OnReceivePost(object obj)
+        private void OnReceivePost(object inPost)
         {
             foreach (DFNFCmonitorOpen form in WPlace.Forms.OfType<DFNFCmonitorOpen>().Where(f => f.m_NFCclient == this).ToList())
             {
-                if (obj is NFCS_ServiceMessage)
-                    form.OnServiceMessage((NFCS_ServiceMessage)obj);
-                DFNFPacket packet = obj as DFNFPacket;
+                if (inPost is NFCS_ServiceMessage)
+                    form.OnServiceMessage((NFCS_ServiceMessage)inPost);
+                DFNFPacket packet = inPost as DFNFPacket;
                 if (packet != null && form is DFNFCviewOpen)
                     packet = ((DFNFCviewOpen)form).Filter(packet);
                 if (packet != null && packet.Records.Count > 0)
