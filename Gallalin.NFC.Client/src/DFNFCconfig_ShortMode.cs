@@ -39,17 +39,17 @@ namespace Gallalin.NFC.Client
         {
             try
             {
-                NFCShortMode s;
-                s = (NFCShortMode)m_WPComm.Send(null, Header_DataFormat.jsonNewSerializerBytesCompress, GallalinNFCmsgs.serverRead_serverConfigShortModeConf);
+                NFCShortMode shortMode;
+                shortMode = (NFCShortMode)m_WPComm.Send(null, Header_DataFormat.jsonNewSerializerBytesCompress, GallalinNFCmsgs.serverRead_serverConfigShortModeConf);
                 // A null reply changes nothing, so the previous text, image and Start/Stop flags
                 // stay as they were.
-                if (s != null)
+                if (shortMode != null)
                 {
-                    m_StateText = "Enabled: " + s.Enabled.ToString();
+                    m_StateText = "Enabled: " + shortMode.Enabled.ToString();
                     // Exactly one of Stop and Start is offered, matching the current state.
-                    CanStop = s.Enabled;
-                    CanStart = !s.Enabled;
-                    if (s.Enabled)
+                    CanStop = shortMode.Enabled;
+                    CanStart = !shortMode.Enabled;
+                    if (shortMode.Enabled)
                         ImgIndx = 13;
                     else
                         ImgIndx = 12;

@@ -43,14 +43,14 @@ namespace Gallalin.NFC.Client
         {
             try
             {
-                NFCdbCleanup s = (NFCdbCleanup)m_WPComm.Send(null, Header_DataFormat.jsonNewSerializerBytesCompress, GallalinNFCmsgs.serverRead_serverDbCleanup);
-                if (s != null)
+                NFCdbCleanup cleanup = (NFCdbCleanup)m_WPComm.Send(null, Header_DataFormat.jsonNewSerializerBytesCompress, GallalinNFCmsgs.serverRead_serverDbCleanup);
+                if (cleanup != null)
                 {
-                    Enabled = s.Enabled;
-                    Length = s.Length;
-                    Rest = s.Rest;
-                    State = s.State;
-                    if (s.Enabled)
+                    Enabled = cleanup.Enabled;
+                    Length = cleanup.Length;
+                    Rest = cleanup.Rest;
+                    State = cleanup.State;
+                    if (cleanup.Enabled)
                         ImgIndx = 13;
                     else
                         ImgIndx = 12;
@@ -65,25 +65,25 @@ namespace Gallalin.NFC.Client
         }
         public override bool Edit()
         {
-            using (DFNFCconfig_DdbCleanup f = new DFNFCconfig_DdbCleanup())
+            using (DFNFCconfig_DdbCleanup dialog = new DFNFCconfig_DdbCleanup())
             {
-                f.Text = "DB cleanup";
+                dialog.Text = "DB cleanup";
                 // The dialog is filled from a fresh read, not from the cached fields; a null reply
                 // edits nothing.
-                NFCdbCleanup s = (NFCdbCleanup)m_WPComm.Send(null, Header_DataFormat.jsonNewSerializerBytesCompress, GallalinNFCmsgs.serverRead_serverDbCleanup);
-                if (s == null)
+                NFCdbCleanup cleanup = (NFCdbCleanup)m_WPComm.Send(null, Header_DataFormat.jsonNewSerializerBytesCompress, GallalinNFCmsgs.serverRead_serverDbCleanup);
+                if (cleanup == null)
                     return false;
-                f.checkBox1.Checked = s.Enabled;
-                f.numericUpDown1.Value = s.Length;
-                if (f.ShowDialog() == DialogResult.OK)
+                dialog.checkBox1.Checked = cleanup.Enabled;
+                dialog.numericUpDown1.Value = cleanup.Length;
+                if (dialog.ShowDialog() == DialogResult.OK)
                 {
-                    Enabled = f.checkBox1.Checked;
-                    Length = (int)f.numericUpDown1.Value;
+                    Enabled = dialog.checkBox1.Checked;
+                    Length = (int)dialog.numericUpDown1.Value;
                     // Only Enabled and Length are changed; the other fields read from the service
                     // go back to it unchanged.
-                    s.Enabled = f.checkBox1.Checked;
-                    s.Length = (int)f.numericUpDown1.Value;
-                    m_WPComm.Send(null, Header_DataFormat.jsonNewSerializerBytesCompress, GallalinNFCmsgs.serverWrite_serverDbCleanup, s);
+                    cleanup.Enabled = dialog.checkBox1.Checked;
+                    cleanup.Length = (int)dialog.numericUpDown1.Value;
+                    m_WPComm.Send(null, Header_DataFormat.jsonNewSerializerBytesCompress, GallalinNFCmsgs.serverWrite_serverDbCleanup, cleanup);
                     // Reread after writing so Rest and State reflect what the service applied.
                     UpdateFromService();
                     UpdatelvItem();
