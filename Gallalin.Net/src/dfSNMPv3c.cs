@@ -270,8 +270,8 @@ namespace Gallalin.Net
         private DESreturn encryptDES(byte[] encryptKey, byte[] dataToEncrypt, int EngineBoots)
         {
             byte[] salt = SNMPv3helper.GetSalt(local32++, EngineBoots);
-            byte[] plain1 = encryptKey.Skip(0).Take(8).ToArray();
-            byte[] plain2 = SNMPv3helper.xor(salt, encryptKey.Skip(8).Take(8).ToArray());
+            byte[] desKey = encryptKey.Skip(0).Take(8).ToArray();
+            byte[] iv = SNMPv3helper.xor(salt, encryptKey.Skip(8).Take(8).ToArray());
             dataToEncrypt = new SNMPv3seq(dataToEncrypt.ToList()).GetBytes();
 
             DESCryptoServiceProvider encrypt = new DESCryptoServiceProvider();
@@ -280,20 +280,20 @@ namespace Gallalin.Net
             encrypt.Mode = CipherMode.CBC;
             DESreturn ret = new DESreturn();
             ret.salt = salt;
-            ret.encryptedData = encrypt.CreateEncryptor(plain1, plain2).TransformFinalBlock(dataToEncrypt, 0, dataToEncrypt.Length);
+            ret.encryptedData = encrypt.CreateEncryptor(desKey, iv).TransformFinalBlock(dataToEncrypt, 0, dataToEncrypt.Length);
 
             return ret;
         }
         private byte[] decryptDES(byte[] decryptKey, byte[] dataToDencrypt, byte[] salt)
         {
-            byte[] key1 = decryptKey.Skip(0).Take(8).ToArray();
-            byte[] key2 = SNMPv3helper.xor(salt, decryptKey.Skip(8).Take(8).ToArray());
+            byte[] desKey = decryptKey.Skip(0).Take(8).ToArray();
+            byte[] iv = SNMPv3helper.xor(salt, decryptKey.Skip(8).Take(8).ToArray());
 
             DESCryptoServiceProvider decrypt = new DESCryptoServiceProvider();
             decrypt.BlockSize = 64;
             decrypt.Padding = PaddingMode.Zeros;
             decrypt.Mode = CipherMode.CBC;
-            return decrypt.CreateDecryptor(key1, key2).TransformFinalBlock(dataToDencrypt, 0, dataToDencrypt.Length);
+            return decrypt.CreateDecryptor(desKey, iv).TransformFinalBlock(dataToDencrypt, 0, dataToDencrypt.Length);
         }
 
 
