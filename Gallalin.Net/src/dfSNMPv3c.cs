@@ -44,21 +44,21 @@ namespace Gallalin.Net
             
             if (dst.version == 3)
             {
-                var x = this.SendV3ping(dst);
-                if (x.msgSecurityParametersSeq.msgAuthoritativeEngineTime == 0)
+                var msg = this.SendV3ping(dst);
+                if (msg.msgSecurityParametersSeq.msgAuthoritativeEngineTime == 0)
                 {   //do engine discover
-                    x.msgGlobalData.ReportRequest = true;
-                    x = this.SendV3(x, dst, SNMPv3pduType.SNMP_MSG_GET, new List<SNMPv3varBind>());
-                    ret.VarBindList = x.msgData.plaintext.VarBindList;
-                    ret.transportError = x.transportError;
-                    ret.transportErrorPrm = x.transportErrorPrm;
+                    msg.msgGlobalData.ReportRequest = true;
+                    msg = this.SendV3(msg, dst, SNMPv3pduType.SNMP_MSG_GET, new List<SNMPv3varBind>());
+                    ret.VarBindList = msg.msgData.plaintext.VarBindList;
+                    ret.transportError = msg.transportError;
+                    ret.transportErrorPrm = msg.transportErrorPrm;
                 }
-                x.msgGlobalData.ReportRequest = true;
-                x.msgData.plaintext.Type = inMsgType;
-                x = this.SendV3(x, dst, inMsgType, inVBL);
-                ret.VarBindList = x.msgData.plaintext.VarBindList;
-                ret.transportError = x.transportError;
-                ret.transportErrorPrm = x.transportErrorPrm;
+                msg.msgGlobalData.ReportRequest = true;
+                msg.msgData.plaintext.Type = inMsgType;
+                msg = this.SendV3(msg, dst, inMsgType, inVBL);
+                ret.VarBindList = msg.msgData.plaintext.VarBindList;
+                ret.transportError = msg.transportError;
+                ret.transportErrorPrm = msg.transportErrorPrm;
             }
             else
             {
@@ -119,9 +119,9 @@ namespace Gallalin.Net
                 
                 if (ret.msgGlobalData.msgFlags == SNMPv3secLevel.authPriv)
                 {
-                    DESreturn x = this.encryptDES(privKey, ret.msgData.plaintext.GetBytes(), ret.msgSecurityParametersSeq.msgAuthoritativeEngineBoots);
-                    ret.msgSecurityParametersSeq.salt = x.salt;
-                    ret.msgData.encryptedPDU = new SNMPv3octetString(x.encryptedData.ToList());
+                    DESreturn encrypted = this.encryptDES(privKey, ret.msgData.plaintext.GetBytes(), ret.msgSecurityParametersSeq.msgAuthoritativeEngineBoots);
+                    ret.msgSecurityParametersSeq.salt = encrypted.salt;
+                    ret.msgData.encryptedPDU = new SNMPv3octetString(encrypted.encryptedData.ToList());
                 }
 
                 if (ret.msgGlobalData.msgFlags == SNMPv3secLevel.authPriv || ret.msgGlobalData.msgFlags == SNMPv3secLevel.authNoPriv)
