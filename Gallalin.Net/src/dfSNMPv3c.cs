@@ -25,9 +25,7 @@ namespace Gallalin.Net
                 retMsg.msgVersion = 3;
                 retMsg.msgData.plaintext.Type = SNMPv3pduType.SNMP_MSG_GET;
                 retMsg.msgGlobalData.ReportRequest = true;
-                var res = this.Send(dst, retMsg.GetBytes());
-                retMsg=new SNMPv3Message(res);
-                return retMsg;
+                return new SNMPv3Message(this.Send(dst, retMsg.GetBytes()));
             }
             catch (System.Exception er)
             {
