@@ -152,11 +152,11 @@ namespace Gallalin.Net
         {
             try
             {
-                AuthObject ao1 = new AuthObject();
-                ao1.Version = m_AuthVersion;
-                ao1.Step = 0;
+                AuthObject aoRqst = new AuthObject();
+                aoRqst.Version = m_AuthVersion;
+                aoRqst.Step = 0;
 
-                byte[] dataAuthRqst = BuildDataPacket(Header_Type.Ask, Header_DataFormat.DataContract, Guid.NewGuid(), ao1);
+                byte[] dataAuthRqst = BuildDataPacket(Header_Type.Ask, Header_DataFormat.DataContract, Guid.NewGuid(), aoRqst);
 
                 m_Client.Send(dataAuthRqst);
 
