@@ -141,7 +141,7 @@ namespace Gallalin.NFC.WebRpt
         {
             if (inPrm == "")
             {
-                inPrm = this.DropDownList1.SelectedValue.ToString();
+                inPrm = this.DropDownList1.SelectedValue;
             }
             if (Session["Updating2"] != null && (string)Session["Updating2"] == "1")
             {
@@ -340,7 +340,7 @@ namespace Gallalin.NFC.WebRpt
         }
         protected void DropDownList1_SelectedIndexChanged(object sender, EventArgs e)
         {
-            updateUP2(this.DropDownList1.SelectedValue.ToString());
+            updateUP2(this.DropDownList1.SelectedValue);
         }
     }
 }

@@ -86,7 +86,7 @@ namespace Gallalin.NFC.WebRpt
                 {
                     string res;
                     res = IntData.GetTable(Session["ConnectionString"].ToString(), inPrms["Template"], Session["SD"].ToString(), Session["ED"].ToString(), inPrms["NextLevel"],
-                        ddTopCount.SelectedValue.ToString(), inPrms);
+                        ddTopCount.SelectedValue, inPrms);
                     switch (inPrms["NextLevel"])
                     {
                         case ("1"):
@@ -125,7 +125,7 @@ namespace Gallalin.NFC.WebRpt
             {
                 DropDownList1.DataSource = IntData.Get_ip_Apps_DeviceList(Session["ConnectionString"].ToString(), Session["SD"].ToString(), Session["ED"].ToString(), Request["ip"]);
                 DropDownList1.DataBind();
-                inDeviceID = DropDownList1.SelectedValue.ToString();
+                inDeviceID = DropDownList1.SelectedValue;
             }
 
             if (Session["Updating2"] != null && (string)Session["Updating2"] == "1")
@@ -163,7 +163,7 @@ namespace Gallalin.NFC.WebRpt
             {
                 DropDownList2.DataSource = IntData.Get_ip_Apps_DeviceList(Session["ConnectionString"].ToString(), Session["SD"].ToString(), Session["ED"].ToString(), Request["ip"]);
                 DropDownList2.DataBind();
-                inDeviceID = DropDownList2.SelectedValue.ToString();
+                inDeviceID = DropDownList2.SelectedValue;
             }
 
             if (Session["Updating4"] != null && (string)Session["Updating4"] == "1")
@@ -235,12 +235,12 @@ namespace Gallalin.NFC.WebRpt
 
         protected void DropDownList1_SelectedIndexChanged(object sender, EventArgs e)
         {
-            updateUP2(DropDownList1.SelectedValue.ToString());
+            updateUP2(DropDownList1.SelectedValue);
             return;
         }
         protected void DropDownList2_SelectedIndexChanged(object sender, EventArgs e)
         {
-            updateUP4(DropDownList2.SelectedValue.ToString());
+            updateUP4(DropDownList2.SelectedValue);
             return;
         }
     }

@@ -144,7 +144,7 @@ namespace Gallalin.NFC.WebRpt
         public void updateUP2(string inPrm)
         {
             if (inPrm == "")
-                inPrm = DropDownList1.SelectedValue.ToString();
+                inPrm = DropDownList1.SelectedValue;
 
             if (Session["Updating2"] != null && (string)Session["Updating2"] == "1")
                 return;
@@ -305,7 +305,7 @@ namespace Gallalin.NFC.WebRpt
 
         protected void DropDownList1_SelectedIndexChanged(object sender, EventArgs e)
         {
-            updateUP2(DropDownList1.SelectedValue.ToString());
+            updateUP2(DropDownList1.SelectedValue);
             return;
         }
     }
