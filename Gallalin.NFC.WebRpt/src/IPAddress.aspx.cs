@@ -89,12 +89,12 @@ namespace Gallalin.NFC.WebRpt
                         ddTopCount.SelectedValue, inPrms);
                     switch (inPrms["NextLevel"])
                     {
-                        case ("1"):
+                        case "1":
                             Label2.Text = res;
                             Label3.Text = "";
                             Label4.Text = "";
                             break;
-                        case ("2"):
+                        case "2":
                             Label3.Text = res;
                             Label4.Text = "";
                             break;

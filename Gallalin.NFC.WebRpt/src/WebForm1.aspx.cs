@@ -199,7 +199,7 @@ namespace Gallalin.NFC.WebRpt
                 DataTable dtDaily;
                 switch (inPrm)
                 {
-                    case (1):
+                    case 1:
                         dtDaily = IntData.GetInterfacesDates(Session["ConnectionString"].ToString(), Session["SD"].ToString(), Session["ED"].ToString());
                         Chart3.Series.Clear();
                         Chart3.Titles["Title1"].Text = "Daily interface traffic, MB";
@@ -228,7 +228,7 @@ namespace Gallalin.NFC.WebRpt
                             s.ToolTip = "#VAL";
                         }
                         break;
-                    case (2):
+                    case 2:
                         dtDaily = IntData.Get_u_CountServicesAccessDaily(Session["ConnectionString"].ToString(), Session["SD"].ToString(), Session["ED"].ToString(), "", "4", false, "ext");
                         Chart3.Series.Clear();
                         Chart3.Titles["Title1"].Text = "External services count.";
@@ -258,7 +258,7 @@ namespace Gallalin.NFC.WebRpt
                         }
 
                         break;
-                    case (3):
+                    case 3:
                         dtDaily = IntData.Get_u_CountServicesAccessDaily(Session["ConnectionString"].ToString(), Session["SD"].ToString(), Session["ED"].ToString(), "", "4", false, "int");
                         Chart3.Series.Clear();
                         Chart3.Titles["Title1"].Text = "External network objects count accessed internal services.";
