@@ -201,8 +201,7 @@ namespace Gallalin.NFC.WebRpt
         {
             if (sender is LinkButton)
             {
-                string sCmd = ((LinkButton)sender).CommandName;
-                updateUP1(sCmd, Request["ip"], null);
+                updateUP1(((LinkButton)sender).CommandName, Request["ip"], null);
             }
         }
 

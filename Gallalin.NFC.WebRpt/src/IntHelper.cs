@@ -158,8 +158,7 @@ namespace Gallalin.NFC.WebRpt
                 {
                     using (StreamReader tr2 = new StreamReader(x2))
                     {
-                        string xmlStr = tr2.ReadToEnd();
-                        myXmlDoc.LoadXml(xmlStr);
+                        myXmlDoc.LoadXml(tr2.ReadToEnd());
                     }
                 }
 
@@ -198,8 +197,7 @@ namespace Gallalin.NFC.WebRpt
                 {
                     using (StreamReader tr2 = new StreamReader(x2))
                     {
-                        string xmlStr = tr2.ReadToEnd();
-                        myXmlDoc.LoadXml(xmlStr);
+                        myXmlDoc.LoadXml(tr2.ReadToEnd());
                     }
                 }
 

@@ -198,8 +198,7 @@ namespace Gallalin.NFC.WebRpt
             if (sender is LinkButton)
             {
                 m_InterfaceID = Request["id_i"];
-                string cmd = ((LinkButton)sender).CommandName;
-                updateUP1(cmd, m_InterfaceID, null);
+                updateUP1(((LinkButton)sender).CommandName, m_InterfaceID, null);
             }
         }
 
