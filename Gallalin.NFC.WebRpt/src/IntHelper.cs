@@ -106,11 +106,11 @@ namespace Gallalin.NFC.WebRpt
                     p.Value = prm.PrmValue;
                 }
 
-                using (Stream x = myCmd.ExecuteStream())
+                using (Stream resultStream = myCmd.ExecuteStream())
                 {
-                    using (StreamReader tr = new StreamReader(x))
+                    using (StreamReader resultReader = new StreamReader(resultStream))
                     {
-                        myDataTable.ReadXmlSchema(x);
+                        myDataTable.ReadXmlSchema(resultStream);
                         foreach (DataColumn myCol in myDataTable.Columns)
                         {
                             if (myCol.ColumnName.Contains("Date"))
@@ -121,8 +121,8 @@ namespace Gallalin.NFC.WebRpt
                             if (myCol.ColumnName.Contains("Val"))
                                 myCol.DataType = typeof(Int32);
                         }
-                        x.Position = 0;
-                        myDataTable.ReadXml(x);
+                        resultStream.Position = 0;
+                        myDataTable.ReadXml(resultStream);
                     }
 
                     
@@ -154,11 +154,11 @@ namespace Gallalin.NFC.WebRpt
                     p.Value = prm.PrmValue;
                 }
 
-                using (Stream x2 = myCmd.ExecuteStream())
+                using (Stream resultStream = myCmd.ExecuteStream())
                 {
-                    using (StreamReader tr2 = new StreamReader(x2))
+                    using (StreamReader resultReader = new StreamReader(resultStream))
                     {
-                        myXmlDoc.LoadXml(tr2.ReadToEnd());
+                        myXmlDoc.LoadXml(resultReader.ReadToEnd());
                     }
                 }
 
@@ -193,11 +193,11 @@ namespace Gallalin.NFC.WebRpt
                     p.Value = prm.PrmValue;
                 }
 
-                using (Stream x2 = myCmd.ExecuteStream())
+                using (Stream resultStream = myCmd.ExecuteStream())
                 {
-                    using (StreamReader tr2 = new StreamReader(x2))
+                    using (StreamReader resultReader = new StreamReader(resultStream))
                     {
-                        myXmlDoc.LoadXml(tr2.ReadToEnd());
+                        myXmlDoc.LoadXml(resultReader.ReadToEnd());
                     }
                 }
 
