@@ -126,13 +126,13 @@ namespace Gallalin.NFC.WebRpt
         #endregion
 
         #region updateUP2
-        public void updateUP2(string inPrm)
+        public void updateUP2(string inInterface)
         {
             if (Session["Updating2"] != null && (string)Session["Updating2"] == "1") { return; };
             Session["Updating2"] = "1";
             try
             {
-                Chart2.DataSource = IntData.GetApps(Session["ConnectionString"].ToString(), Session["SD"].ToString(), Session["ED"].ToString(), inPrm);
+                Chart2.DataSource = IntData.GetApps(Session["ConnectionString"].ToString(), Session["SD"].ToString(), Session["ED"].ToString(), inInterface);
                 Chart2.Series[0].XValueMember = "Application";
                 Chart2.Series[1].XValueMember = "Application";
                 Chart2.Series[0].YValueMembers = "Val_in";
@@ -153,13 +153,13 @@ namespace Gallalin.NFC.WebRpt
         #endregion
 
         #region updateUP4
-        public void updateUP4(string inPrm)
+        public void updateUP4(string inInterface)
         {
             if (Session["Updating4"] != null && (string)Session["Updating4"] == "1") { return; };
             Session["Updating4"] = "1";
             try
             {
-                Chart4.DataSource = IntData.GetTDaily(Session["ConnectionString"].ToString(), Session["SD"].ToString(), Session["ED"].ToString(), inPrm);
+                Chart4.DataSource = IntData.GetTDaily(Session["ConnectionString"].ToString(), Session["SD"].ToString(), Session["ED"].ToString(), inInterface);
                 Chart4.Series[0].XValueMember = "LogDate";
                 Chart4.Series[0].XValueType = ChartValueType.Date;
                 Chart4.Series[1].XValueMember = "LogDate";
