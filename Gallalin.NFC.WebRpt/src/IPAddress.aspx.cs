@@ -210,8 +210,8 @@ namespace Gallalin.NFC.WebRpt
             ResolveState resState = (ResolveState)ar.AsyncState;
             try
             {
-                IPHostEntry resIP = Dns.EndGetHostEntry(ar);
-                labelDNS.Text = resIP.HostName;
+                IPHostEntry hostEntry = Dns.EndGetHostEntry(ar);
+                labelDNS.Text = hostEntry.HostName;
                 upHeader.Update();
             }
             catch (Exception e) { labelDNS.Text = e.Message; upHeader.Update(); }
