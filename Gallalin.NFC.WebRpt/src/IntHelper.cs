@@ -224,10 +224,10 @@ namespace Gallalin.NFC.WebRpt
 
         public static dfPostBackObject DecodePostBack(string inPostBackString)
         {
-            dfPostBackObject o = new dfPostBackObject();
-            o.Prm = new Dictionary<string, string>();
-            o.Sender = "";
-            o.Command = "";
+            dfPostBackObject postBack = new dfPostBackObject();
+            postBack.Prm = new Dictionary<string, string>();
+            postBack.Sender = "";
+            postBack.Command = "";
             try
             {
                 string[] pbStrArr = inPostBackString.Split('|');
@@ -236,17 +236,17 @@ namespace Gallalin.NFC.WebRpt
                 foreach (string s in pbStrArr.Where(a => a.Contains('$')))
                 {
                     if (s.Split('$').Length >= 3)
-                        o.Sender = s.Split('$')[2];
+                        postBack.Sender = s.Split('$')[2];
                 }
                 if (pbStrArr.Length >= 2)
-                    o.Command = pbStrArr[1];
+                    postBack.Command = pbStrArr[1];
                 for (int i = 2; i < pbStrArr.Length; i++)
-                    o.Prm.Add(pbStrArr[i].Split('=')[0], pbStrArr[i].Split('=')[1]);
-                return o;
+                    postBack.Prm.Add(pbStrArr[i].Split('=')[0], pbStrArr[i].Split('=')[1]);
+                return postBack;
             }
             catch (Exception ex)
             {
-                return o;
+                return postBack;
             }
         }
 
