@@ -13,10 +13,10 @@ namespace Gallalin.PRT.Net.SNMP
         {
             if (inBytes[offset] >= 0x81)
             {
-                int length = inBytes[offset] - 128;
-                int lenret = inBytes[length+offset];
+                int byteCount = inBytes[offset] - 128;
+                int lenret = inBytes[byteCount+offset];
                 int ffactor = 1;
-                for (int i = length - 1; i > 0; i--)
+                for (int i = byteCount - 1; i > 0; i--)
                 {
                     lenret = lenret + inBytes[i+offset] * Convert.ToInt32(Math.Pow(256, ffactor));
                     ffactor++;
@@ -34,8 +34,8 @@ namespace Gallalin.PRT.Net.SNMP
         {
             if (inBytes[offset] >= 0x81)
             {
-                int length = inBytes[offset] - 128;
-                return length + 1;
+                int byteCount = inBytes[offset] - 128;
+                return byteCount + 1;
             }
             else return 1;
 
