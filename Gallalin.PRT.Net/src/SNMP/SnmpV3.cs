@@ -147,7 +147,6 @@ namespace Gallalin.PRT.Net.SNMP
         {
             Int64 iret = 0;
             int factor = 0;
-            iret = 0;
             for (int i = Value.Length - 1; i >= 0; i--)
             {
                 iret = iret + Value[i] * Convert.ToInt64(Math.Pow(256, factor));
@@ -161,7 +160,6 @@ namespace Gallalin.PRT.Net.SNMP
         {
             UInt64 iret = 0;
             int factor = 0;
-            iret = 0;
             for (int i = Value.Length - 1; i >= 0; i--)
             {
                 iret = iret + Value[i] * Convert.ToUInt64(Math.Pow(256, factor));
