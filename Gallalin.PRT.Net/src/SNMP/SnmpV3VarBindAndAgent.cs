@@ -39,8 +39,6 @@ namespace Gallalin.PRT.Net.SNMP
 
         public string Validate()
         {
-            string ret = "ok";
-
             try {
                 if (host.Length <= 0) throw new Exception("missing host name");
 
@@ -58,10 +56,9 @@ namespace Gallalin.PRT.Net.SNMP
                     if (community.Length <= 0) throw new Exception("zero length community");
                 }
 
-                return ret;
+                return "ok";
             } catch (Exception e) {
-                ret = e.Message;
-                return ret;
+                return e.Message;
             }
          }
     }
