@@ -85,7 +85,7 @@ namespace Gallalin.PRT.Net.SNMP
             // Only authPriv sends encryptedPDU; every other level sends the plaintext scoped PDU.
             lvb.AddRange(msgData.GetBytes(msgGlobalData.msgFlags == SNMPv3secLevel.authPriv));
 
-            return (new SNMPv3seq(lvb.ToList())).GetBytes();
+            return (new SNMPv3seq(lvb)).GetBytes();
             }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace Gallalin.PRT.Net.SNMP
             lvb.AddRange((new SNMPv3octetString(MD5digest.ToList())).GetBytes());
             lvb.AddRange((new SNMPv3octetString(salt.ToList())).GetBytes());
 
-            return (new SNMPv3seq(lvb.ToList())).GetBytes();
+            return (new SNMPv3seq(lvb)).GetBytes();
             }
         /// <summary>
         /// The contents of the msgAuthoritativeEngineID field. The value is the snmpEngineID of the authoritative SNMP engine
@@ -407,7 +407,7 @@ namespace Gallalin.PRT.Net.SNMP
             lvb.AddRange(plaintext.GetBytes());
             // The plaintext scoped PDU bytes are wrapped in an outer sequence here, not inside
             // ScopedPDU.GetBytes.
-            return (new SNMPv3seq(lvb.ToList())).GetBytes();
+            return (new SNMPv3seq(lvb)).GetBytes();
             }
         
         /// <summary>
@@ -579,8 +579,8 @@ namespace Gallalin.PRT.Net.SNMP
                         break;
                     }
                 prb.Add(0x30);              //VB type marker (always sequence)
-                prb.AddRange(SNMPv3helper.GetBERsizeBytes(tlvb.ToArray().Length));
-                prb.AddRange(tlvb.ToArray());
+                prb.AddRange(SNMPv3helper.GetBERsizeBytes(tlvb.Count));
+                prb.AddRange(tlvb);
                 }
 
             lvb.AddRange(prb);
@@ -774,7 +774,7 @@ REPORT_PDU  gives back RESPONSE to spec
             // credential.
             lvb.AddRange(msgPDU.GetBytes());
 
-            return (new SNMPv3seq(lvb.ToList())).GetBytes();
+            return (new SNMPv3seq(lvb)).GetBytes();
 
             }
 
@@ -844,7 +844,7 @@ REPORT_PDU  gives back RESPONSE to spec
 
             lvb.AddRange(GetVBListBytes());
 
-            byte[] ret = (new SNMPv3seq(lvb.ToList())).GetBytes();
+            byte[] ret = (new SNMPv3seq(lvb)).GetBytes();
             // The sequence tag 0x30 is overwritten with the PDU type, and the length bytes stay
             // unchanged.
             ret[0] = ((byte)Type);

@@ -400,7 +400,7 @@ namespace Gallalin.PRT.Net.SNMP
                     lsbData.Add(Convert.ToByte(ii));
                 }
             }
-            ls.AddRange(SNMPv3helper.GetBERsizeBytes(lsbData.ToArray().Length));
+            ls.AddRange(SNMPv3helper.GetBERsizeBytes(lsbData.Count));
             ls.AddRange(lsbData);
 
             return ls.ToArray();
@@ -470,7 +470,7 @@ namespace Gallalin.PRT.Net.SNMP
                 int ii = Convert.ToByte(parts[i]);
                 lsbData.Add(Convert.ToByte(ii));
             }
-            ls.AddRange(SNMPv3helper.GetBERsizeBytes(lsbData.ToArray().Length));
+            ls.AddRange(SNMPv3helper.GetBERsizeBytes(lsbData.Count));
             ls.AddRange(lsbData);
 
             return ls.ToArray();
