@@ -200,13 +200,11 @@ namespace Gallalin.PRT.Net
             {
                 if (inBytes > 1024)
                 {
-                     ulong kb = inBytes / 1024;
-                    ret = kb.ToString() + "KB";
+                    ret = (inBytes / 1024).ToString() + "KB";
                 }
                 if (inBytes > 1024 * 1024)
                 {
-                     ulong mb = inBytes / (1024*1024);
-                    ret = mb.ToString() + "MB";
+                    ret = (inBytes / (1024*1024)).ToString() + "MB";
                 }
                 if (inBytes > 1024 * 1024 * 1024)
                 {
