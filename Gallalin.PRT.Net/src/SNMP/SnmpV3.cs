@@ -390,14 +390,14 @@ namespace Gallalin.PRT.Net.SNMP
             lsbData.Add(0x2B);
             for (int i = 2; i < parts.Count(); i++)
             {
-                int ii = Convert.ToInt32(parts[i]);
-                if (ii >= 128)
+                int arc = Convert.ToInt32(parts[i]);
+                if (arc >= 128)
                 {
-                    lsbData.AddRange(SNMPv3helper.GetBER_OID_Element_Bytes(ii));
+                    lsbData.AddRange(SNMPv3helper.GetBER_OID_Element_Bytes(arc));
                 }
                 else
                 {
-                    lsbData.Add(Convert.ToByte(ii));
+                    lsbData.Add(Convert.ToByte(arc));
                 }
             }
             ls.AddRange(SNMPv3helper.GetBERsizeBytes(lsbData.Count));
@@ -467,8 +467,8 @@ namespace Gallalin.PRT.Net.SNMP
 
             for (int i = 0; i < parts.Count(); i++)
             {
-                int ii = Convert.ToByte(parts[i]);
-                lsbData.Add(Convert.ToByte(ii));
+                int octet = Convert.ToByte(parts[i]);
+                lsbData.Add(Convert.ToByte(octet));
             }
             ls.AddRange(SNMPv3helper.GetBERsizeBytes(lsbData.Count));
             ls.AddRange(lsbData);
