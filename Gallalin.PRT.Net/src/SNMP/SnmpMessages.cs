@@ -81,7 +81,7 @@ namespace Gallalin.PRT.Net.SNMP
             // The security parameters sequence is wrapped in an octet string, which matches the
             // octet-string-then-sequence unwrapping in the parsing constructor of
             // SNMPv3SecurityParametersSeq.
-            lvb.AddRange((new SNMPv3octetString((msgSecurityParametersSeq.GetBytes()).ToList())).GetBytes());
+            lvb.AddRange((new SNMPv3octetString(msgSecurityParametersSeq.GetBytes().ToList())).GetBytes());
             // Only authPriv sends encryptedPDU; every other level sends the plaintext scoped PDU.
             lvb.AddRange(msgData.GetBytes(msgGlobalData.msgFlags == SNMPv3secLevel.authPriv));
 
@@ -434,7 +434,7 @@ namespace Gallalin.PRT.Net.SNMP
             // the received kind, such as Response or Report.
             Type = (SNMPv3pduType)tBytes[0];
             int elpts = 0;
-            tBytes = ((new SNMPv3seq(tBytes, out elpts)).Value);
+            tBytes = (new SNMPv3seq(tBytes, out elpts)).Value;
 
             elpts = 0;
             ReqID = (new SNMPv3int(tBytes, out elpts)).AsInteger();
@@ -847,7 +847,7 @@ REPORT_PDU  gives back RESPONSE to spec
             byte[] ret = (new SNMPv3seq(lvb)).GetBytes();
             // The sequence tag 0x30 is overwritten with the PDU type, and the length bytes stay
             // unchanged.
-            ret[0] = ((byte)Type);
+            ret[0] = (byte)Type;
 
             return ret;
 

@@ -204,7 +204,7 @@ namespace Gallalin.PRT.Net.SNMP
             if (inb.Length < opLen + 2) throw (new Exception("Unable to create SNMPv3 integer. Data length too small"));
 
             IntType = (SNMPv3dataType)inb[0];
-            Value = (inb.Skip(2).Take(opLen)).ToArray();
+            Value = inb.Skip(2).Take(opLen).ToArray();
             processed_bytes = 2 + opLen;
 
         }
