@@ -175,7 +175,7 @@ namespace Gallalin.NFC.Service.Int
                         for (var r = 0; r <= 63; r++)
                         {
                             if (m_ServiceLog.Count <= r) break;
-                            logs.Add(m_ServiceLog[r].ToString());
+                            logs.Add(m_ServiceLog[r]);
                         }
                         return logs;
 
