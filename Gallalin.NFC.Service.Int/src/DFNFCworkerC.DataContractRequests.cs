@@ -70,8 +70,7 @@ namespace Gallalin.NFC.Service.Int
 
                     case dc_GallalinNFCmsgs.msg_app_dfn_get_all:
                         dfAppDfnList apps = new dfAppDfnList();
-                        DataRow[] dtArr = m_AppsTable.m_DataTable.Select("1=1");
-                        foreach(DataRow dr in dtArr.OrderBy(a => a["name"]))
+                        foreach(DataRow dr in m_AppsTable.m_DataTable.Select("1=1").OrderBy(a => a["name"]))
                         {
                             apps.Add(new dfAppDfn(dr["id"].ToString(), dr["name"].ToString(),
                                 Convert.ToByte(dr["type"]), Convert.ToInt32(dr["portl"]), Convert.ToInt32(dr["porth"])));
@@ -524,8 +523,7 @@ namespace Gallalin.NFC.Service.Int
                         return ret_ch;
 
                     case dc_GallalinNFCmsgs.msg_channel_get_ras_list:
-                        DFWinRASi winras = new DFWinRASi();
-                        return winras.GetRasEntries();
+                        return new DFWinRASi().GetRasEntries();
 
                     case dc_GallalinNFCmsgs.msg_channel_start:
                         if (auth == 2) return dc_GallalinNFCmsgs.msg_access_denied;

@@ -64,8 +64,7 @@ namespace Gallalin.NFC.Service.Int
                         ///////////////////////////  
                     case GallalinNFCmsgs.msg_app_dfn_get_all: //42
                         var apps = new dfAppDfnList();
-                        var dtArr = m_AppsTable.m_DataTable.Select("1=1");
-                        foreach (var dr in dtArr.OrderBy(a => a["name"]))
+                        foreach (var dr in m_AppsTable.m_DataTable.Select("1=1").OrderBy(a => a["name"]))
                         {
                             apps.Add(new dfAppDfn(dr["id"].ToString(),
                                                           dr["name"].ToString(), Convert.ToByte(dr["type"]),
@@ -496,8 +495,7 @@ namespace Gallalin.NFC.Service.Int
                         return ret_ch;
 
                     case GallalinNFCmsgs.msg_channel_get_ras_list: //30
-                        var rass = new DFWinRASi();
-                        return rass.GetRasEntries();
+                        return new DFWinRASi().GetRasEntries();
 
                     case GallalinNFCmsgs.msg_channel_start: //27
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
