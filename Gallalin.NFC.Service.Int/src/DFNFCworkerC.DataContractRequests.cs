@@ -122,37 +122,37 @@ namespace Gallalin.NFC.Service.Int
                         return GetComLic((string)objs[1], (string)objs[2], (string)objs[3]);
 
                     case dc_GallalinNFCmsgs.msg_get_all_service_objects:
-                        DF_id_classnames dev_nameclass = new DF_id_classnames();
+                        DF_id_classnames service_objects = new DF_id_classnames();
 
                         if (m_Config.SupportFDB)
-                            dev_nameclass.Add(new DF_id_classname("FDB", "DFNFCconfig_DB"));
+                            service_objects.Add(new DF_id_classname("FDB", "DFNFCconfig_DB"));
                         if (m_Config.SupportMDB)
-                            dev_nameclass.Add(new DF_id_classname("MDB", "DFNFCconfig_DB"));
+                            service_objects.Add(new DF_id_classname("MDB", "DFNFCconfig_DB"));
 
                         foreach (DFNetflowReceiver nfr in m_NFRs)
-                            dev_nameclass.Add(new DF_id_classname(nfr.id, typeof(DFNetflowReceiver).ToString()));
+                            service_objects.Add(new DF_id_classname(nfr.id, typeof(DFNetflowReceiver).ToString()));
 
                         if (m_Config.SupportChannels)
                         {
                             foreach (NFCS_AlertChannel channel in m_Channels)
-                                dev_nameclass.Add(new DF_id_classname(channel.id, typeof(NFCS_AlertChannel).ToString()));
+                                service_objects.Add(new DF_id_classname(channel.id, typeof(NFCS_AlertChannel).ToString()));
                             foreach (NFCS_Sensor sensor in m_Sensors)
-                                dev_nameclass.Add(new DF_id_classname(sensor.id, typeof(NFCS_Sensor).ToString()));
+                                service_objects.Add(new DF_id_classname(sensor.id, typeof(NFCS_Sensor).ToString()));
                         }
 
                         if (m_Config.SupportAccessControl)
                         {
                             foreach (NFCuser u in m_users)
-                                dev_nameclass.Add(new DF_id_classname(u.name, typeof(NFCuser).ToString()));
+                                service_objects.Add(new DF_id_classname(u.name, typeof(NFCuser).ToString()));
                         }
 
                         if (m_Config.SupportMDB)
                         {
-                            dev_nameclass.Add(new DF_id_classname(m_Aggregator.ToString(), typeof(NFCAggregator).ToString()));
-                            dev_nameclass.Add(new DF_id_classname(m_ShortMode.ToString(), typeof(NFCShortMode).ToString()));
+                            service_objects.Add(new DF_id_classname(m_Aggregator.ToString(), typeof(NFCAggregator).ToString()));
+                            service_objects.Add(new DF_id_classname(m_ShortMode.ToString(), typeof(NFCShortMode).ToString()));
                         }
 
-                        return dev_nameclass;
+                        return service_objects;
                     
                     case dc_GallalinNFCmsgs.msg_get_service_log:
                         List<string> logs = new List<string>();

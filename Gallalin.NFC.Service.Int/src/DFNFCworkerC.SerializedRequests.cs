@@ -132,38 +132,38 @@ namespace Gallalin.NFC.Service.Int
                         // COMMON STATE INFO 
                         /////////////////////////// 
                     case GallalinNFCmsgs.msg_get_all_service_objects: //9
-                        var dev_nameclass = new DF_id_classnames();
-                        if (m_Config.SupportFDB) dev_nameclass.Add(new DF_id_classname("FDB", "DFNFCconfig_DB"));
-                        if (m_Config.SupportMDB) dev_nameclass.Add(new DF_id_classname("MDB", "DFNFCconfig_DB"));
+                        var service_objects = new DF_id_classnames();
+                        if (m_Config.SupportFDB) service_objects.Add(new DF_id_classname("FDB", "DFNFCconfig_DB"));
+                        if (m_Config.SupportMDB) service_objects.Add(new DF_id_classname("MDB", "DFNFCconfig_DB"));
                         foreach (var nfr in m_NFRs)
                         {
-                            dev_nameclass.Add(new DF_id_classname(nfr.id, typeof(DFNetflowReceiver).ToString()));
+                            service_objects.Add(new DF_id_classname(nfr.id, typeof(DFNetflowReceiver).ToString()));
                         }
                         if (m_Config.SupportChannels)
                         {
                             foreach (var channel in m_Channels)
                             {
-                                dev_nameclass.Add(new DF_id_classname(channel.id, typeof(NFCS_AlertChannel).ToString()));
+                                service_objects.Add(new DF_id_classname(channel.id, typeof(NFCS_AlertChannel).ToString()));
                             }
                             foreach (var sensor in m_Sensors)
                             {
-                                dev_nameclass.Add(new DF_id_classname(sensor.id, typeof(NFCS_Sensor).ToString()));
+                                service_objects.Add(new DF_id_classname(sensor.id, typeof(NFCS_Sensor).ToString()));
                             }
                         }
                         if (m_Config.SupportAccessControl)
                         {
                             foreach (var u in m_users)
                             {
-                                dev_nameclass.Add(new DF_id_classname(u.name, typeof(NFCuser).ToString()));
+                                service_objects.Add(new DF_id_classname(u.name, typeof(NFCuser).ToString()));
                             }
                         }
                         if (m_Config.SupportMDB)
                         {
-                            dev_nameclass.Add(new DF_id_classname(m_Aggregator.ToString(), typeof(NFCAggregator).ToString()));
-                            dev_nameclass.Add(new DF_id_classname(m_ShortMode.ToString(), typeof(NFCShortMode).ToString()));
-                            dev_nameclass.Add(new DF_id_classname(m_dbCleanup.ToString(), typeof(NFCdbCleanup).ToString()));
+                            service_objects.Add(new DF_id_classname(m_Aggregator.ToString(), typeof(NFCAggregator).ToString()));
+                            service_objects.Add(new DF_id_classname(m_ShortMode.ToString(), typeof(NFCShortMode).ToString()));
+                            service_objects.Add(new DF_id_classname(m_dbCleanup.ToString(), typeof(NFCdbCleanup).ToString()));
                         }
-                        return dev_nameclass;
+                        return service_objects;
 
                     case GallalinNFCmsgs.msg_get_service_log: //20
                         var logs = new List<string>();
