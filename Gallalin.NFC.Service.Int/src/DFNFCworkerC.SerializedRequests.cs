@@ -499,8 +499,8 @@ namespace Gallalin.NFC.Service.Int
 
                     case GallalinNFCmsgs.msg_channel_start: //27
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_ch_id2 = (string)objs[1];
-                        foreach (var ch in m_Channels.Where(c => c.id == vl_ch_id2))
+                        var vl_start_ch_id = (string)objs[1];
+                        foreach (var ch in m_Channels.Where(c => c.id == vl_start_ch_id))
                         {
                             ch.Enabled = true;
                             SaveSettings();
@@ -510,8 +510,8 @@ namespace Gallalin.NFC.Service.Int
 
                     case GallalinNFCmsgs.msg_channel_stop: //28
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_ch_id3 = (string)objs[1];
-                        foreach (var ch in m_Channels.Where(c => c.id == vl_ch_id3))
+                        var vl_stop_ch_id = (string)objs[1];
+                        foreach (var ch in m_Channels.Where(c => c.id == vl_stop_ch_id))
                         {
                             ch.Enabled = false;
                             SaveSettings();
@@ -563,8 +563,8 @@ namespace Gallalin.NFC.Service.Int
 
                     case GallalinNFCmsgs.msg_sensor_start: //32
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_sens_id2 = (string)objs[1];
-                        foreach (var sens in m_Sensors.Where(s => s.id == vl_sens_id2))
+                        var vl_start_sens_id = (string)objs[1];
+                        foreach (var sens in m_Sensors.Where(s => s.id == vl_start_sens_id))
                         {
                             sens.Enabled = true;
                             SaveSettings();
@@ -574,8 +574,8 @@ namespace Gallalin.NFC.Service.Int
 
                     case GallalinNFCmsgs.msg_sensor_stop: //33
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_sens_id3 = (string)objs[1];
-                        foreach (var sens in m_Sensors.Where(s => s.id == vl_sens_id3))
+                        var vl_stop_sens_id = (string)objs[1];
+                        foreach (var sens in m_Sensors.Where(s => s.id == vl_stop_sens_id))
                         {
                             sens.Enabled = false;
                             SaveSettings();
@@ -585,8 +585,8 @@ namespace Gallalin.NFC.Service.Int
 
                     case GallalinNFCmsgs.msg_sensor_enable_channel: //35
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_sens_id4 = (string)objs[1];
-                        foreach (var sens in m_Sensors.Where(s => s.id == vl_sens_id4))
+                        var vl_enable_ch_sens_id = (string)objs[1];
+                        foreach (var sens in m_Sensors.Where(s => s.id == vl_enable_ch_sens_id))
                         {
                             sens.UseChannels = true;
                             SaveSettings();
@@ -596,8 +596,8 @@ namespace Gallalin.NFC.Service.Int
 
                     case GallalinNFCmsgs.msg_sensor_disable_channel: //36
                         if (auth == 2) return GallalinNFCmsgs.msg_access_denied;
-                        var vl_sens_id5 = (string)objs[1];
-                        foreach (var sens in m_Sensors.Where(s => s.id == vl_sens_id5))
+                        var vl_disable_ch_sens_id = (string)objs[1];
+                        foreach (var sens in m_Sensors.Where(s => s.id == vl_disable_ch_sens_id))
                         {
                             sens.UseChannels = false;
                             SaveSettings();
