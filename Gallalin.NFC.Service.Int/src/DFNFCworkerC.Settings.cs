@@ -109,9 +109,9 @@ namespace Gallalin.NFC.Service.Int
 						m_FOverDB.ConnectionString = m_FOverDBstate.ConnectionString = connectionString;
                         m_FOverDB.Open();
                     
-						m_SqlCeDA = new SqlDataAdapter("Select * From NFRecords Where ID=0",m_FOverDB);	
-						m_SqlCeCB = new SqlCommandBuilder(m_SqlCeDA);
-						m_SqlCeDA.InsertCommand = m_SqlCeCB.GetInsertCommand();
+						m_FOverDA = new SqlDataAdapter("Select * From NFRecords Where ID=0",m_FOverDB);	
+						m_FOverCB = new SqlCommandBuilder(m_FOverDA);
+						m_FOverDA.InsertCommand = m_FOverCB.GetInsertCommand();
 
 						m_FOverDBstate.State = NFC_DBState.state_ok;
 						m_FOverDBstate.ConnectionString = connectionString;

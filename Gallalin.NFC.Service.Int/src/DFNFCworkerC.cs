@@ -46,8 +46,8 @@ namespace Gallalin.NFC.Service.Int
         public SqlConnection m_FOverDB = new SqlConnection();
         public NFC_DBconn m_MainDBstate = new NFC_DBconn();
         public NFC_DBconn m_FOverDBstate = new NFC_DBconn();
-        private SqlDataAdapter m_SqlDA, m_SqlCeDA;
-        private SqlCommandBuilder m_SqlCB, m_SqlCeCB;
+        private SqlDataAdapter m_SqlDA, m_FOverDA;
+        private SqlCommandBuilder m_SqlCB, m_FOverCB;
         private SqlBulkCopy m_SqlBC;
 
         private System.Timers.Timer timerFlush = new System.Timers.Timer(5000);
@@ -171,9 +171,9 @@ namespace Gallalin.NFC.Service.Int
                     m_FOverDBstate.State = NFC_DBState.state_off_failed;
                     if (m_FOverDB.State != ConnectionState.Open)
                         m_FOverDB.Open();
-                    m_SqlCeDA = new SqlDataAdapter("Select * From NFRecords Where ID=0", m_FOverDB);
-                    m_SqlCeCB = new SqlCommandBuilder(m_SqlCeDA);
-                    m_SqlCeDA.InsertCommand = m_SqlCeCB.GetInsertCommand();
+                    m_FOverDA = new SqlDataAdapter("Select * From NFRecords Where ID=0", m_FOverDB);
+                    m_FOverCB = new SqlCommandBuilder(m_FOverDA);
+                    m_FOverDA.InsertCommand = m_FOverCB.GetInsertCommand();
                     m_FOverDBstate.State = NFC_DBState.state_ok;
                 }
                 else if (inDB == "MDB")
@@ -271,9 +271,9 @@ namespace Gallalin.NFC.Service.Int
                     m_ServiceLog.Insert(0, Convert.ToString(DateTime.Now) + " " + String.Format("main DB write failed: {0}", ex.Message));
                     try
                     {
-                        if (m_FOverDBstate.State != NFC_DBState.state_ok || m_SqlCeDA == null)
+                        if (m_FOverDBstate.State != NFC_DBState.state_ok || m_FOverDA == null)
                             throw new Exception("failover DB is not running");
-                        m_SqlCeDA.Update(dt);
+                        m_FOverDA.Update(dt);
                         m_FOverDBstate.LastRecordTime = DateTime.Now;
                     }
                     catch (Exception ex2)
