@@ -73,13 +73,13 @@ namespace Gallalin.NFC.Service.Int
         m_MRE_LockCahedRecords.WaitOne();
         m_MRE_LockCahedRecords.Reset();
 
-        dc_DataTable oo_dc_Table1 = new dc_DataTable();
-        oo_dc_Table1.Title = "Services accessed";
-        oo_dc_Table1.Subtitle = "-";
-        oo_dc_Table1.Description = "Inbound ingress traffic selected";
-        dc_TableRow oo_Row1 = new dc_TableRow();
-        oo_Row1.Name = "Service"; oo_Row1.Val1 = "Source Network"; oo_Row1.Val2 = "Traffic, B"; oo_Row1.Val3 = "BW, kbs";
-        oo_dc_Table1.Rows.Add(oo_Row1);
+        dc_DataTable oo_dc_Table = new dc_DataTable();
+        oo_dc_Table.Title = "Services accessed";
+        oo_dc_Table.Subtitle = "-";
+        oo_dc_Table.Description = "Inbound ingress traffic selected";
+        dc_TableRow oo_HeaderRow = new dc_TableRow();
+        oo_HeaderRow.Name = "Service"; oo_HeaderRow.Val1 = "Source Network"; oo_HeaderRow.Val2 = "Traffic, B"; oo_HeaderRow.Val3 = "BW, kbs";
+        oo_dc_Table.Rows.Add(oo_HeaderRow);
         try
         {
             {
@@ -124,15 +124,15 @@ namespace Gallalin.NFC.Service.Int
                     OrderByDescending(a => a.rIN + a.rOUT)
                         )
                 {
-                    dc_TableRow oo_Row11 = new dc_TableRow();
+                    dc_TableRow oo_Row = new dc_TableRow();
                   
 
                     // Splitting on the separator gives the application at index 0 and the network
                     // at index 1. If an application name contained the separator, these indexes
                     // would pick the wrong parts.
-                    oo_Row11.Name = x.Key.Split(new string[] { "***###***" }, StringSplitOptions.None)[0];
-                    oo_Row11.Val1 = x.Key.Split(new string[] { "***###***" }, StringSplitOptions.None)[1];
-                    oo_Row11.Val2 = x.rIN + x.rOUT;
+                    oo_Row.Name = x.Key.Split(new string[] { "***###***" }, StringSplitOptions.None)[0];
+                    oo_Row.Val1 = x.Key.Split(new string[] { "***###***" }, StringSplitOptions.None)[1];
+                    oo_Row.Val2 = x.rIN + x.rOUT;
                     rIN += x.rIN;
                     rOUT += x.rOUT;
                     // The byte total becomes kilobits: 1,280,000 B × 8 / 1024 = 10,000.
@@ -143,8 +143,8 @@ namespace Gallalin.NFC.Service.Int
                     // The ×1000 treats the switched-time span as milliseconds. For 10,000 kbit
                     // over a span of 5000, this gives 1000 × 10,000 / 5000 = 2000 kbit/s.
                     double bps = 1000 * bits / interval;
-                    oo_Row11.Val3 = Math.Round(bps, 0);
-                    oo_dc_Table1.Rows.Add(oo_Row11);
+                    oo_Row.Val3 = Math.Round(bps, 0);
+                    oo_dc_Table.Rows.Add(oo_Row);
                     ++counter;
                     // Only the ten largest groups get their own rows. The tenth row adds an "All
                     // over" row holding the bytes of every remaining group, which is 0 when
@@ -152,21 +152,21 @@ namespace Gallalin.NFC.Service.Int
                     // added.
                     if (counter >= 10)
                     {
-                        dc_TableRow ml_Row11 = new dc_TableRow();
-                        ml_Row11.Name = "All over";
+                        dc_TableRow ml_RestRow = new dc_TableRow();
+                        ml_RestRow.Name = "All over";
                         // The remainder is the grand total of rIN and rOUT minus the running sums
                         // of the rows already listed.
-                        ml_Row11.Val2 = items.Sum(a => a.rOUT) - rOUT+ (items.Sum(a => a.rIN) - rIN);
-                        oo_dc_Table1.Rows.Add(ml_Row11);
+                        ml_RestRow.Val2 = items.Sum(a => a.rOUT) - rOUT+ (items.Sum(a => a.rIN) - rIN);
+                        oo_dc_Table.Rows.Add(ml_RestRow);
                         break;
                     }
                 }
-                return oo_dc_Table1;
+                return oo_dc_Table;
             }
         }
         catch (Exception e1)
         {
-            return oo_dc_Table1;
+            return oo_dc_Table;
         }
         finally
         {
