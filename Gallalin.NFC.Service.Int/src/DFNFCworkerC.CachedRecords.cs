@@ -70,8 +70,8 @@ namespace Gallalin.NFC.Service.Int
         // The gate is closed here so no other holder of it touches the cache while this table is
         // built. The finally block reopens it on every exit path, including the early return from
         // the catch.
-        m_MRE_LockCahedRecords.WaitOne();
-        m_MRE_LockCahedRecords.Reset();
+        m_ARE_LockCachedRecords.WaitOne();
+        m_ARE_LockCachedRecords.Reset();
 
         dc_DataTable oo_dc_Table = new dc_DataTable();
         oo_dc_Table.Title = "Services accessed";
@@ -170,7 +170,7 @@ namespace Gallalin.NFC.Service.Int
         }
         finally
         {
-            m_MRE_LockCahedRecords.Set();
+            m_ARE_LockCachedRecords.Set();
         }
     }
     /// <summary>

@@ -56,7 +56,7 @@ namespace Gallalin.NFC.Service.Int
         private BackgroundWorker backgroundWorkerSNMP = new BackgroundWorker();
         private EventLog eventLog1 = new EventLog();
 
-        private AutoResetEvent m_MRE_LockCahedRecords = new AutoResetEvent(true);
+        private AutoResetEvent m_ARE_LockCachedRecords = new AutoResetEvent(true);
         private RecordPrototypes CachedRecords = new RecordPrototypes();
         private RecordPrototypes CachedRecords2 = new RecordPrototypes();
         private bool m_HardLoadedMode = false;
@@ -222,8 +222,8 @@ namespace Gallalin.NFC.Service.Int
         private void FlushCachedRecords(int inMinCount)
         {
             RecordPrototypes vl_recs;
-            m_MRE_LockCahedRecords.WaitOne();
-            m_MRE_LockCahedRecords.Reset();
+            m_ARE_LockCachedRecords.WaitOne();
+            m_ARE_LockCachedRecords.Reset();
             try
             {
                 if (CachedRecords.Count <= inMinCount) return;
@@ -232,7 +232,7 @@ namespace Gallalin.NFC.Service.Int
             }
             finally
             {
-                m_MRE_LockCahedRecords.Set();
+                m_ARE_LockCachedRecords.Set();
             }
 
             DataTable dt = new DataTable("NFRecords");
@@ -313,8 +313,8 @@ namespace Gallalin.NFC.Service.Int
             {
                 DFNFPacket vl_p = e.dfNFPacket;
                 string vl_rcvr = ((DFNetflowReceiver)sender).id;
-                m_MRE_LockCahedRecords.WaitOne();
-                m_MRE_LockCahedRecords.Reset();
+                m_ARE_LockCachedRecords.WaitOne();
+                m_ARE_LockCachedRecords.Reset();
                 try
                 {
                     CachedRecords2.RemoveAll(a => a.LocalDT < DateTime.Now.AddMinutes(-3));
@@ -363,7 +363,7 @@ namespace Gallalin.NFC.Service.Int
                 }
                 finally
                 {
-                    m_MRE_LockCahedRecords.Set();
+                    m_ARE_LockCachedRecords.Set();
                 }
                 AnalyzeSensors(vl_p);
                 PostToSubscribers(vl_p);
@@ -475,8 +475,8 @@ namespace Gallalin.NFC.Service.Int
         private dc_Interface_CacheInfo GetIfCacheInfo(string inInterfaceID)
         {
             dc_Interface_CacheInfo info = new dc_Interface_CacheInfo();
-            m_MRE_LockCahedRecords.WaitOne();
-            m_MRE_LockCahedRecords.Reset();
+            m_ARE_LockCachedRecords.WaitOne();
+            m_ARE_LockCachedRecords.Reset();
             try
             {
                 List<RecordPrototype> recs = CachedRecords2.Where(b => b.Header_SenderAddr + "::" + b.Header_SrcID + "::" + b.snmpIN.ToString() == inInterfaceID
@@ -489,7 +489,7 @@ namespace Gallalin.NFC.Service.Int
             }
             finally
             {
-                m_MRE_LockCahedRecords.Set();
+                m_ARE_LockCachedRecords.Set();
             }
         }
 
@@ -504,8 +504,8 @@ namespace Gallalin.NFC.Service.Int
             table.Subtitle = "-";
             table.Description = "Ingress and egress traffic selected";
             table.Rows.Add(new dc_TableRow { Name = "Application", Val1 = "Inbound, B", Val2 = "Traffic, B", Val3 = "BW, kbs" });
-            m_MRE_LockCahedRecords.WaitOne();
-            m_MRE_LockCahedRecords.Reset();
+            m_ARE_LockCachedRecords.WaitOne();
+            m_ARE_LockCachedRecords.Reset();
             try
             {
                 List<RecordPrototype> recs = CachedRecords2.Where(b => b.Header_SenderAddr + "::" + b.Header_SrcID + "::" + b.snmpIN.ToString() == inInterfaceID
@@ -527,7 +527,7 @@ namespace Gallalin.NFC.Service.Int
             }
             finally
             {
-                m_MRE_LockCahedRecords.Set();
+                m_ARE_LockCachedRecords.Set();
             }
         }
     }
