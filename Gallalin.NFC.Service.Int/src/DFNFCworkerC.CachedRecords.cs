@@ -164,7 +164,7 @@ namespace Gallalin.NFC.Service.Int
                 return oo_dc_Table;
             }
         }
-        catch (Exception e1)
+        catch (Exception)
         {
             return oo_dc_Table;
         }
