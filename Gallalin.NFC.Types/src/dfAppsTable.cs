@@ -267,44 +267,44 @@ namespace Gallalin.NFC.Types
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml("<root></root>");
 
-                XmlElement newElem = doc.CreateElement("apps");
+                XmlElement appsElem = doc.CreateElement("apps");
 
 
                 // custom ones only
                 DataRow[] foundRows = m_DataTable.Select("predefined=0");
 
-                XmlElement root;
+                XmlElement appElem;
                 XmlAttribute nameAttr, minAttr, maxAttr, idAttr, typeAttr;
                 // Rows are written sorted by name. The predefined flag is not written, because
                 // everything in this file reloads as predefined=0.
                 foreach (DataRow drow in foundRows.OrderBy(a=>a["name"]))
                 {
-                  root = doc.CreateElement("app");
+                  appElem = doc.CreateElement("app");
 
                     idAttr = doc.CreateAttribute("id");
                     idAttr.Value = drow["id"].ToString();
-                    root.Attributes.Append(idAttr);
+                    appElem.Attributes.Append(idAttr);
                     
                     nameAttr = doc.CreateAttribute("name");
                     nameAttr.Value = drow["name"].ToString();
-                    root.Attributes.Append(nameAttr);
+                    appElem.Attributes.Append(nameAttr);
 
                     typeAttr = doc.CreateAttribute("type");
                     typeAttr.Value = drow["type"].ToString();
-                    root.Attributes.Append(typeAttr);
+                    appElem.Attributes.Append(typeAttr);
 
                     minAttr = doc.CreateAttribute("portl");
                     minAttr.Value = drow["portl"].ToString();
-                    root.Attributes.Append(minAttr);
+                    appElem.Attributes.Append(minAttr);
 
                     maxAttr = doc.CreateAttribute("porth");
                     maxAttr.Value = drow["porth"].ToString();
-                    root.Attributes.Append(maxAttr);
+                    appElem.Attributes.Append(maxAttr);
 
-                    newElem.AppendChild(root);
+                    appsElem.AppendChild(appElem);
                 }
 
-                doc.DocumentElement.AppendChild(newElem);
+                doc.DocumentElement.AppendChild(appsElem);
 
                 doc.Save(m_FileName);
                 return true;

@@ -149,50 +149,50 @@ namespace Gallalin.NFC.Types
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml("<root></root>");
 
-                XmlElement newElem = doc.CreateElement("netobjects");
+                XmlElement netObjectsElem = doc.CreateElement("netobjects");
 
-                XmlElement root;
+                XmlElement netObjectElem;
                 XmlAttribute idAttr, nameAttr, descAttr, logbyipAttr, typeAttr, ipv4Attr, ipv4EndAttr, mskbitsAttr;
                 foreach (dfNetObject aNetObject in m_NetObjectList)
                 {
-                    root = doc.CreateElement("netobject");
+                    netObjectElem = doc.CreateElement("netobject");
 
                     idAttr = doc.CreateAttribute("id");
                     idAttr.Value = aNetObject.id;
-                    root.Attributes.Append(idAttr);
+                    netObjectElem.Attributes.Append(idAttr);
 
                     nameAttr = doc.CreateAttribute("name");
                     nameAttr.Value = aNetObject.name;
-                    root.Attributes.Append(nameAttr);
+                    netObjectElem.Attributes.Append(nameAttr);
 
                     descAttr = doc.CreateAttribute("desc");
                     descAttr.Value = aNetObject.desc;
-                    root.Attributes.Append(descAttr);
+                    netObjectElem.Attributes.Append(descAttr);
 
                     logbyipAttr = doc.CreateAttribute("logbyip");
                     logbyipAttr.Value = aNetObject.LogByIP.ToString();
-                    root.Attributes.Append(logbyipAttr);
+                    netObjectElem.Attributes.Append(logbyipAttr);
 
                     typeAttr = doc.CreateAttribute("type");
                     typeAttr.Value = ((int)aNetObject.ntype).ToString();
-                    root.Attributes.Append(typeAttr);
+                    netObjectElem.Attributes.Append(typeAttr);
 
                     ipv4Attr = doc.CreateAttribute("ipv4");
                     ipv4Attr.Value = aNetObject.ipv4;
-                    root.Attributes.Append(ipv4Attr);
+                    netObjectElem.Attributes.Append(ipv4Attr);
 
                     ipv4EndAttr = doc.CreateAttribute("ipv4end");
                     ipv4EndAttr.Value = aNetObject.ipv4end;
-                    root.Attributes.Append(ipv4EndAttr);
+                    netObjectElem.Attributes.Append(ipv4EndAttr);
 
                     mskbitsAttr = doc.CreateAttribute("mskbits");
                     mskbitsAttr.Value = aNetObject.mskbits.ToString();
-                    root.Attributes.Append(mskbitsAttr);
+                    netObjectElem.Attributes.Append(mskbitsAttr);
 
-                    newElem.AppendChild(root);
+                    netObjectsElem.AppendChild(netObjectElem);
                 }
 
-                doc.DocumentElement.AppendChild(newElem);
+                doc.DocumentElement.AppendChild(netObjectsElem);
 
                 doc.Save(inFN);
                 return "";
