@@ -217,29 +217,29 @@ namespace Gallalin.NFC.Types
             if (inPacket != null)
             {
 
-                JALNERO.Network.Netflow.Int.DFNFPacket inPacketC;
+                JALNERO.Network.Netflow.Int.DFNFPacket packetCopy;
                 // Deep copy by binary round trip so rewriting the timestamp and source field never
                 // touches the caller's packet.
-                using (System.IO.MemoryStream ms1 = new System.IO.MemoryStream())
+                using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
                 {
-                    System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf1 = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                    bf1.Serialize(ms1, inPacket);
-                    ms1.Position = 0L;
-                    inPacketC = (JALNERO.Network.Netflow.Int.DFNFPacket)bf1.Deserialize(ms1);
-                    ms1.Close();
+                    System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                    bf.Serialize(ms, inPacket);
+                    ms.Position = 0L;
+                    packetCopy = (JALNERO.Network.Netflow.Int.DFNFPacket)bf.Deserialize(ms);
+                    ms.Close();
                 }
                 // Arrival time overwrites the exporter time so the 60-second window is measured on
                 // the local clock.
-                inPacketC.Header.GMTime = DateTime.Now;
-                foreach (DFNFRecord vl_r in inPacketC.Records)
+                packetCopy.Header.GMTime = DateTime.Now;
+                foreach (DFNFRecord vl_r in packetCopy.Records)
                 {
                     
                         // Tags the source with sender and source ID so the same address seen by
                         // two exporters groups separately.
-                        vl_r.v4srcIP = vl_r.v4srcIP + " on " + inPacketC.Header.SenderAddr + "::" + inPacketC.Header.SrcID;
+                        vl_r.v4srcIP = vl_r.v4srcIP + " on " + packetCopy.Header.SenderAddr + "::" + packetCopy.Header.SrcID;
                     
                 }
-                Packets.Add(inPacketC);
+                Packets.Add(packetCopy);
                 
 
             }
@@ -252,12 +252,12 @@ namespace Gallalin.NFC.Types
 
             // Port counted is the lower of source and destination, e.g. 50123->22 counts 22; only
             // records with mask bits 0 count.
-            IEnumerable<KeyValue<string, int>> TopTalkers = from r in Rs
+            IEnumerable<KeyValue<string, int>> PortCounts = from r in Rs
                                                      group r by r.v4srcIP into grouping
                                                      select new KeyValue<string, int>(grouping.Key, (from a in Rs where (a.v4srcIP == grouping.Key && a.v4srcMskBits == 0) select (a.v4srcPort <= a.v4dstPort ? a.v4srcPort : a.v4dstPort )).Distinct().Count());
 
 
-            IEnumerable<KeyValue<string, int>> Scanners = TopTalkers.Where((a) => { return (a.Value >= Convert.ToInt32(this.prm)); });
+            IEnumerable<KeyValue<string, int>> Scanners = PortCounts.Where((a) => { return (a.Value >= Convert.ToInt32(this.prm)); });
 
             if (Scanners.Count() > 0)
             {
