@@ -51,10 +51,10 @@ namespace Gallalin.NFC.Types
         /// </summary>
         public dfAppsTable.ProtoInfo GetProtoInfo(byte inL4type, ushort inSrcP, ushort inDstP, bool inUnknownWithPort)
         {
-            dfAppsTable.ProtoInfo r;
+            dfAppsTable.ProtoInfo info;
 
-            r.name = "";
-            r.served = 0;
+            info.name = "";
+            info.served = 0;
 
             int port = inSrcP;
 
@@ -66,13 +66,13 @@ namespace Gallalin.NFC.Types
 
             if (foundRows.Length > 0) 
             {
-                r.name = foundRows[0][1].ToString();
-                r.served = 1; 
+                info.name = foundRows[0][1].ToString();
+                info.served = 1; 
             }
 
             // if not found looking for destination
 
-            if (r.name == "")
+            if (info.name == "")
             {
                 port = inDstP;
 
@@ -80,36 +80,36 @@ namespace Gallalin.NFC.Types
 
                 if (foundRows.Length > 0)
                 {
-                    r.name = foundRows[0][1].ToString();
-                    r.served = 2;
+                    info.name = foundRows[0][1].ToString();
+                    info.served = 2;
                 }
             }
 
             // even not found
 
-            if (r.name == "")
+            if (info.name == "")
             {
                 switch (inL4type)
                 {
                     case 6:
-                        r.name = inUnknownWithPort ? "tcp (" + (inSrcP <= inDstP ? inSrcP : inDstP).ToString() + ")" : "unknown tcp";
-                        r.served = inSrcP < inDstP ? 1 : (inSrcP > inDstP ? 2 : 0);
+                        info.name = inUnknownWithPort ? "tcp (" + (inSrcP <= inDstP ? inSrcP : inDstP).ToString() + ")" : "unknown tcp";
+                        info.served = inSrcP < inDstP ? 1 : (inSrcP > inDstP ? 2 : 0);
                         break;
                     case 17:
-                        r.name = inUnknownWithPort ? "udp (" + (inSrcP <= inDstP ? inSrcP : inDstP).ToString() + ")" : "unknown udp";
-                        r.served = inSrcP < inDstP ? 1 : (inSrcP > inDstP ? 2 : 0);
+                        info.name = inUnknownWithPort ? "udp (" + (inSrcP <= inDstP ? inSrcP : inDstP).ToString() + ")" : "unknown udp";
+                        info.served = inSrcP < inDstP ? 1 : (inSrcP > inDstP ? 2 : 0);
                         break;
                     default:
-                        r.served = 0;
+                        info.served = 0;
                         // Protocols other than TCP and UDP fall back to the protocol-name table
                         // and are never attributed to either side.
-                        r.name = dfProtoType.GetName(inL4type);
+                        info.name = dfProtoType.GetName(inL4type);
                         break;
                 }
 
             }
-            r.name = r.name.ToLower();
-            return r;
+            info.name = info.name.ToLower();
+            return info;
 
         }
 
