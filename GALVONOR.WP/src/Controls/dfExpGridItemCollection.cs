@@ -31,30 +31,30 @@ namespace GALVONOR.WP.Controls
 		public dfExpGridItem Add(dfExpGridItem inParent, object[] inData, object inRefObject, string inObjectType, string inObjectValue)
 		{
 			if (inParent == null) inParent = Item;
-			dfExpGridItem R = null;
+			dfExpGridItem Child = null;
 
 			// An existing child with the same reference object is reused and only its data
 			// refreshed, so repeated adds never duplicate rows.
 			if ((inRefObject != null) && (inParent.ChildByObject(inRefObject) != null))
 			{
-				R = inParent.ChildByObject(inRefObject);
-				R.RefObjectType = inObjectType;
-				R.RefObjectValue = inObjectValue;
+				Child = inParent.ChildByObject(inRefObject);
+				Child.RefObjectType = inObjectType;
+				Child.RefObjectValue = inObjectValue;
 			}
 			else
 			{
-				R = new dfExpGridItem(inParent);
-				R.RefObject = inRefObject;
-				R.RefObjectType = inObjectType;
-				R.RefObjectValue = inObjectValue;
+				Child = new dfExpGridItem(inParent);
+				Child.RefObject = inRefObject;
+				Child.RefObjectType = inObjectType;
+				Child.RefObjectValue = inObjectValue;
 
 				// Child items start without a footer; one is created right after the header on the
 				// first child.
 				if (inParent.FooterRow == null)
 				{
-					int RowBeforeFooter = inParent.HeaderRow.Index + 1;
-					ExpGrid.dataGridView1.Rows.InsertCopy(0, RowBeforeFooter);
-					inParent.FooterRow = ExpGrid.dataGridView1.Rows[RowBeforeFooter];
+					int FooterRowIndex = inParent.HeaderRow.Index + 1;
+					ExpGrid.dataGridView1.Rows.InsertCopy(0, FooterRowIndex);
+					inParent.FooterRow = ExpGrid.dataGridView1.Rows[FooterRowIndex];
 					// Mono's InsertCopy does not copy the hidden state of row 0.
 					inParent.FooterRow.Visible = false;
 				}
@@ -68,14 +68,14 @@ namespace GALVONOR.WP.Controls
 					RowHeader.Visible = true;
 				else
 					RowHeader.Visible = inParent.Expanded && inParent.HeaderRow.Visible;
-				inParent.Items.Add(R);
+				inParent.Items.Add(Child);
 
-				R.HeaderRow = RowHeader;
-				RowHeader.Tag = R;
+				Child.HeaderRow = RowHeader;
+				RowHeader.Tag = Child;
 			}
-			R.ValArray = inData;
+			Child.ValArray = inData;
 
-			return R;
+			return Child;
 		}
 	}
 }
