@@ -193,7 +193,7 @@ namespace GALVONOR.WP
 			btnRun.Enabled = false;
 			foreach(ToolStripMenuItem miTop in RunMenuItems){
 				btnRun.Enabled = true;
-				((GALVONOR.WP.Controls.dfContextMenu)(miTop.Owner)).BuildMenu(miTop);
+				((GALVONOR.WP.Controls.dfContextMenu)miTop.Owner).BuildMenu(miTop);
 				ToolStripMenuItem mi = new ToolStripMenuItem(miTop.Text, miTop.Image);
 				mi.Checked = miTop.Checked;
 				mi.Enabled = miTop.Enabled;
@@ -218,7 +218,7 @@ namespace GALVONOR.WP
 		}
 		
 		private void OnRunMenuClick(object sender, EventArgs e){
-			((ToolStripMenuItem)(((ToolStripMenuItem)sender).Tag)).PerformClick();
+			((ToolStripMenuItem)((ToolStripMenuItem)sender).Tag).PerformClick();
 		}
 		
 		public void  ShowRunMenu(){

@@ -47,8 +47,8 @@ namespace GALVONOR.WP.Controls
 						{
 							DataGridViewColumn N = new DataGridViewTextBoxColumn();
 							N.Visible = false;
-							N.Name = "Column" + (Index).ToString();
-							N.HeaderText = "Column" + (Index).ToString();
+							N.Name = "Column" + Index.ToString();
+							N.HeaderText = "Column" + Index.ToString();
 							HeaderRow.DataGridView.Columns.Add(N);
 						}
 						// A null value shows as an empty cell.

@@ -221,8 +221,8 @@ namespace GALVONOR.WP.WPComm
             if (m_Closing)
                 return;
 
-            UdpClient u = ((UdpState)(ar.AsyncState)).u;
-            IPEndPoint e = ((UdpState)(ar.AsyncState)).e;
+            UdpClient u = ((UdpState)ar.AsyncState).u;
+            IPEndPoint e = ((UdpState)ar.AsyncState).e;
             byte[] receiveBytes;
             try
             {
