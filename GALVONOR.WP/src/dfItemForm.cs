@@ -99,15 +99,13 @@ namespace GALVONOR.WP
 			btnPrint.Enabled = false;
 			btnPrint.DropDownItems.Clear();
 			// The base menu holds one disabled placeholder; overrides supply real entries.
-			ToolStripItem ti = btnPrint.DropDownItems.Add("Optional");
-			ti.Enabled = false;
+			btnPrint.DropDownItems.Add("Optional").Enabled = false;
 		}
 		
 		public virtual void dfOnBuidlPreviewMenu(){
 			btnPreview.Enabled = false;
 			btnPreview.DropDownItems.Clear();
-			ToolStripItem ti = btnPreview.DropDownItems.Add("Optional");
-			ti.Enabled = false;
+			btnPreview.DropDownItems.Add("Optional").Enabled = false;
 		}
 		
 		protected virtual void OnPrintItemClick(object sender, EventArgs arg){
@@ -147,8 +145,7 @@ namespace GALVONOR.WP
 		public virtual void dfOnHelp(){
 			if(!((HelpLink=="")||(HelpLink==null))){
 				// A link that is not an absolute URI makes the Uri constructor throw.
-				string hl = new Uri( HelpLink ).ToString();
-				Process.Start( hl );
+				Process.Start( new Uri( HelpLink ).ToString() );
 			}
 		}
 		private void btnClose_Click(object sender, EventArgs e){
