@@ -31,7 +31,7 @@ namespace GALVONOR.WP.Controls
 		public dfExpGridItem Add(dfExpGridItem inParent, object[] inData, object inRefObject, string inObjectType, string inObjectValue)
 		{
 			if (inParent == null) inParent = Item;
-			dfExpGridItem Child = null;
+			dfExpGridItem Child;
 
 			// An existing child with the same reference object is reused and only its data
 			// refreshed, so repeated adds never duplicate rows.
