@@ -105,8 +105,8 @@ namespace GALVONOR.WP
 
                 if (!printDoc.PrinterSettings.IsValid)
                 {
-                    string printerNameLine1 = string.Format(@"Can't find printer ""{0}"".", printerName);
-                    MessageBox.Show(printerNameLine1, "Print Error");
+                    string msg = string.Format(@"Can't find printer ""{0}"".", printerName);
+                    MessageBox.Show(msg, "Print Error");
                     return;
                 }
                 printDoc.PrintPage += new PrintPageEventHandler(PrintPage);
