@@ -154,114 +154,114 @@ namespace JALNERO.Network.Netflow.Int
             {
                 switch (Fld.FType)
                 {
-                    case (DFNFFieldType.INPUT_SNMP):
+                    case DFNFFieldType.INPUT_SNMP:
                         Ret.snmpIN = dfBitConverter.ToUInt64bySize(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.OUTPUT_SNMP):
+                    case DFNFFieldType.OUTPUT_SNMP:
                         Ret.snmpOUT = dfBitConverter.ToUInt64bySize(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.IPV4_SRC_ADDR):
+                    case DFNFFieldType.IPV4_SRC_ADDR:
                         Ret.v4srcIP = dfBitConverter.ToIP4String(inBytes, inCursor);
                         Ret.v4srcIPbytes[0] = inBytes[inCursor];
                         Ret.v4srcIPbytes[1] = inBytes[inCursor + 1];
                         Ret.v4srcIPbytes[2] = inBytes[inCursor + 2];
                         Ret.v4srcIPbytes[3] = inBytes[inCursor + 3];
                         break;
-                    case (DFNFFieldType.L4_SRC_PORT):
+                    case DFNFFieldType.L4_SRC_PORT:
                         Ret.v4srcPort = dfBitConverter.ToUInt16(inBytes, inCursor);
                         break;
-                    case (DFNFFieldType.SRC_MASK):
+                    case DFNFFieldType.SRC_MASK:
                         Ret.v4srcMskBits = inBytes[inCursor];
                         break;
-                    case (DFNFFieldType.IPV4_DST_ADDR):
+                    case DFNFFieldType.IPV4_DST_ADDR:
                         Ret.v4dstIP = dfBitConverter.ToIP4String(inBytes, inCursor);
                         Ret.v4dstIPbytes[0] = inBytes[inCursor];
                         Ret.v4dstIPbytes[1] = inBytes[inCursor + 1];
                         Ret.v4dstIPbytes[2] = inBytes[inCursor + 2];
                         Ret.v4dstIPbytes[3] = inBytes[inCursor + 3];
                         break;
-                    case (DFNFFieldType.L4_DST_PORT):
+                    case DFNFFieldType.L4_DST_PORT:
                         Ret.v4dstPort = dfBitConverter.ToUInt16(inBytes, inCursor);
                         break;
-                    case (DFNFFieldType.DST_MASK):
+                    case DFNFFieldType.DST_MASK:
                         Ret.v4dstMskBits = inBytes[inCursor];
                         break;
-                    case (DFNFFieldType.PROTOCOL):
+                    case DFNFFieldType.PROTOCOL:
                         Ret.Protocol = inBytes[inCursor];
                         break;
-                    case (DFNFFieldType.IP_PROTOCOL_VERSION):
+                    case DFNFFieldType.IP_PROTOCOL_VERSION:
                         Ret.IPProtocolVersion = inBytes[inCursor];
                         break;
-                    case (DFNFFieldType.IN_BYTES):
+                    case DFNFFieldType.IN_BYTES:
                         Ret.InBytes = dfBitConverter.ToUInt64bySize(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.IN_PKTS):
+                    case DFNFFieldType.IN_PKTS:
                         Ret.InPackets = dfBitConverter.ToUInt64bySize(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.OUT_BYTES):
+                    case DFNFFieldType.OUT_BYTES:
                         Ret.OutBytes = dfBitConverter.ToUInt64bySize(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.OUT_PKTS):
+                    case DFNFFieldType.OUT_PKTS:
                         Ret.OutPackets = dfBitConverter.ToUInt64bySize(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.IN_SRC_MAC):
+                    case DFNFFieldType.IN_SRC_MAC:
                         Ret.macInSrc = BitConverter.ToString(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.IN_DST_MAC):
+                    case DFNFFieldType.IN_DST_MAC:
                         Ret.macInDst = BitConverter.ToString(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.OUT_SRC_MAC):
+                    case DFNFFieldType.OUT_SRC_MAC:
                         Ret.macOutSrc = BitConverter.ToString(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.OUT_DST_MAC):
+                    case DFNFFieldType.OUT_DST_MAC:
                         Ret.macOutDst = BitConverter.ToString(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.FIRST_SWITCHED):
+                    case DFNFFieldType.FIRST_SWITCHED:
                         Ret.first_switched = dfBitConverter.ToUInt32(inBytes, inCursor);
                         break;
-                    case (DFNFFieldType.LAST_SWITCHED):
+                    case DFNFFieldType.LAST_SWITCHED:
                         Ret.last_switched = dfBitConverter.ToUInt32(inBytes, inCursor);
                         break;
-                    case (DFNFFieldType.IPV4_NEXT_HOP):
+                    case DFNFFieldType.IPV4_NEXT_HOP:
                         Ret.v4nextHopIP = dfBitConverter.ToIP4String(inBytes, inCursor);
                         break;
-                    case (DFNFFieldType.SRC_TOS):
+                    case DFNFFieldType.SRC_TOS:
                         Ret.src_tos = (byte)(inBytes[inCursor] >> 2);
                         break;
-                    case (DFNFFieldType.DST_TOS):
+                    case DFNFFieldType.DST_TOS:
                         Ret.dst_tos = (byte)(inBytes[inCursor] >> 2);
                         break;
-                    case (DFNFFieldType.TCP_FLAGS):
+                    case DFNFFieldType.TCP_FLAGS:
                         Ret.tcp_flags = inBytes[inCursor];
                         break;
-                    case (DFNFFieldType.ICMP_TYPE):
+                    case DFNFFieldType.ICMP_TYPE:
                         Ret.icmp_type = inBytes[inCursor];
                         break;
-                    case (DFNFFieldType.DIRECTION):
+                    case DFNFFieldType.DIRECTION:
                         Ret.direction = inBytes[inCursor];
                         break;
-                    case (DFNFFieldType.IF_NAME):
+                    case DFNFFieldType.IF_NAME:
                         Ret.if_name = dfBitConverter.ToStringBySize(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.IF_DESC):
+                    case DFNFFieldType.IF_DESC:
                         Ret.if_desc = dfBitConverter.ToStringBySize(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.SAMPLER_NAME):
+                    case DFNFFieldType.SAMPLER_NAME:
                         Ret.sampler_name = dfBitConverter.ToStringBySize(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.FORWARDING_STATUS):
+                    case DFNFFieldType.FORWARDING_STATUS:
                         Ret.fwd_status = inBytes[inCursor];
                         break;
-                    case (DFNFFieldType.FLOW_SAMPLER_ID):
+                    case DFNFFieldType.FLOW_SAMPLER_ID:
                         Ret.flow_sampler_id = inBytes[inCursor];
                         break;
-                    case (DFNFFieldType.FLOWS):
+                    case DFNFFieldType.FLOWS:
                         Ret.Flows = dfBitConverter.ToUInt64bySize(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.SRC_AS):
+                    case DFNFFieldType.SRC_AS:
                         Ret.src_as = dfBitConverter.ToUInt32bySize(inBytes, inCursor, Fld.FLength);
                         break;
-                    case (DFNFFieldType.DST_AS):
+                    case DFNFFieldType.DST_AS:
                         Ret.dst_as = dfBitConverter.ToUInt32bySize(inBytes, inCursor, Fld.FLength);
                         break;
                 }
