@@ -156,8 +156,8 @@ namespace JALNERO.Network.Netflow
 
       public void ReceiveCallback(IAsyncResult ar)
       {
-         UdpClient u = ((UdpState)(ar.AsyncState)).u;
-         IPEndPoint e = ((UdpState)(ar.AsyncState)).e;
+         UdpClient u = ((UdpState)ar.AsyncState).u;
+         IPEndPoint e = ((UdpState)ar.AsyncState).e;
 
          /* check that the connection is still active */
          if (!udp_started)
