@@ -289,8 +289,7 @@ namespace JALNERO.Network.SNMP
     {
       try
       {
-        byte[] byteRes = new Byte[1024];
-        byteRes = prvGet("get", inHost, inCommunity, inName);
+        byte[] byteRes = prvGet("get", inHost, inCommunity, inName);
         // -1 means no reply arrived; -2 means an exception occurred while sending or parsing.
         if (byteRes.Length == 1 && byteRes[0] == 0xFF)
         {
@@ -308,8 +307,7 @@ namespace JALNERO.Network.SNMP
     {
       try
       {
-        byte[] byteRes = new Byte[1024];
-        byteRes = prvGet("get_next", inHost, inCommunity, inName);
+        byte[] byteRes = prvGet("get_next", inHost, inCommunity, inName);
         if (byteRes.Length == 1 && byteRes[0] == 0xFF)
         {
           return new dfSNMPResponse() {Error = -1};
@@ -330,10 +328,9 @@ namespace JALNERO.Network.SNMP
     {
       try
       {
-        byte[] byteRes = new Byte[1024];
-        byteRes = prvGet("get", inHost, inCommunity, inName);
+        byte[] byteRes = prvGet("get", inHost, inCommunity, inName);
 
-        string strPostfix = "";
+        string strPostfix;
         // The 0xFF marker is passed to the parser, and any exception becomes the text "snmp
         // error".
         return(dfSnmpParser.ParseResponse(byteRes, out strPostfix));
@@ -350,8 +347,7 @@ namespace JALNERO.Network.SNMP
     /// </summary>
     public string snmpGetNext(string inHost, string inCommunity, string inName, out string outName)
     {
-      byte[] byteRes = new Byte[1024];
-      byteRes = prvGet("get_next", inHost, inCommunity, inName);
+      byte[] byteRes = prvGet("get_next", inHost, inCommunity, inName);
       outName = "";
       dfSNMPResponse rs = dfSnmpParser.ParseResponseEx(byteRes);
       outName = rs.OID;
@@ -364,10 +360,9 @@ namespace JALNERO.Network.SNMP
 	  /// </summary>
 	  public string snmpSet(string inHost, string inCommunity, string inName, byte inValue)
 		{
-      byte[] byteRes = new Byte[1024];
-		  byteRes		= prvSet	("set", inHost, inCommunity, inName,inValue);
+      byte[] byteRes = prvSet("set", inHost, inCommunity, inName,inValue);
 
-			string strPostfix = "";
+			string strPostfix;
 			return(dfSnmpParser.ParseResponse(byteRes, out strPostfix));
 		}
 	}
