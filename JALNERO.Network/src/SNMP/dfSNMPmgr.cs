@@ -128,7 +128,7 @@ namespace JALNERO.Network.SNMP
 
 		  for (tempInt=2; tempInt<miblen; tempInt++)
 		  {
-			  sndbuff[p++] = Convert.ToByte(mib[tempInt]);
+			  sndbuff[p++] = mib[tempInt];
 		  }
 		  // A get carries a NULL value.
 		  sndbuff[p++] = 0x05;
@@ -248,7 +248,7 @@ namespace JALNERO.Network.SNMP
 
 		  for (tempInt=2; tempInt<miblen; tempInt++)
 		  {
-			  sndbuff[p++] = Convert.ToByte(mib[tempInt]);
+			  sndbuff[p++] = mib[tempInt];
 		  }
 		  sndbuff[p++] = 0x02;
 		  sndbuff[p++] = 0x01;

@@ -18,7 +18,7 @@ namespace JALNERO.Network.Netflow.Int
 			// Each byte is weighted by 256 raised to its distance from the last byte, so the first
 			// byte is the most significant. For example, 01 02 gives 258, and a length of 0
 			// returns 0.
-			for(int i = 0; i <= iMaxIndex; i++) iRes += inBytes[inStart + i] * (ulong)Math.Pow((double)256, iMaxIndex - i);
+			for(int i = 0; i <= iMaxIndex; i++) iRes += inBytes[inStart + i] * (ulong)Math.Pow(256, iMaxIndex - i);
 			return iRes;
 		}
 		
@@ -29,7 +29,7 @@ namespace JALNERO.Network.Netflow.Int
 		{
 			uint iRes = 0;
 			int iMaxIndex = inLen - 1;
-			for(int i = 0; i <= iMaxIndex; i++) iRes += (uint)(inBytes[inStart + i] * (uint)Math.Pow((double)256, iMaxIndex - i));
+			for(int i = 0; i <= iMaxIndex; i++) iRes += (uint)(inBytes[inStart + i] * (uint)Math.Pow(256, iMaxIndex - i));
 			return iRes;
 		}
 		
@@ -40,7 +40,7 @@ namespace JALNERO.Network.Netflow.Int
 		{
 			ulong iRes = 0;
 			int iMaxIndex = 7;
-			for(int i = 0; i <= iMaxIndex; i++) iRes += inBytes[inStart + i] * (ulong)Math.Pow((double)256, iMaxIndex - i);
+			for(int i = 0; i <= iMaxIndex; i++) iRes += inBytes[inStart + i] * (ulong)Math.Pow(256, iMaxIndex - i);
 			return iRes;
 		}
 		
@@ -51,7 +51,7 @@ namespace JALNERO.Network.Netflow.Int
 		{
 			uint iRes = 0;
 			int iMaxIndex = 3;
-			for(int i = 0; i <= iMaxIndex; i++) iRes += (uint)(inBytes[inStart + i] * Math.Pow((double)256, iMaxIndex - i));
+			for(int i = 0; i <= iMaxIndex; i++) iRes += (uint)(inBytes[inStart + i] * Math.Pow(256, iMaxIndex - i));
 			return iRes;
 		}
 
@@ -62,7 +62,7 @@ namespace JALNERO.Network.Netflow.Int
 		{
 			UInt16 iRes = 0;
 			int iMaxIndex = 1;
-			for(int i = 0; i <= iMaxIndex; i++) iRes += (UInt16)(inBytes[inStart + i] * Math.Pow((double)256, iMaxIndex - i));
+			for(int i = 0; i <= iMaxIndex; i++) iRes += (UInt16)(inBytes[inStart + i] * Math.Pow(256, iMaxIndex - i));
 			return iRes;
 		}
 
@@ -132,12 +132,11 @@ namespace JALNERO.Network.Netflow.Int
 		{
 			if(inBytes > 10485760) 
 			{
-				long iIntPart = Convert.ToInt64(inBytes / 1024 / 1024);
-				return iIntPart.ToString() + " MB";
+				return (inBytes / 1024 / 1024).ToString() + " MB";
 			}
 			if(inBytes > 10240)
 			{
-				return Convert.ToInt64(inBytes / 1024).ToString() + " KB";
+				return (inBytes / 1024).ToString() + " KB";
 			}
 			return inBytes.ToString();
 		}
