@@ -119,7 +119,7 @@ namespace JALNERO.Network.SNMP
 		  // shorter.
 		  sndbuff[p++] = Convert.ToByte(6+miblen-1);
 		  sndbuff[p++] = 0x30;
-		  sndbuff[p++] = Convert.ToByte((6+ miblen -1-2));
+		  sndbuff[p++] = Convert.ToByte(6+ miblen -1-2);
 		  sndbuff[p++] = 0x06;
 		  sndbuff[p++] = Convert.ToByte(miblen-1);
 		  // 0x2b is 40*1+3, the BER packing of the first two arcs "1.3". This is why the OID
@@ -241,7 +241,7 @@ namespace JALNERO.Network.SNMP
 			// bytes instead of NULL's 2.
 		  sndbuff[p++] = Convert.ToByte(6+miblen-1+1);
 		  sndbuff[p++] = 0x30;
-			sndbuff[p++] = Convert.ToByte((6 + miblen - 1 - 2 + 1));
+			sndbuff[p++] = Convert.ToByte(6 + miblen - 1 - 2 + 1);
 		  sndbuff[p++] = 0x06;
 		  sndbuff[p++] = Convert.ToByte(miblen-1);
 		  sndbuff[p++] = 0x2b;
@@ -351,7 +351,7 @@ namespace JALNERO.Network.SNMP
       outName = "";
       dfSNMPResponse rs = dfSnmpParser.ParseResponseEx(byteRes);
       outName = rs.OID;
-      return (rs.Value);
+      return rs.Value;
     }
 
 
