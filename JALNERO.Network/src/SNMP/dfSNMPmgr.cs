@@ -29,12 +29,12 @@ namespace JALNERO.Network.SNMP
       Byte   [] sndbuff		= new Byte [1024];
 		  Byte   [] mib		  	= new Byte [1024];
       Int32  ilen;
-		  Int32 	fromlen= 29;
+		  Int32 	fixedlen= 29;
 
 
       Int32 commlen	= community.Length;
-      String [] splitchr	= mibstring.Split(new Char[] {'.'});
-		  Int32 miblen   	= splitchr.Length;
+      String [] arcs	= mibstring.Split(new Char[] {'.'});
+		  Int32 miblen   	= arcs.Length;
 	
       Int32  mibindex		= 0;
       Int32 tempInt;
@@ -50,7 +50,7 @@ namespace JALNERO.Network.SNMP
 			  // Arcs up to 127 take one byte. Larger arcs take base-128 bytes with the high bit on
 			  // all but the last, and miblen counts the extra bytes. For example, 311 becomes 0x82
 			  // 0x37.
-			  n=	Convert.ToInt32(splitchr[tempInt]);
+			  n=	Convert.ToInt32(arcs[tempInt]);
 			  if (n<=127)
 			  {
 				  mib[mibindex]	= Convert.ToByte(n);
@@ -66,7 +66,7 @@ namespace JALNERO.Network.SNMP
   
 		  // This is the total datagram length. For community "public" and OID 1.3.6.1.2.1.1.1.0,
 		  // it is 29+6+9-1 = 43, and the outer length written is 41.
-		  ilen =fromlen+commlen+miblen -1;
+		  ilen =fixedlen+commlen+miblen -1;
 
 		  sndbuff[p++] = 0x30;
 		  if (ilen>=255)
@@ -175,11 +175,11 @@ namespace JALNERO.Network.SNMP
       Byte[] mib = new Byte[1024];
 
       int ilen;
-      int fromlen = 30;
+      int fixedlen = 30;
 
       Int32 commlen = community.Length;
-      String[] splitchr = mibstring.Split(new Char[] { '.' });
-      Int32 miblen = splitchr.Length;
+      String[] arcs = mibstring.Split(new Char[] { '.' });
+      Int32 miblen = arcs.Length;
 
       Int32 mibindex = 0;
       int tempInt;
@@ -190,7 +190,7 @@ namespace JALNERO.Network.SNMP
 
 		  for (tempInt=0; tempInt<oidcount; tempInt++)
 		  {
-			  n=	Convert.ToInt32(splitchr[tempInt]);
+			  n=	Convert.ToInt32(arcs[tempInt]);
 			  if (n<=127)
 			  {
 				  mib[mibindex]	= Convert.ToByte(n);
@@ -204,7 +204,7 @@ namespace JALNERO.Network.SNMP
 			  }
 		  }
   
-		  ilen =fromlen+commlen+miblen -1;
+		  ilen =fixedlen+commlen+miblen -1;
 
 		  sndbuff[p++] = 0x30;
 			sndbuff[p++] = Convert.ToByte(ilen-2);
