@@ -305,21 +305,21 @@ namespace JALNERO.Network.Netflow.Int
                     break;
 
                 //add a template if it does not already exist
-                DFNFTemplate vl_newTmpl = this.FirstOrDefault(i => i.TemplateID == vl_tmpl_id);
-                if (vl_newTmpl == null)
+                DFNFTemplate vl_tmpl = this.FirstOrDefault(i => i.TemplateID == vl_tmpl_id);
+                if (vl_tmpl == null)
                 {
-                    vl_newTmpl = new DFNFTemplate(vl_tmpl_id);
-                    Add(vl_newTmpl);
+                    vl_tmpl = new DFNFTemplate(vl_tmpl_id);
+                    Add(vl_tmpl);
                 }
                 else
                 {
-                    vl_newTmpl.Fields.Clear();
+                    vl_tmpl.Fields.Clear();
                 }
 
                 //add template fields
                 for (int a = 1; a <= vl_field_count; a++)
                 {
-                    vl_newTmpl.Fields.Add(new Int.DFNFTemplateField((Int.DFNFFieldType)dfBitConverter.ToUInt16(inBytes, Cursor), dfBitConverter.ToUInt16(inBytes, Cursor + 2)));
+                    vl_tmpl.Fields.Add(new Int.DFNFTemplateField((Int.DFNFFieldType)dfBitConverter.ToUInt16(inBytes, Cursor), dfBitConverter.ToUInt16(inBytes, Cursor + 2)));
                     Cursor = Cursor + 4;
                 }
             }
@@ -370,31 +370,31 @@ namespace JALNERO.Network.Netflow.Int
             CursorPos = CursorPos + 2;                                                 //add 2 octets, start of next block
 
             //add a template if it does not already exist
-            DFNFOptTemplate vl_newTmpl = this.FirstOrDefault(i => i.OptTemplateID == vl_tmpl_id);
-            if (vl_newTmpl == null)
+            DFNFOptTemplate vl_tmpl = this.FirstOrDefault(i => i.OptTemplateID == vl_tmpl_id);
+            if (vl_tmpl == null)
             {
-                vl_newTmpl = new DFNFOptTemplate(vl_tmpl_id);
-                Add(vl_newTmpl);
+                vl_tmpl = new DFNFOptTemplate(vl_tmpl_id);
+                Add(vl_tmpl);
             }
             else
             {
-                vl_newTmpl.Fields.Clear();
+                vl_tmpl.Fields.Clear();
             }
 
-            vl_newTmpl.ScopeLen = dfBitConverter.ToUInt16(inBytes, CursorPos);
+            vl_tmpl.ScopeLen = dfBitConverter.ToUInt16(inBytes, CursorPos);
             CursorPos = CursorPos + 2;                                                 //add 2 octets, start of next block
-            vl_newTmpl.OptionsLen = dfBitConverter.ToUInt16(inBytes, CursorPos);
+            vl_tmpl.OptionsLen = dfBitConverter.ToUInt16(inBytes, CursorPos);
             CursorPos = CursorPos + 2;                                                 //add 2 octets, start of next block
-            vl_newTmpl.ScopeType = (DFNFScopeType)dfBitConverter.ToUInt16(inBytes, CursorPos);
+            vl_tmpl.ScopeType = (DFNFScopeType)dfBitConverter.ToUInt16(inBytes, CursorPos);
             CursorPos = CursorPos + 2;                                                 //add 2 octets, start of next block
-            vl_newTmpl.ScopeTypeLen = dfBitConverter.ToUInt16(inBytes, CursorPos);
+            vl_tmpl.ScopeTypeLen = dfBitConverter.ToUInt16(inBytes, CursorPos);
             CursorPos = CursorPos + 2;                                                 //add 2 octets, start of next block
 
             //read template fields array
             int End = Math.Min(inStart + vl_len, inBytes.Length);
             while (CursorPos + 4 <= End)
             {
-                vl_newTmpl.Fields.Add(new Int.DFNFTemplateField((Int.DFNFFieldType)dfBitConverter.ToUInt16(inBytes, CursorPos), dfBitConverter.ToUInt16(inBytes, CursorPos + 2)));
+                vl_tmpl.Fields.Add(new Int.DFNFTemplateField((Int.DFNFFieldType)dfBitConverter.ToUInt16(inBytes, CursorPos), dfBitConverter.ToUInt16(inBytes, CursorPos + 2)));
                 CursorPos = CursorPos + 4;
             }
         }
