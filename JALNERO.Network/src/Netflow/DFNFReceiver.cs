@@ -44,7 +44,7 @@ namespace JALNERO.Network.Netflow
       public DFNFDevice vl_dev;
 
       public DFNFDevices Devices = new DFNFDevices();
-      public UdpState s = new UdpState();
+      public UdpState udp_state = new UdpState();
 
       /* Receiver */
       public List<DFNFPacket> log = new List<DFNFPacket>();
@@ -60,10 +60,10 @@ namespace JALNERO.Network.Netflow
             u.ExclusiveAddressUse = true;
             u.Client.Bind(e);
 
-            s.e = e;
-            s.u = u;
+            udp_state.e = e;
+            udp_state.u = u;
             
-            u.BeginReceive(new AsyncCallback(ReceiveCallback), s);
+            u.BeginReceive(new AsyncCallback(ReceiveCallback), udp_state);
             udp_started = true;
          }
          catch
@@ -78,7 +78,7 @@ namespace JALNERO.Network.Netflow
          try
          {
             if (udp_started)
-               s.u.Close();
+               udp_state.u.Close();
          }
          catch (Exception)
          {
