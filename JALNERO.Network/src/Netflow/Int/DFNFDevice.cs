@@ -100,21 +100,21 @@ namespace JALNERO.Network.Netflow.Int
 
          DFNFInterface vl_dfNFInterface;
 
-         using (DFSNMPMgr m = new DFSNMPMgr())
+         using (DFSNMPMgr SNMPDev = new DFSNMPMgr())
          {
             // дабы уменьшить число запросов, лучше считать сначала IP - адреса и маски
 
-            vl_ip = m.snmpGetNext(DeviceAddr, SNMPcomm, vl_snmpIPtbl, out vl_snmpOid);
+            vl_ip = SNMPDev.snmpGetNext(DeviceAddr, SNMPcomm, vl_snmpIPtbl, out vl_snmpOid);
             if (vl_snmpOid.IndexOf(vl_snmpIPaddr) != 0)
                return;
-            vl_if = m.snmpGet(DeviceAddr, SNMPcomm, vl_snmpIPtbl + ".1.2." + vl_ip);
-            vl_msk = m.snmpGet(DeviceAddr, SNMPcomm, vl_snmpIPtbl + ".1.3." + vl_ip);
+            vl_if = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, vl_snmpIPtbl + ".1.2." + vl_ip);
+            vl_msk = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, vl_snmpIPtbl + ".1.3." + vl_ip);
 
-            vl_ifName = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.2." + vl_if);
-            vl_ifAlias = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.31.1.1.1.18." + vl_if);
-            vl_ifSpeed = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.5." + vl_if);
-            vl_ifAdm = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.7." + vl_if);
-            vl_ifOper = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.8." + vl_if);
+            vl_ifName = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.2." + vl_if);
+            vl_ifAlias = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.31.1.1.1.18." + vl_if);
+            vl_ifSpeed = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.5." + vl_if);
+            vl_ifAdm = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.7." + vl_if);
+            vl_ifOper = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.8." + vl_if);
             vl_dfNFInterface = dfNFInterfaces.FirstOrDefault(a => a.InterfaceID == DeviceID + "::" + vl_if);
             if (vl_dfNFInterface == null)
             {
@@ -134,15 +134,15 @@ namespace JALNERO.Network.Netflow.Int
 
             while (true)
             {
-               vl_ip = m.snmpGetNext(DeviceAddr, SNMPcomm, vl_snmpIPtbl + ".1.1." + vl_ip, out vl_snmpOid);
-               vl_if = m.snmpGet(DeviceAddr, SNMPcomm, vl_snmpIPtbl + ".1.2." + vl_ip);
-               vl_msk = m.snmpGet(DeviceAddr, SNMPcomm, vl_snmpIPtbl + ".1.3." + vl_ip);
+               vl_ip = SNMPDev.snmpGetNext(DeviceAddr, SNMPcomm, vl_snmpIPtbl + ".1.1." + vl_ip, out vl_snmpOid);
+               vl_if = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, vl_snmpIPtbl + ".1.2." + vl_ip);
+               vl_msk = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, vl_snmpIPtbl + ".1.3." + vl_ip);
 
-               vl_ifName = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.2." + vl_if);
-               vl_ifAlias = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.31.1.1.1.18." + vl_if);
-               vl_ifSpeed = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.5." + vl_if);
-               vl_ifAdm = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.7." + vl_if);
-               vl_ifOper = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.8." + vl_if);
+               vl_ifName = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.2." + vl_if);
+               vl_ifAlias = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.31.1.1.1.18." + vl_if);
+               vl_ifSpeed = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.5." + vl_if);
+               vl_ifAdm = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.7." + vl_if);
+               vl_ifOper = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.2.2.1.8." + vl_if);
 
                if (vl_snmpOid.IndexOf(vl_snmpIPaddr) != 0)
                   break;
@@ -173,14 +173,14 @@ namespace JALNERO.Network.Netflow.Int
       public void SNMPupdateInfo()
       {
          // https://tools.ietf.org/html/rfc1213
-         DFSNMPMgr m = new DFSNMPMgr();
-         SNMPname = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.1.5.0");
+         DFSNMPMgr SNMPDev = new DFSNMPMgr();
+         SNMPname = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.1.5.0");
          if (SNMPname == "snmp error")
          {
             SNMPuse = false;
             return;
          }
-         SNMPlocation = m.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.1.6.0");
+         SNMPlocation = SNMPDev.snmpGet(DeviceAddr, SNMPcomm, "1.3.6.1.2.1.1.6.0");
          SNMPupdateIfTable();
 
          foreach (DFNFInterface a in dfNFInterfaces)
